@@ -1,0 +1,166 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System;
+
+/// <summary>
+/// Serialized asset tables for textures, weapon and passive templates, plus the runtime list of
+/// generated items. Other code refers to generated items by their index in ITEMS.
+/// </summary>
+[Serializable]
+public class Equips {
+    public Texture2D ROPE;
+    public Texture2D EMPTY;
+
+    public List<Texture2D> Parrots = new List<Texture2D>();
+    public List<Texture2D> Dogs = new List<Texture2D>();
+    public List<Texture2D> Boss = new List<Texture2D>();
+
+    public List<Texture2D> Face = new List<Texture2D>();
+    public List<Texture2D> Face_Tribe = new List<Texture2D>();
+
+    public List<Texture2D> Hair = new List<Texture2D>();
+    public List<Texture2D> Hair_Skeleton = new List<Texture2D>();
+
+    public List<Texture2D> Shirt = new List<Texture2D>();
+    public List<Texture2D> Jacket = new List<Texture2D>();
+
+    public List<Texture2D> Acc1 = new List<Texture2D>();
+    public List<Texture2D> Acc2 = new List<Texture2D>();
+
+    public List<WeaponTemplate> Weapons = new List<WeaponTemplate>();
+    public List<WeaponTemplate> RangedWeapons = new List<WeaponTemplate>();
+
+    public List<PassiveTemplate> PassiveItems = new List<PassiveTemplate>();
+
+    public List<int> FoodPointers = new List<int>();
+    public List<int> ShipPointers = new List<int>();
+    public List<int> GoodsPointers = new List<int>();
+
+    public List<Texture2D> WeaponSkins = new List<Texture2D>();
+    public List<Texture2D> PassiveItemSkins = new List<Texture2D>();
+
+    public List<Texture2D> Blood = new List<Texture2D>();
+
+
+
+
+    //RUNTIME
+    public List<PirateEquip> ITEMS = new List<PirateEquip>();
+    /// <summary>
+    /// Entries are filtered by LV_REQUIRED and TAG ("melee" or "ranged") when choosing a weapon.
+    /// WEAPON_ID indexes Weapons or RangedWeapons.
+    /// </summary>
+    public List<WeaponProgression> WeaponProgression = new List<WeaponProgression>();
+    public List<WeaponProgression> TileProgression = new List<WeaponProgression>(); 
+
+
+    /// <summary>
+    /// Adds a passive item and returns its index in ITEMS. Items are only ever appended, so earlier
+    /// indices stay valid.
+    /// </summary>
+    public int GeneratePassiveItem(int _in)
+    {
+        PirateEquip itemnew = new PirateEquip();
+        itemnew.passive = _in;
+        ITEMS.Add(itemnew);
+
+        return ITEMS.Count - 1;
+    }
+
+
+    /// <summary>
+    /// Builds a melee or ranged item from the entries unlocked at or below the level given as
+    /// rarity. Returns the new ITEMS index, or -1 when no ranged weapon is unlocked.
+    /// </summary>
+    public int GenerateWeapon(bool melee, int rarity, int unit_type, int randomizer)
+    {
+        PirateEquip itemnew = new PirateEquip();
+
+        if (melee)
+        {
+            List<int> possible_weapons = new List<int>();
+            for (int i = 0; i < WeaponProgression.Count; i++)
+            {
+                if (WeaponProgression[i].LV_REQUIRED <= rarity)
+                {
+                    if (WeaponProgression[i].TAG == "melee")
+                    {
+                        possible_weapons.Add(WeaponProgression[i].WEAPON_ID);
+                    }
+                }
+            }
+
+
+            // Unity's integer Random.Range excludes the upper bound, so any unlocked entry can be
+            // picked. Example: 3 candidates give index 0, 1 or 2.
+            int value = possible_weapons[UnityEngine.Random.Range(0, possible_weapons.Count)];
+
+
+            // A non-negative randomizer forces a specific template index and skips the level
+            // filter.
+            if (randomizer >= 0)
+                value = randomizer;
+
+            // Unit types 1 and 3 always get templates 5 and 7, overriding both the random pick and
+            // randomizer.
+            if (unit_type == 1) value = 5;
+            if (unit_type == 3) value = 7;
+
+            // Picks one of the template's texture variants at random.
+            itemnew.SKIN = Engine.instance.Equips.Weapons[value].textures[UnityEngine.Random.Range(0, Engine.instance.Equips.Weapons[value].textures.Length)];
+            itemnew.WEAPON_NAME = Engine.instance.Equips.Weapons[value].TAG;
+            itemnew.DELAY = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].DELAY[0], Engine.instance.Equips.Weapons[value].DELAY[0]);
+            itemnew.DAMAGE = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].DAMAGE[0], Engine.instance.Equips.Weapons[value].DAMAGE[0]);
+            itemnew.KNOK = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].KNOK[0], Engine.instance.Equips.Weapons[value].KNOK[0]);
+            itemnew.DELAY_DAMAGE = Engine.instance.Equips.Weapons[value].DELAY_DAMAGE;
+            itemnew.RANGE = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].RANGE[0], Engine.instance.Equips.Weapons[value].RANGE[0]);
+        }
+        else
+        {
+            List<int> possible_weapons = new List<int>();
+            for (int i = 0; i < WeaponProgression.Count; i++)
+            {
+                if (WeaponProgression[i].LV_REQUIRED <= rarity)
+                {
+                    if (WeaponProgression[i].TAG == "ranged")
+                    {
+                        possible_weapons.Add(WeaponProgression[i].WEAPON_ID);
+                    }
+                }
+            }
+
+            if (possible_weapons.Count == 0)
+                return -1;
+
+            // Same selection rules as the melee branch, but indexing RangedWeapons.
+            int value = possible_weapons[UnityEngine.Random.Range(0, possible_weapons.Count)];
+
+            if (randomizer >= 0)
+                value = randomizer;
+
+
+
+            itemnew.SKIN = Engine.instance.Equips.RangedWeapons[value].textures[UnityEngine.Random.Range(0, Engine.instance.Equips.RangedWeapons[value].textures.Length)];
+            itemnew.WEAPON_NAME = Engine.instance.Equips.RangedWeapons[value].TAG;
+            itemnew.DELAY = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].DELAY[0], Engine.instance.Equips.RangedWeapons[value].DELAY[0]);
+            itemnew.DAMAGE = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].DAMAGE[0], Engine.instance.Equips.RangedWeapons[value].DAMAGE[0]);
+            itemnew.KNOK = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].KNOK[0], Engine.instance.Equips.RangedWeapons[value].KNOK[0]);
+            itemnew.DELAY_DAMAGE = Engine.instance.Equips.RangedWeapons[value].DELAY_DAMAGE;
+            itemnew.RANGE = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].RANGE[0], Engine.instance.Equips.RangedWeapons[value].RANGE[0]);
+            itemnew.ammo_max = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].AMMO[0], Engine.instance.Equips.RangedWeapons[value].AMMO[0]);
+            // Integer Range excludes the upper bound, so starting ammo is from 0 to ammo_max - 1.
+            // Example: ammo_max 6 gives 0..5.
+            itemnew.ammo = UnityEngine.Random.Range(0, itemnew.ammo_max);
+
+        }
+
+
+        ITEMS.Add(itemnew);
+
+        return ITEMS.Count - 1;
+    }
+
+
+
+
+}

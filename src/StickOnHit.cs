@@ -1,0 +1,34 @@
+using UnityEngine;
+
+/// <summary>
+/// Pins a projectile to the first object it hits.
+/// </summary>
+public class StickOnHit : MonoBehaviour
+{
+    private bool sticked;
+    private Vector3 po;
+    private Quaternion rot;
+    void OnCollisionEnter(Collision collision)
+    {
+        sticked = true;
+        // Parenting to the hit collider makes the projectile move with the target.
+        transform.parent = collision.collider.transform;
+        po = transform.localPosition;
+        rot = transform.localRotation;
+
+        // Removing the physics stops further collisions and forces acting on the projectile.
+        Destroy(gameObject.rigidbody);
+        Destroy(gameObject.collider);
+    }
+
+    void Update()
+    {
+        // Reapplies the local pose captured on impact every frame, so it stays fixed relative to
+        // the target.
+        if (sticked)
+        {
+            transform.localPosition = po;
+            transform.localRotation = rot;
+        }
+    }
+}
