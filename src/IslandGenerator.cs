@@ -600,7 +600,7 @@ public class IslandGenerator : MonoBehaviour
 
 	}
 	// Main map generation script
-	public void GenerateIsland(int type, int width, int _x , int _y, int id)
+	public void GenerateIsland(int type, int width, int _x , int _y, int id = -1)
 	{
 		// Only the houses of this build are counted, so town residents match its houses.
 		househelper.Clear(); // Clear household helper - keeps track of where we are spawning houses

@@ -187,7 +187,7 @@ public class SFX : MonoBehaviour
         }
         
     }
-	public void PlaySound(string clipname, bool loop, Vector3 pos)
+	public void PlaySound(string clipname, bool loop = false, Vector3 pos = default(Vector3))
 	{
 	
 	    if (CLIP == null || !soundenabled)
