@@ -5,13 +5,15 @@ using System.Collections.Generic;
 
 public static partial class Scene
 {
-	// World layers. 10 (walkable tiles), 11 (blocks), 12 (ladders), 13 (mess) and 21 (broken
-	// blocks) are fixed by Engine.ConstructTile; enemy ship tiles go to 15 (ShipReloader), which
-	// Simulation.Sail tests as the village mask's bit, so island ground is on 15 too.
-	public const int PirateLayer = 8, WalkLayer = 10, BlockLayer = 11, VillageLayer = 15, DestroyedLayer = 21;
+	// World layers. 9 is the characters' (Simulation.SetOurLayerTo puts sprites back on it);
+	// 10 walkable tiles, 11 blocks, 12 ladders, 13 mess and 21 broken blocks are fixed by
+	// Engine.ConstructTile; enemy ship tiles go to 15 (ShipReloader), which Simulation.Sail tests
+	// as the village mask's bit, so island ground is on 15 too.
+	public const int PirateLayer = 9, WalkLayer = 10, BlockLayer = 11, VillageLayer = 15, DestroyedLayer = 21;
 	// Ground boxes reach this deep in z: the world is a side view, and characters (z about -2)
-	// cast down onto tiles and ground that sit at other depths.
-	const float Deep = 40f;
+	// cast down onto ground at other depths. Ship tiles take their z from wherever the building
+	// grid is hit, so theirs span the whole scene in z.
+	const float Deep = 40f, TileDeep = 1000f;
 
 	static partial void BuildPrefabs()
 	{
@@ -26,11 +28,12 @@ public static partial class Scene
 		GameObject tile = Skin(Prefab("TILE"));
 		Add<ShipItemData>(tile);
 		Add<AnimateTiledTexture>(tile);
-		Box(tile, Deep);
+		Box(tile, TileDeep);
 		engine.TilePrefab = tile;
 
 		// Characters (ShipData.AddCrew, Pirate.Init): the sprite is the first renderer, so the
-		// skin goes on it; the weapon's swing tweens stay off until an attack plays them.
+		// skin goes on it, and pulses while paused; the weapon's swing tweens stay off until an
+		// attack plays them.
 		for (int i = 0; i < engine.Pirates.Count; i++)
 		{
 			GameObject body = Prefab("PIRATE_" + engine.Pirates[i].NAME);
@@ -42,7 +45,12 @@ public static partial class Scene
 			CapsuleCollider capsule = Add<CapsuleCollider>(body);
 			capsule.radius = 0.15f;
 			capsule.height = 0.5f;
-			Add<Sliceable>(Skin(Obj("Sprite", body.transform)));
+			GameObject sprite = Skin(Obj("Sprite", body.transform));
+			sprite.layer = PirateLayer;
+			Add<Sliceable>(sprite);
+			TweenScale pulse = Add<TweenScale>(sprite);
+			pulse.from = Vector3.one * 1.2f;
+			pulse.enabled = false;
 			GameObject weapon = Skin(Obj("Weapon", body.transform, 0.15f));
 			Add<Rigidbody>(weapon).isKinematic = true;
 			TweenRotation swing = Add<TweenRotation>(weapon);
@@ -120,8 +128,7 @@ public static partial class Scene
 	// 5 village, 6 walkable, 7 decor and 8 actions; ShipReloader takes ship chests from 9.
 	static void BuildIslandTiles()
 	{
-		List<IslandTile> groups = islands.IslandTile;
-		groups.Clear();
+		islands.IslandTile.Clear();
 		Group("sand", 4);          // 0 shore ends, 1-2 grass, 3 village grass
 		Group("palm", 2).ForEach(p => Add<TweenRotation>(p));
 		Group("flower", 2).ForEach(p => Add<TweenRotation>(p));

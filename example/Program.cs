@@ -13,8 +13,12 @@ public class Host
 
 	public Host()
 	{
-		// Saves and the NGUI names are written with '.' decimals, as Unity writes them.
+		// Numbers in saves and tile names are written with '.' decimals, whatever the machine's culture.
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		// A new host starts afresh, as a new run of the game would.
+		StandIn.UnloadAll();
+		StandIn.QuitRequested = false;
+		StandIn.PendingLevel = -1;
 		Scene.Build();
 	}
 

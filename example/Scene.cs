@@ -10,8 +10,8 @@ public static partial class Scene
 	static partial void BuildPrefabs();
 	static partial void BuildScreens();
 
-	// The UI root (NGUI pixels: 1/360 of a unit) and the in-game anchors: TopLeft, TopRight,
-	// Bottom, Center, Pause; the pause anchor's first child is the sliding pause panel.
+	// The UI root (NGUI pixels: 1/360 of a unit). Its in-game anchors (STATE.InGameAnchors) are
+	// TopLeft, TopRight, Bottom, Center and Pause, whose first child is the sliding pause panel.
 	public static Transform ui;
 
 	public static void Build()
@@ -50,8 +50,8 @@ public static partial class Scene
 
 		// Every button clicks audibly, as NGUI's UIButtonSound does.
 		SoundFile click = sfx.CLIP.Find(s => s.CLIP.name == "click");
-		foreach (GameObject go in new List<GameObject>(StandIn.SceneObjects))
-			if (go.GetComponent<UIButtonMessage>() != null && go.GetComponent<UIButtonSound>() == null && click != null)
+		foreach (GameObject go in StandIn.SceneObjects)
+			if (go.GetComponent<UIButtonMessage>() != null && go.GetComponent<UIButtonSound>() == null)
 				Add<UIButtonSound>(go).audioClip = click.CLIP;
 	}
 
@@ -78,10 +78,8 @@ public static partial class Scene
 		engine.PauseCamera = Camera3D("PauseCamera", shake);
 		engine.PauseCamera.gameObject.SetActive(false);
 
-		// The mouse ray's backstop, far behind everything; ship building pulls it to the front,
-		// where its "mask" tag marks the building grid.
+		// The mouse ray's backstop, far behind everything (ship building moves it).
 		engine.HITZONE = Obj("HITZONE", null, 0, 0, 29);
-		engine.HITZONE.tag = "mask";
 		Add<BoxCollider>(engine.HITZONE).size = new Vector3(100000, 100000, 1);
 		engine.PaintTile = Skin(Obj("PaintTile", null, 10000, 10000, 10000));
 		Add<AnimateTiledTexture>(engine.PaintTile);
@@ -224,6 +222,10 @@ public static partial class Scene
 		Add<TweenPosition>(Obj("PausePanel", pausing)).enabled = false;
 		Add<TweenPosition>(Obj("MAP.SAIL", pausing)).enabled = false;
 		engine.MAP = Skin(Obj("MAP", pausing));
+		// The world map's scan ring, cloned by PauseMenu.ShowWorldMap; the template stays hidden.
+		GameObject radius = Skin(Obj("RADIUS", pausing, 100000));
+		Add<TweenScale>(radius).enabled = false;
+		Skin(Obj("Ring", radius.transform));
 
 		// The selected pirate's card: one child per CharSheet widget, and the three commands,
 		// buttons whose names ShipData.ShowFullCharCard sets to the command they run.

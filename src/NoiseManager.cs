@@ -32,6 +32,13 @@ public class NoiseManager : MonoBehaviour {
 		return tex;
 	}
 
+	// The world name's hash, the same in every run (string.GetHashCode changes from run to run on .NET).
+	public static int NameHash(string name) {
+		int h = 0;
+		foreach (char c in name) h = unchecked(h * 31 + c);
+		return h;
+	}
+
 	// Fractal value noise in 0..1: each octave has twice the frequency and half the weight.
 	static float Height(float x, float y, int seed) {
 		float sum = 0f, weight = 1f, total = 0f, f = 1f / CELL;

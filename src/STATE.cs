@@ -381,7 +381,7 @@ public class STATE : MonoBehaviour
             // The map noise offset comes from the world name hash. It is integer-divided by 100000
             // before Abs, so a hash of -123456789 gives z = 1234. SaveNewGame sets the same value,
             // so a reloaded world shows the same map.
-            Engine.instance.MAP.renderer.material.SetVector("_NoiseOffset", new Vector4(0f, 0f, (float)Mathf.Abs((world_name.GetHashCode()) / 100000), 0f));
+            Engine.instance.MAP.renderer.material.SetVector("_NoiseOffset", new Vector4(0f, 0f, (float)Mathf.Abs((NoiseManager.NameHash(world_name)) / 100000), 0f));
 
             if (_categories.Length > 0)
             {
@@ -977,9 +977,9 @@ public class STATE : MonoBehaviour
     /// </summary>
     public void SaveFinal(string _core)
     {
-        string _data = "" + ui_captainname.text.Replace("\n", "") + "\n";
+        string _data = "" + captain_name + "\n";
 
-        _data += "" + ui_worldname.text.Replace("\n", "") + "\n";
+        _data += "" + world_name + "\n";
 
         _data += "" + Simulation.instance.minute + "_" + Simulation.instance.hour + "_" + Simulation.instance.day + "_" + Simulation.instance.month + "_" + Simulation.instance.year + "\n";
 
@@ -1052,7 +1052,7 @@ public class STATE : MonoBehaviour
 
         // Uses the same name-hash offset as Loading, so the heightmap read below matches the map
         // seen after a later reload.
-        Engine.instance.MAP.renderer.material.SetVector("_NoiseOffset", new Vector4(0f, 0f, (float)Mathf.Abs((ui_worldname.text.Replace("\n", "").GetHashCode()) / 100000),0f));
+        Engine.instance.MAP.renderer.material.SetVector("_NoiseOffset", new Vector4(0f, 0f, (float)Mathf.Abs((NoiseManager.NameHash(ui_worldname.text.Replace("\n", ""))) / 100000),0f));
 
         while (loading)
         {
