@@ -25,7 +25,10 @@ public static partial class Scene
 	{
 		GameObject go = new GameObject(name);
 		if (parent != null) go.transform.parent = parent;
+		// Authored in its parent's space, as a scene's children are.
 		go.transform.localPosition = new Vector3(x, y, z);
+		go.transform.localRotation = Quaternion.identity;
+		go.transform.localScale = new Vector3(1, 1, 1);
 		return go;
 	}
 
