@@ -166,7 +166,7 @@ static class Catalogs
 		};
 		// AMMO 0 is unlimited.
 		e.RangedWeapons = new List<WeaponTemplate> {
-			W("Pistol", 10, 1, 14, 45, 7, 0.3f, 6), W("Throwing Dagger", 11, 2, 8, 25, 4.5f, 0.1f, 8),
+			W("Pistol", 10, 1, 14, 45, 7, 0.3f, 6), W("Throwing Dagger", 11, 2, 8, 25, 4.5f, 0.1f, 6),
 			W("Blow Dart", 12, 3, 6, 8, 5.5f, 1f), W("Musket", 13, 0, 24, 70, 9, 0.5f, 4)
 		};
 		// Ordered by COMBINED_LV_REQUIRED: the weapon shop samples only the unlocked head of the list.

@@ -246,7 +246,7 @@ public static partial class Scene
 	// An object with a renderer (its material is made when first read, as in Unity).
 	static GameObject Skin(GameObject go)
 	{
-		Add<Renderer>(go);
+		Add<Renderer>(go).material = new Material();
 		return go;
 	}
 

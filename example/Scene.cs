@@ -30,7 +30,8 @@ public static partial class Scene
 		simulation = Add<Simulation>(Obj("Simulation"));
 		simulation.menu = true;
 		shipLibrary = Add<ShipLibrary>(Obj("ShipLibrary"));
-		commands = Add<UICommands>(Obj("UICommands"));
+		// The card, picker and ship-item buttons send to the Engine object (PauseMenu, UICommands).
+		commands = Add<UICommands>(engine.gameObject);
 		pause = Add<PauseMenu>(Obj("PauseMenu"));
 		Add<Seeker>(pause.gameObject);
 		noise = pause.Noise = Add<NoiseManager>(Obj("NoiseManager"));
@@ -118,6 +119,7 @@ public static partial class Scene
 		// Hover overlays (Engine, PauseMenu): parked far off until the mouse is over something.
 		Transform overlays = Obj("Overlays").transform;
 		engine.CharOverlay = Overlay("CharOverlay", overlays);
+		Add<TweenRotation>(engine.CharOverlay.gameObject).enabled = false;
 		engine.CharOverlay2 = Overlay("CharOverlay2", overlays);
 		engine.HullOverlay = Overlay("HullOverlay", overlays);
 		engine.FoodOverlay = Overlay("FoodOverlay", overlays);
