@@ -10,10 +10,10 @@ public static partial class Scene
 	// Engine.ConstructTile; enemy ship tiles go to 15 (ShipReloader), which Simulation.Sail tests
 	// as the village mask's bit, so island ground is on 15 too.
 	public const int PirateLayer = 9, WalkLayer = 10, BlockLayer = 11, VillageLayer = 15, DestroyedLayer = 21;
-	// Ground boxes reach this deep in z: the world is a side view, and characters (z about -2)
-	// cast down onto ground at other depths. Ship tiles take their z from wherever the building
-	// grid is hit, so theirs span the whole scene in z.
-	const float Deep = 40f, TileDeep = 1000f;
+	// Ground and ship-tile boxes reach this deep in z: the world is a side view, and characters
+	// (z about -2) cast down onto ground at other depths (tiles sit at z 0-2, sails at -15), while
+	// the main camera (z -50) stays in front of them, so its mouse rays hit them.
+	const float Deep = 40f;
 
 	static partial void BuildPrefabs()
 	{
@@ -23,12 +23,14 @@ public static partial class Scene
 		engine.saillayermask = 1 << WalkLayer; // the sail (tile 16) is a non-block tile
 		engine.blockandvillagemask = (1 << BlockLayer) | (1 << VillageLayer);
 		engine.destroymask = 1 << DestroyedLayer;
+		// The walking graph lies on the ship tiles (10-13, 21) and the island ground (15).
+		StandIn.PathLayers = (0xF << WalkLayer) | (1 << VillageLayer) | (1 << DestroyedLayer);
 
 		// Ship tile (Engine.ConstructTile): its own AnimateTiledTexture, box and material.
 		GameObject tile = Skin(Prefab("TILE"));
 		Add<ShipItemData>(tile);
 		Add<AnimateTiledTexture>(tile);
-		Box(tile, TileDeep);
+		Box(tile, Deep);
 		engine.TilePrefab = tile;
 
 		// Characters (ShipData.AddCrew, Pirate.Init): the sprite is the first renderer, so the
@@ -107,7 +109,7 @@ public static partial class Scene
 		// 0 stays on a corpse, 1 on the mess tile; 2, the equip picker entry, is the screens'.
 		engine.RandomPrefabs.Add(Prefab("CORPSE"));
 		engine.RandomPrefabs.Add(Prefab("MESS"));
-		engine.RandomPrefabs.Add(null); // PLACEHOLDER: set by the in-game screens (issue 7)
+		engine.RandomPrefabs.Add(null); // set by Screens.cs
 
 		// Wild: scenery placed by its own position about the ship's middle, fish in the water.
 		wild.Distant.Add(Prefab("DISTANT_ROCKS"));
@@ -137,7 +139,9 @@ public static partial class Scene
 		Group("village", 15);      // 0-2 and 3-5 house walls, 6-7 village ground, 8-14 houses
 		GameObject ground = Group("walkable", 1)[0];
 		ground.layer = VillageLayer;
-		Box(ground, Deep);
+		// Its surface is at its own height (-6.5, where floors, tables and chests are placed): the
+		// box hangs below it, so characters stand (ground + 0.5) within reach of what lies there.
+		Box(ground, Deep).center = new Vector3(0, -0.5f, 0);
 		Group("decor", 10);        // 0 table, then each house's furniture
 		List<GameObject> signs = Group("actions", 0);
 		signs.Add(Sign("SHOP_SIGN", false));
@@ -198,6 +202,8 @@ public static partial class Scene
 		entry.DESC1 = Label("DESC1", item.transform);
 		entry.DESC2 = Label("DESC2", item.transform);
 		entry.BUY = Button("BUY", item.transform, null, "Buy");
+		// Labelled so that `show` lists the button by the deal ShopSystem names it after (tile_1, hire_5, sell_0).
+		Add<UILabel>(entry.BUY).text = "DEAL";
 		shop.SHOPITEM_PREFAB = item;
 		shop.ENTRIES = Obj("ENTRIES", engine.ShopOverlay.transform).transform;
 	}

@@ -56,6 +56,13 @@ public class Host
 				label.text = rest.Substring(a[1].Length).Trim();
 				Frame();
 				break;
+			case "slide":
+				if (a.Length != 3 || !float.TryParse(a[2], out x)) return "usage: slide <object> <0..1>\n";
+				if ((go = Find(a[1], o)) == null) break;
+				if (go.GetComponent<UISlider>() == null) return "no slider on " + a[1] + "\n";
+				go.GetComponent<UISlider>().sliderValue = x;
+				Frame();
+				break;
 			case "mouse":
 				if (a.Length != 4) return "usage: mouse <camera> <x> <y>\n";
 				if ((go = Find(a[1], o)) == null) break;
@@ -79,9 +86,13 @@ public class Host
 				Show(o);
 				break;
 			case "where":
-				if ((go = Find(rest, o)) == null) break;
-				Vector3 p = go.transform.position;
-				o.AppendFormat("{0}: {1:0.##} {2:0.##} {3:0.##}\n", rest, p.x, p.y, p.z);
+				// A line for each active object so named (the game's clones share names).
+				foreach (GameObject w in Matches(rest))
+				{
+					Vector3 p = w.transform.position;
+					o.AppendFormat("{0}: {1:0.##} {2:0.##} {3:0.##}\n", rest, p.x, p.y, p.z);
+				}
+				if (o.Length == 0) o.Append("no such object: ").Append(rest).Append('\n');
 				break;
 			default:
 				return "unknown command: " + a[0] + "\n";
@@ -132,8 +143,17 @@ public class Host
 		return path;
 	}
 
-	// The one active object called name: its name, or a slash path ending in it (its parents').
+	// The one active object called name (see Matches).
 	static GameObject Find(string name, StringBuilder o)
+	{
+		List<GameObject> found = Matches(name);
+		if (found.Count == 1) return found[0];
+		o.Append(found.Count == 0 ? "no such object: " : "several objects named ").Append(name).Append('\n');
+		return null;
+	}
+
+	// The active objects called name: their name, or a slash path ending in it (their parents').
+	static List<GameObject> Matches(string name)
 	{
 		string[] names = name.Split('/');
 		List<GameObject> found = new List<GameObject>();
@@ -144,9 +164,7 @@ public class Host
 			while (i >= 0 && t != null && t.name == names[i]) { t = t.parent; i--; }
 			if (i < 0 && go.activeInHierarchy) found.Add(go);
 		}
-		if (found.Count == 1) return found[0];
-		o.Append(found.Count == 0 ? "no such object: " : "several objects named ").Append(name).Append('\n');
-		return null;
+		return found;
 	}
 }
 

@@ -151,6 +151,14 @@ public static partial class Scene
 		MenuButton("Continue", "Continue", menu, "ContinueGame");
 		MenuButton("Credits", "Credits", menu, "Credits");
 		MenuButton("Quit", "Quit", menu, "Close");
+		// The credits page: the Credits button also fades it in and out (STATE.Credits only
+		// records the visit).
+		UILabel credits = Label("CreditsPage", menu, "Credits\nUI: NGUI 2\nPaths: A* Pathfinding Project 3\nRopes: QuickRope2\nSlicing: TurboSlice\nRun here on plain stand-ins of Unity 4 and these plug-ins");
+		Fade(credits.gameObject, 0, 1);
+		credits.alpha = 0;
+		UIButtonMessage toggle = Add<UIButtonMessage>(menu.Find("Credits").gameObject);
+		toggle.target = credits.gameObject;
+		toggle.functionName = "Toggle";
 		Transform options = Obj("Options", menu).transform;
 		foreach (string option in new[] { "music", "sfx", "bloom" })
 		{

@@ -115,9 +115,9 @@ public static partial class Scene
 		pause.SHIPBUILD_INFOLABEL = Label("Label", Obj("SHIPBUILD_INFO", null, 1000, 1000, 1000).transform);
 		engine.AllowArea = Skin(Prefab("ALLOWAREA"));
 		engine.SAILPREFAB = Skin(Prefab("SAILPREFAB"));
-		// The building grid's mouse catcher rides on HITZONE: far behind everything in play, and
-		// at z -40, before the tiles (from z -35) and behind a main camera at z -50, once ship
-		// building pulls HITZONE to z -100 (which a camera further back meets first anyway).
+		// The building grid's mouse catcher rides on HITZONE, far behind everything in play until
+		// ship building pulls HITZONE to z -100: the mask is then at z -40, 10 units in front of
+		// the main camera (z -50), so the camera's ray meets it first.
 		GameObject mask = Obj("MASK", engine.HITZONE.transform, -15, -3, 60);
 		mask.tag = "mask";
 		Add<BoxCollider>(mask).size = new Vector3(40, 20, 1);

@@ -527,7 +527,8 @@ public class IslandGenerator : MonoBehaviour
 				GameObject.Destroy(Engine.instance.OurShipDATA.Crew[a].emblem);
 				Engine.instance.OurShipDATA.EraseTarget(Engine.instance.OurShipDATA.Crew[a]);
 				Engine.instance.OurShipDATA.Crew.Remove(Engine.instance.OurShipDATA.Crew[a]);
-				// Steps back because Remove shifted the list.
+				// Steps back because Remove shifted the list; the selection shifts with it.
+				if(a < Engine.instance.selected_pirate) Engine.instance.selected_pirate--;
 				a--;
 			}
 		}

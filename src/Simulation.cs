@@ -68,7 +68,7 @@ public class Simulation : MonoBehaviour
     private bool busywithaction;
     private bool busywithcombataction;
     private bool busywithfoodaction;
-    private float tim;
+    private float tim = Time.time;
     internal int CRAP_COUNT;
     private CC_Grayscale gray;
     private int webhour;
@@ -214,7 +214,7 @@ public class Simulation : MonoBehaviour
         while (true)
         {
             // Marks this coroutine as alive for the watchdog in Update. tim is Time.time as of the
-            // last Update.
+            // last Update, or of the creation before the first one.
             simulationrunning = tim;
             float ourhp = 0f;
             float enhp = 0f;

@@ -1,6 +1,8 @@
 // Stand-in for the A* Pathfinding Project 3.x (Aron Granberg), written for this project from the
-// game's calls: there is no graph to scan, every point is a walkable node and every route is
-// possible; a Seeker answers on the next frame with the straight route start -> end.
+// game's calls: there is no graph to scan, every point is a walkable node, a route is possible
+// between points over the same ground (see IsPathPossible); a Seeker answers at the end of the frame
+// (LateUpdate) with the straight route start -> end, so the route is there from the next frame's
+// Update on.
 using System.Collections.Generic;
 using UnityEngine;
 using Pathfinding;
@@ -32,7 +34,14 @@ namespace Pathfinding
 
     public static class PathUtilities
     {
-        public static bool IsPathPossible(GraphNode n1, GraphNode n2) { return n1 != null && n2 != null && n1.walkable && n2.walkable; }
+        // Water splits the graph into areas: two nodes connect when the same ground (our ship, the
+        // island or an enemy ship) lies under both.
+        public static bool IsPathPossible(GraphNode n1, GraphNode n2)
+        {
+            if (n1 == null || n2 == null || !n1.walkable || !n2.walkable) return false;
+            Transform area = AstarPath.Area(n1.position);
+            return area != null && area == AstarPath.Area(n2.position);
+        }
     }
 }
 
@@ -43,6 +52,16 @@ public class AstarPath : MonoBehaviour
     public static AstarPath active;
 
     void Awake() { active = this; }
+
+    // The ground under a point (on StandIn.PathLayers): the outermost object holding it, or null.
+    internal static Transform Area(Vector3 p)
+    {
+        RaycastHit hit;
+        if (!Physics.Raycast(p + Vector3.up * 100, -Vector3.up, out hit, 200, StandIn.PathLayers)) return null;
+        Transform t = hit.collider.transform;
+        while (t.parent != null) t = t.parent;
+        return t;
+    }
 
     /// <summary>Nothing to scan: every point is walkable.</summary>
     public void Scan() { }
@@ -55,7 +74,6 @@ public class Seeker : MonoBehaviour
 {
     Path pending;
     OnPathDelegate callback;
-    int requestFrame;
 
     /// <summary>Requests the route; a newer request replaces one not answered yet.</summary>
     public Path StartPath(Vector3 start, Vector3 end, OnPathDelegate callback)
@@ -64,13 +82,15 @@ public class Seeker : MonoBehaviour
         Path p = new Path();
         p.vectorPath.Add(start); p.vectorPath.Add(end);
         p.path.Add(new GraphNode { position = start }); p.path.Add(new GraphNode { position = end });
-        pending = p; this.callback = callback; requestFrame = Time.frameCount;
+        pending = p; this.callback = callback;
         return p;
     }
 
-    void Update()
+    // After every Update, as A* hands back a path computed in its own update: a caller that asks
+    // again each frame while it has no path (Pirate.Update carrying a prisoner) still gets one.
+    void LateUpdate()
     {
-        if (pending == null || Time.frameCount <= requestFrame) return;
+        if (pending == null) return;
         Path p = pending; OnPathDelegate cb = callback;
         pending = null; callback = null;
         if (cb != null) cb(p);

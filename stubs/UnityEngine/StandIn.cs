@@ -12,6 +12,8 @@ namespace UnityEngine
         public static Vector3 MousePosition;
         public static int ScreenWidth = 1280, ScreenHeight = 720;
         public static string PlayerPrefsPath = "PlayerPrefs.txt";
+        // The layers the A* graph is scanned on (a scene's graph settings); elsewhere is water.
+        public static int PathLayers = ~0;
 
         // One frame of deltaTime seconds (game time advances by deltaTime * Time.timeScale):
         // pending Start calls, FixedUpdate per Time.fixedDeltaTime of game time, Update, coroutines,

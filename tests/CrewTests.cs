@@ -1,0 +1,189 @@
+// Crew needs and station jobs (Simulation.InnerSimulator and the Simulation_* jobs) on a deck built
+// by the game's own ship-building call, with crew spawned as the game spawns them.
+using System;
+using UnityEngine;
+using Xunit;
+
+public class CrewTests : Play
+{
+	static ShipData Ship { get { return Engine.instance.OurShipDATA; } }
+
+	// A new game and a deck of eight wood blocks (the starting stock) at y -7, x -17 to -24, laid by
+	// the ship builder's call; built blocks start at half HP.
+	void NewGameWithDeck()
+	{
+		Run(NewGame);
+		for (int x = -17; x >= -24; x--) Engine.instance.ConstructTile(new Vector3(x, -7, 0), 1, true, false);
+	}
+
+	// A tile standing on the deck at x, as the ship builder places it.
+	static ShipItemData Place(int tile, float x)
+	{
+		return Engine.instance.ConstructTile(new Vector3(x, -6, Engine.instance.Tiles[tile].LAYER), tile, true, false).GetComponent<ShipItemData>();
+	}
+
+	// A new crew member of a station group (2 fighter, 3 cook, 4 carpenter, 6 landlubber, 7 gunner) on
+	// the deck at x, given the group as the tavern hire does.
+	static Pirate Hire(int group, float x)
+	{
+		Pirate pi = Ship.AddCrew(Engine.instance.LIBRARY.GenerateRandomName(), 0, 0, new Vector3(x, -6, -2), true);
+		pi.STATS.GROUP = group;
+		pi.SetGroup(group);
+		return pi;
+	}
+
+	static Pirate Enemy(float x, float y)
+	{
+		return Ship.AddCrew(Engine.instance.LIBRARY.GenerateRandomName(), 0, 2, new Vector3(x, y, -2), true);
+	}
+
+	static bool InCrew(Pirate pi)
+	{
+		for (int i = 0; i < Ship.Crew.size; i++) if (Ship.Crew[i] == pi) return true;
+		return false;
+	}
+
+	// Runs the game a quarter second (one simulation tick) at a time until done, at most seconds long.
+	bool Until(Func<bool> done, float seconds)
+	{
+		for (float t = 0; t < seconds && !done(); t += 0.25f) Run("wait 0.25");
+		return done();
+	}
+
+	[Fact]
+	public void HungryCrewEatsAndSleepsInABedAtNight()
+	{
+		NewGameWithDeck();
+		ShipItemData pork = Place(8, -23);
+		Place(6, -19); Place(25, -17);
+		Pirate pi = Hire(2, -21);
+		// The captain walked aboard: left on the island, he would claim each bed he cannot reach.
+		for (int i = 0; i < Ship.Crew.size; i++)
+			if (Ship.Crew[i].STATS.GROUP == 10) Ship.Crew[i].prefab.transform.position = new Vector3(-18, -6, -2);
+		pi.STATS.HUNGER = 10;
+		Assert.True(Until(() => pork == null, 5), "the hungry pirate eats the pork barrel up");
+		Assert.True(pi.STATS.HUNGER > 250, "300 food eaten");
+		Simulation.instance.hour = 20;
+		Simulation.instance.minute = 59;
+		Assert.True(Until(() => pi.STATS.SLEEPING, 5), "asleep in a bed at night");
+		float hunger = pi.STATS.HUNGER, morale = pi.STATS.MORALE;
+		Run("wait 2");
+		Assert.True(pi.STATS.HUNGER == hunger && pi.STATS.MORALE == morale, "needs rest while asleep");
+		Simulation.instance.hour = 5;
+		Simulation.instance.minute = 59;
+		Assert.True(Until(() => !pi.STATS.SLEEPING, 2), "awake in the morning");
+	}
+
+	[Fact]
+	public void CookTurnsFishIntoFood()
+	{
+		NewGameWithDeck();
+		ShipItemData fish = Place(20, -22);
+		Hire(3, -19);
+		Assert.True(Until(() => fish.FOOD >= 50, 5), "cooked");
+		Assert.Equal(100, fish.FOOD + fish.FOODSTOCK);
+	}
+
+	[Fact]
+	public void CarpenterRepairsTheHalfBuiltDeck()
+	{
+		NewGameWithDeck();
+		Hire(4, -20);
+		Run("wait 4");
+		float hp = 0;
+		foreach (ShipItemData item in Ship.ShipItems) hp += item.HP;
+		Assert.True(hp > 8 * 50, "some deck block above its built 50 HP");
+	}
+
+	[Fact]
+	public void FighterTrainsAtTheDummyAndLevelsUp()
+	{
+		NewGameWithDeck();
+		Place(11, -23);
+		Pirate pi = Hire(2, -20);
+		float level = pi.STATS.AGE;
+		pi.STATS.XP = (int)(level * (pi.STATS.BASE_XP + level * 10f)) - 20;
+		Assert.True(Until(() => pi.STATS.AGE == level + 1, 10), "trained up to the next level");
+		Assert.True(pi.STATS.XP < 20, "XP starts over");
+		Assert.Contains("LEVEL " + (level + 1), Run("show"));
+	}
+
+	[Fact]
+	public void IdleCrewPlaysCardsForGold()
+	{
+		NewGameWithDeck();
+		Place(9, -22);
+		Pirate pi = Hire(6, -19);
+		Assert.True(Until(() => Ship.GOLD >= 503, 10), "won gold at the card table");
+		Assert.True(pi.STATS.XP > 0);
+	}
+
+	[Fact]
+	public void MessIsMadeAndMoppedOverboard()
+	{
+		NewGameWithDeck();
+		Pirate messy = Hire(2, -22);
+		messy.STATS.crap = messy.STATS.base_crap + 1;
+		Assert.True(Until(() => Simulation.instance.CRAP_COUNT == 1, 3), "a mess on deck");
+		Assert.True(messy.STATS.crap < messy.STATS.base_crap, "relieved");
+		Pirate mopper = Hire(6, -18);
+		Assert.True(Until(() => Simulation.instance.CRAP_COUNT == 0, 5), "mopped off the ship");
+		Assert.True(mopper.STATS.XP >= 10);
+	}
+
+	[Fact]
+	public void LowMoraleEndsInMutiny()
+	{
+		NewGameWithDeck();
+		Pirate pi = Hire(7, -20);
+		int crew = Ship.SIM_LOGIC.GetCrewSize();
+		pi.STATS.MORALE = 1;
+		Run("wait 0.5");
+		Assert.True(pi.STATS.MORALE < 1 && pi.STATS.TEAM == 0, "morale falls");
+		Assert.True(Until(() => pi.STATS.TEAM == 2, 3), "mutiny below zero morale");
+		Assert.Equal(1, pi.STATS.GROUP);
+		Assert.Equal(crew - 1, Ship.SIM_LOGIC.GetCrewSize());
+	}
+
+	[Fact]
+	public void WoundedCrewHealsAndStarvingCrewDies()
+	{
+		NewGameWithDeck();
+		Pirate wounded = Hire(3, -19);
+		Pirate starving = Hire(4, -22);
+		float life = wounded.STATS.LIFE = wounded.STATS.LIFE_MAX - 5;
+		starving.STATS.HUNGER = 0;
+		starving.STATS.LIFE = 3;
+		Assert.True(Until(() => !InCrew(starving), 3), "starved to death and gone from the crew");
+		Assert.True(Until(() => wounded.STATS.LIFE == life + 2, 20), "one life a game hour");
+	}
+
+	[Fact]
+	public void GunnerArmsTheCannonAndFiresAtAnEnemy()
+	{
+		NewGameWithDeck();
+		ShipItemData cannon = Place(2, -18);
+		ShipItemData crate = Place(7, -23);
+		Hire(7, -21);
+		Assert.True(Until(() => cannon.CANNONS == 1, 5), "a cannon carried from the crate to the mount");
+		Assert.Equal(3, crate.CANNONS);
+		Assert.Contains(": ARMED", Run("show"));
+		Enemy(-35, -8); // swimming, out of reach
+		Assert.True(Until(() => cannon.CANNONS == 0, 3), "fired");
+		Assert.Contains("sound: cannon_shoot", Run("show"));
+	}
+
+	[Fact]
+	public void FighterShacklesTheLastEnemy()
+	{
+		NewGameWithDeck();
+		ShipItemData shackles = Place(12, -23);
+		Hire(2, -19);
+		Pirate enemy = Enemy(-18, -6);
+		Assert.True(Until(() => shackles.SHACKLED == 2, 5), "carried to the shackles and locked");
+		Run("wait 1");
+		Assert.Equal(shackles.transform.position, enemy.STATS.shacklepos);
+		Assert.Equal(11, enemy.STATS.GROUP);
+		Assert.Equal(0, Ship.enemies);
+	}
+}

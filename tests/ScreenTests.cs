@@ -1,0 +1,120 @@
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The in-game screens through the host: the crew cards, ship building, the world map and the
+// orders that follow it.
+public class ScreenTests : Play
+{
+	static ShipData Ship { get { return Engine.instance.OurShipDATA; } }
+
+	// The crew index of the first pirate of a team (0 ours: at first only the captain; 3 the tavern's).
+	static int Member(int team)
+	{
+		return Enumerable.Range(0, Ship.Crew.size).First(i => Ship.Crew[i].STATS.TEAM == team);
+	}
+
+	[Fact]
+	public void CrewCardsShowTheCaptainPaySalariesAndEquipFromThePicker()
+	{
+		Run(NewGame);
+		int cap = Member(0), hand = Member(3);
+		// A richer captain hires a hand at the tavern and buys a sabre at the weapon shop.
+		Ship.GOLD = 1000;
+		ShopSystem.instance.OpenShop("tavern_shop");
+		Run("click hire_" + hand);
+		ShopSystem.instance.OpenShop("weapon_shop<1");
+		Run("click wep_1");
+		int sabre = Ship.ITEMS[Ship.ITEMS.size - 1].index, old = Ship.Crew[cap].STATS.EQUIP1;
+		Stats stats = Ship.Crew[hand].STATS;
+		stats.MORALE = 10;
+		int gold = Ship.GOLD, salary = (int)stats.SALARY;
+
+		string shown = Run("key Space\nwait 1\nclick PIRATE CREW\nshow");
+		Assert.Contains("POINT/" + cap + "/name: " + Ship.Crew[cap].name, shown);
+
+		shown = Run("click POINT/" + hand + "/pay/" + hand + "_pay\nshow");
+		Assert.Equal(gold - salary, Ship.GOLD);
+		Assert.Equal(stats.MORALE_MAX, stats.MORALE);
+		Assert.Contains("Gold: " + (gold - salary), shown);
+		Assert.Contains("POINT/" + hand + "/stat_MORALE/txt_value: " + (int)stats.MORALE_MAX + " / ", shown);
+
+		shown = Run("click POINT/" + cap + "/eq1/" + cap + "_1\nshow");
+		Assert.Contains("Give to " + Ship.Crew[cap].name, shown);
+		Run("click ITEM_POINTER/" + sabre + "/equip");
+		Assert.Equal(sabre, Ship.Crew[cap].STATS.EQUIP1);
+		Assert.Contains(Enumerable.Range(0, Ship.ITEMS.size), i => Ship.ITEMS[i].category == "wep" && Ship.ITEMS[i].index == old);
+	}
+
+	[Fact]
+	public void ShipBuildingPlacesAndRemovesTilesWithTheMouse()
+	{
+		Run(NewGame);
+		Item wood = Enumerable.Range(0, Ship.ITEMS.size).Select(i => Ship.ITEMS[i]).First(i => i.category == "tiles" && i.index == 1);
+		Assert.Equal(8, wood.amount);
+		string shown = Run(@"
+			key Space
+			wait 1
+			click SHIP SYSTEM
+			wait 1.5
+			click SHIPITEMPOINTER/1/BUTTON
+			mouse MainCamera -17 -7
+			press 0
+			release 0
+			wait 0.3
+			show");
+		Assert.Contains("SHIPITEMPOINTER/1/COUNT: 7", shown);
+		Assert.Equal(7, wood.amount);
+		Assert.Equal(11, Engine.instance.OurShip.transform.Find("-17_-7_0").gameObject.layer);
+
+		Run("press 1\nrelease 1\nwait 0.3");
+		Assert.Equal(8, wood.amount);
+		Assert.Null(Engine.instance.OurShip.transform.Find("-17_-7_0"));
+	}
+
+	[Fact]
+	public void APlaceChosenOnTheWorldMapIsWhereSailSetsOutTo()
+	{
+		Run(NewGame);
+		// A deck beside the island to sail from (built as ship building does).
+		for (int x = -17; x <= -13; x++) Engine.instance.ConstructTile(new Vector3(x, -7, 0), 1, true, false);
+		int cap = Member(0);
+
+		// The map recentres itself half a second (real time) after it opens.
+		Run("key Space\nwait 1\nclick WORLD MAP\nwait 1");
+		Thread.Sleep(600);
+		Run("wait 0.1");
+		// A place in scan range, on its own, away from where we are.
+		PauseMenu map = PauseMenu.instance;
+		string here = Simulation.instance.X + "_" + Simulation.instance.Y + "_";
+		GameObject place = map.MapLocations.First(a => a.transform.localScale.x > 0.01f && !(a.name + "_").StartsWith(here)
+			&& map.MapLocations.Count(b => Near(a, b)) == 1);
+		string[] grid = place.name.Split('_');
+		Run("mouse NGUICamera " + place.transform.position.x + " " + place.transform.position.y + "\nwait 0.1\npress 0\nrelease 0\nwait 0.1");
+		Assert.Equal(float.Parse(grid[0]), Simulation.instance.SAIL_x);
+		Assert.Equal(float.Parse(grid[1]), Simulation.instance.SAIL_y);
+		Assert.NotNull(map.path_destionation);
+		Assert.NotEmpty(Simulation.instance.SAIL_PATH);
+
+		// Back in the game: a right click on the captain selects him and opens the orders ring.
+		Run("click WORLD MAP\nkey Space\nwait 1");
+		Vector3 at = Ship.Crew[cap].prefab.transform.position;
+		Run("mouse MainCamera " + at.x + " " + at.y + "\npress 1\nrelease 1\nwait 0.1");
+		Assert.Equal(cap, Engine.instance.selected_pirate);
+		Assert.NotEqual(new Vector3(10000, 10000, 10000), Engine.instance.RadialOverlay.transform.position);
+		// A left click closes the ring, the next one walks him over onto the deck.
+		Run("mouse MainCamera -15 -6.5\npress 0\nrelease 0\npress 0\nrelease 0\nwait 10");
+		Assert.True(Ship.Crew[cap].prefab.transform.position.x < -12);
+
+		at = Ship.Crew[cap].prefab.transform.position;
+		Run("mouse MainCamera " + at.x + " " + at.y + "\npress 1\nrelease 1\nclick MAIN/SAIL");
+		Assert.Equal(1, Simulation.instance.SAILING);
+	}
+
+	// Within hover reach (0.03 units) of each other, with a margin.
+	static bool Near(GameObject a, GameObject b)
+	{
+		return Mathf.Abs(a.transform.position.x - b.transform.position.x) < 0.05f && Mathf.Abs(a.transform.position.y - b.transform.position.y) < 0.05f;
+	}
+}
