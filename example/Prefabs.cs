@@ -32,6 +32,10 @@ public static partial class Scene
 		Add<AnimateTiledTexture>(tile);
 		Box(tile, Deep);
 		engine.TilePrefab = tile;
+		// The lantern's (tile 19) flickering lamp, hung on each one placed (Engine.ConstructTile).
+		Light2D lamp = Add<Light2D>(Prefab("LANTERN_LIGHT"));
+		Add<RealisticLightLogic>(lamp.gameObject).light = lamp;
+		engine.Tiles.Find(t => t.INDEX == 19).LightEmit = lamp.gameObject;
 
 		// Characters (ShipData.AddCrew, Pirate.Init): the sprite is the first renderer, so the
 		// skin goes on it, and pulses while paused; the weapon's swing tweens stay off until an
@@ -87,20 +91,29 @@ public static partial class Scene
 		Add<Rigidbody>(engine.BloodCube);
 		engine.Coin = Skin(Prefab("COIN"));
 		Add<Rigidbody>(engine.Coin);
+		Add<IfAboveThenSlow>(engine.Coin); // loot that falls into the sea sinks
 		engine.HitEffects.Add(Fx("HIT"));
 		engine.DeathEffects.Add(Fx("DEATH"));
 		engine.BloodEffects.Add(Fx("BLOOD"));
 		for (int i = 0; i <= 27; i++) engine.OtherEffects.Add(Fx("EFFECT_" + i));
 		Effects guts = Fx("GUTS");
 		Add<Rigidbody>(guts.Effect);
+		Add<IfAboveThenSlow>(guts.Effect);
 		engine.Guts.Add(guts);
-		for (int i = 0; i < 3; i++) Add<Rigidbody>(Shot("BULLET_" + i, engine.RangedBullets));
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject shot = Shot("BULLET_" + i, engine.RangedBullets);
+			Add<Rigidbody>(shot);
+			Add<LookAtProjectile>(shot)._object = shot; // faces its flight
+			if (i > 0) Add<StickOnHit>(shot); // 1 dagger, 2 dart (ShipData's ranged attack)
+		}
 		for (int i = 0; i < 2; i++)
 		{
 			GameObject ball = Shot("CANNONBALL_" + i, engine.Cannons);
 			Add<Rigidbody>(ball);
 			Box(ball, 1).enabled = false; // CannonCollider switches it on after 2 s
 			Add<CannonCollider>(ball);
+			Add<IfAboveThenSlow>(ball);
 		}
 		engine.Graple = Prefab("GRAPPLE");
 		Add<Grapple>(engine.Graple);
@@ -276,6 +289,8 @@ public static partial class Scene
 	{
 		Effects fx = new Effects();
 		fx.Effect = Brief(name, 1);
+		Add<ParticleSystem>(fx.Effect).Play(); // ParticleDestructor removes it once it stops
+		Add<ParticleDestructor>(fx.Effect);
 		return fx;
 	}
 

@@ -108,6 +108,9 @@ public static partial class Scene
 		simulation.SunTween.enabled = simulation.MoonTween.enabled = false;
 		simulation.SunLight = Add<Light2D>(Obj("SunLight", sky));
 		simulation.Clouds = Particles("Clouds", sky);
+		// CloudAnim drifts the clouds by the second material's _AnimSpeed.
+		simulation.Clouds.renderer.materials = new[] { new Material(), new Material() };
+		Add<CloudAnim>(simulation.Clouds.gameObject);
 		simulation.Stars = Particles("Stars", sky);
 		simulation.Night = Skin(Obj("Night", sky));
 		foreach (Renderer r in sky.GetComponentsInChildren<Renderer>())

@@ -79,6 +79,27 @@ public static partial class Scene
 		pause.ShowEquipInfo = weaponInfo;
 		pause.ShowPassiveItemInfo = passiveInfo;
 
+		// Hover tips on the selected pirate's card (InfoLabel): the weapon slots hold the weapon
+		// card at its shown size ("from") and it shrinks away ("to") once the pointer leaves; the
+		// hunger and morale bars (scaled 0-4 by ShipData) become the "value" of their tips.
+		TweenScale pop = Add<TweenScale>(weaponInfo);
+		pop.from = new Vector3(1.2f, 1.2f, 0.01f);
+		pop.to = weaponInfo.transform.localScale;
+		pop.enabled = false;
+		for (int i = 1; i <= 2; i++)
+		{
+			InfoLabel tip = Tip("equip" + i, i);
+			tip.EquipInfoLabel = weaponInfo;
+			tip.maWeapon = weaponInfo.transform.Find("item").gameObject;
+		}
+		CharSheet cs = engine.CharSheet.GetComponent<CharSheet>();
+		foreach (UISprite bar in new[] { cs.Hunger, cs.Morale })
+		{
+			Transform tip = Tip(bar.name.ToLower(), bar == cs.Hunger ? 3 : 4).transform;
+			bar.transform.parent = tip;
+			bar.name = "value";
+		}
+
 		// The equip picker (UICommands.ShowEquipsToEquip): an entry per item, named by its index.
 		state.MeleeEquip = Slide("MeleeEquip", panel);
 		Obj("ITEM_POINTER", state.MeleeEquip.transform);
@@ -141,6 +162,7 @@ public static partial class Scene
 		// Orders: the radial menu (opened by a right click) and the marker a move leaves.
 		GameObject ring = Obj("RadialOverlay", null, 10000, 10000, 10000);
 		engine.RadialOverlay = Add<UIPanel>(ring);
+		Add<DrawUpdateAutomator>(ring); // redraws the panel while its TweenScale grows it
 		Add<TweenScale>(ring).enabled = false;
 		radial = Add<RadialController>(ring);
 		radial.MainCategory = Obj("MAIN", ring.transform);
@@ -158,6 +180,14 @@ public static partial class Scene
 		TrailEnd trails = Add<TrailEnd>(pause.ActionTrailEnd);
 		trails.Trail1 = Add<TrailRenderer>(Obj("Trail1", pause.ActionTrailEnd.transform));
 		trails.Trail2 = Add<TrailRenderer>(Obj("Trail2", pause.ActionTrailEnd.transform));
+	}
+
+	// A hover spot of 60 NGUI pixels on the selected pirate's card, the n-th in its row.
+	static InfoLabel Tip(string name, int n)
+	{
+		GameObject go = Obj(name, engine.CharSheet.transform, 80 * n, 150);
+		Add<BoxCollider>(go).size = new Vector3(60, 60, 1);
+		return Add<InfoLabel>(go);
 	}
 
 	// A TweenPosition panel, still until played.

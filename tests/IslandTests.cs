@@ -22,8 +22,8 @@ public class IslandTests : Play
 	void SailTo(string place)
 	{
 		Simulation sim = Simulation.instance;
-		sim.SAIL_x = float.Parse(place.Split('_')[0]);
-		sim.SAIL_y = float.Parse(place.Split('_')[1]);
+		sim.SAIL_x = Grid(place).x;
+		sim.SAIL_y = Grid(place).y;
 		sim.SAIL_PATH.Clear();
 		sim.SAIL_PATH.Add(sim.X + "_" + sim.Y);
 		sim.SAIL_PATH.Add(place);
@@ -42,7 +42,8 @@ public class IslandTests : Play
 
 	static Vector2 Grid(string place)
 	{
-		return new Vector2(float.Parse(place.Split('_')[0]), float.Parse(place.Split('_')[1]));
+		string[] xy = place.Split('_');
+		return new Vector2(float.Parse(xy[0]), float.Parse(xy[1]));
 	}
 
 	// From the deck, a click on the island ground at x: the first click closes the orders ring,
@@ -91,14 +92,9 @@ public class IslandTests : Play
 		Assert.Equal(home, Islands.index);
 		Assert.Equal(record, Enumerable.Range(0, Islands.RawIslandData[home].size).Select(i => Islands.RawIslandData[home][i]));
 		Assert.Equal(record.Length - 8, Islands.LoadedTiles.size);
-		Assert.Equal(record[8].Split(',')[2], Position(Islands.LoadedTiles[0]));
+		Vector3 first = Islands.LoadedTiles[0].transform.position;
+		Assert.Equal(record[8].Split(',')[2], first.x + "_" + first.y + "_" + first.z);
 		Assert.Equal(people, People());
-	}
-
-	static string Position(GameObject go)
-	{
-		Vector3 p = go.transform.position;
-		return p.x + "_" + p.y + "_" + p.z;
 	}
 
 	[Fact]
@@ -139,7 +135,9 @@ public class IslandTests : Play
 		// A click low on their deck (clear of their crew) sends the captain over on a hook.
 		Run("mouse MainCamera 3 -7.3\npress 0\nrelease 0\npress 0\nrelease 0\nwait 12");
 		Assert.True(foes.Sum(p => p.STATS.LIFE) < life);
+		Assert.Contains(enemy, Enumerable.Range(0, ships.size).Select(i => ships[i]));
 
+		// Won: the ship leaves the map.
 		foreach (Pirate foe in foes) foe.STATS.LIFE = 0;
 		Run("wait 3");
 		Assert.DoesNotContain(enemy, Enumerable.Range(0, ships.size).Select(i => ships[i]));

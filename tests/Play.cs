@@ -16,6 +16,7 @@ public abstract class Play : IDisposable
 	protected Play()
 	{
 		Directory.SetCurrentDirectory(folder);
+		UnityEngine.StandIn.Seed(7);
 		host = new Host();
 	}
 

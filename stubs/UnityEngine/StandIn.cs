@@ -23,6 +23,9 @@ namespace UnityEngine
         // Destroys every scene object at once (no OnDisable/OnDestroy); prefabs stay; time continues.
         public static void UnloadAll() { Runtime.UnloadAll(); }
 
+        // Seeds Random, so that a run can be repeated (the tests' worlds).
+        public static void Seed(int seed) { Random.rng = new System.Random(seed); }
+
         // The hierarchy becomes an asset: no lifecycle calls, not found by Find, FindGameObjectsWithTag,
         // Camera.main or Raycast. Instantiate of it gives a live scene object.
         public static void MarkPrefab(GameObject root)
