@@ -17,6 +17,7 @@ public class Host
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		// A new host starts afresh, as a new run of the game would.
 		StandIn.UnloadAll();
+		StandIn.Restart();
 		StandIn.QuitRequested = false;
 		StandIn.PendingLevel = -1;
 		Scene.Build();

@@ -62,8 +62,13 @@ public class IslandTests : Play
 	public void ArrivingInATownBuildsAndRecordsItWithItsPeopleAndShopSigns()
 	{
 		NewGameOnDeck();
-		int town = Nearest("1");
-		SailTo(Islands.RawIslandData[town][1]);
+		// A town too short for a house has no people or signs: then on to the next one.
+		int town = -1;
+		for (int tries = 0; tries < 3 && (town < 0 || Islands.househelper.HouseType.Count == 0); tries++)
+		{
+			town = Nearest("1");
+			SailTo(Islands.RawIslandData[town][1]);
+		}
 		Assert.Equal(town, Islands.index);
 		BetterList<string> record = Islands.RawIslandData[town];
 		Assert.Equal("explored", record[4]);

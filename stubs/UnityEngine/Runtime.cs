@@ -390,6 +390,16 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
+        internal static void Restart()
+        {
+            time = fixedAccumulator = 0;
+            frameCount = 0;
+            unscaledDeltaTime = Time.s_DeltaTime = 0f;
+            Time.s_TimeScale = 1f;
+            Array.Clear(Input.held, 0, Input.held.Length);
+            Input.EndFrame();
+        }
+
         internal static void UnloadAll()
         {
             foreach (var g in objects)

@@ -23,6 +23,9 @@ namespace UnityEngine
         // Destroys every scene object at once (no OnDisable/OnDestroy); prefabs stay; time continues.
         public static void UnloadAll() { Runtime.UnloadAll(); }
 
+        // A fresh launch of the program: the clock and frame count from 0, timeScale 1, no input held.
+        public static void Restart() { Runtime.Restart(); }
+
         // Seeds Random, so that a run can be repeated (the tests' worlds).
         public static void Seed(int seed) { Random.rng = new System.Random(seed); }
 
