@@ -128,12 +128,16 @@ public class Host
 					o.Append("sound: ").Append(s.clip.name).Append(s.loop ? " (loop)\n" : "\n");
 	}
 
-	// A label's alpha times that of the panels it sits in.
+	// A label's alpha times that of the panels it sits in; none while the game has it (or a
+	// parent) shrunk to a speck, its way of hiding a panel.
 	static float Alpha(UILabel label)
 	{
 		float alpha = label.alpha;
 		for (Transform t = label.transform; t != null; t = t.parent)
+		{
+			if (Mathf.Abs(t.localScale.x) <= 0.001f) return 0;
 			if (t.GetComponent<UIPanel>() != null) alpha *= t.GetComponent<UIPanel>().alpha;
+		}
 		return alpha;
 	}
 
