@@ -5,8 +5,8 @@ using UnityEngine;
 
 public class AnimateTiledTexture : MonoBehaviour
 {
-    public int columns = 1;
-    public int rows = 1;
+    internal int columns = 1;
+    internal int rows = 1;
     public int _sprite;
 
     public void ApplyOffset()

@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace AnimationOrTween
 {
-    public enum Direction { Reverse = -1, Toggle = 0, Forward = 1 }
+    public enum Direction { Reverse = -1, Forward = 1 }
 }
 
 /// <summary>Growable list with a public item count.</summary>
@@ -122,7 +122,7 @@ public class TweenAlpha : UITweener
 
 public class UIWidget : MonoBehaviour
 {
-    public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+    public enum Pivot { Left = 3, Center = 4 }
     Color mColor = Color.white;
     public Color color { get { return mColor; } set { mColor = value; } }
     public float alpha { get { return mColor.a; } set { mColor.a = value; } }
@@ -174,7 +174,8 @@ public class UIButtonMessage : MonoBehaviour
 public class UIButtonSound : MonoBehaviour
 {
     public AudioClip audioClip;
-    public float volume = 1f, pitch = 1f;
+    public float volume = 1f;
+    internal float pitch = 1f;
     public void OnClick() { if (enabled) NGUITools.PlaySound(audioClip, volume, pitch); }
 }
 

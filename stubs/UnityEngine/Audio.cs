@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         readonly float m_Length;
         public AudioClip(string name, float length) { m_Name = name ?? ""; m_Length = length; }
-        public float length { get { return m_Length; } }
+        internal float length { get { return m_Length; } }
     }
 
     public class AudioSource : Behaviour

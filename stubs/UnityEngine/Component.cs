@@ -22,10 +22,6 @@ namespace UnityEngine
         public ParticleSystem particleSystem { get { return m_GameObject.GetComponent<ParticleSystem>(); } }
         public Renderer renderer { get { return m_GameObject.GetComponent<Renderer>(); } }
         public Rigidbody rigidbody { get { return m_GameObject.GetComponent<Rigidbody>(); } }
-
-        public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component
@@ -53,11 +49,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return Runtime.StartCoroutine(this, routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Runtime.StopCoroutines(this);
         }
     }
 

@@ -89,12 +89,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        internal Component GetComponentOfType(Type type)
-        {
-            foreach (var c in m_Components) if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
-            return null;
-        }
-
         public T GetComponentInChildren<T>()
         {
             if (!activeInHierarchy) return default(T);
@@ -164,8 +158,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;

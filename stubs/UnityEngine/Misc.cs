@@ -17,12 +17,10 @@ namespace UnityEngine
 
     public static class Time
     {
-        internal static float s_DeltaTime, s_TimeScale = 1f, s_FixedDeltaTime = 0.02f;
+        internal static float s_TimeScale = 1f, s_FixedDeltaTime = 0.02f;
         public static float time { get { return (float)Runtime.time; } }
-        public static float deltaTime { get { return s_DeltaTime; } }
         public static float fixedDeltaTime { get { return s_FixedDeltaTime; } set { s_FixedDeltaTime = value; } }
         internal static float unscaledDeltaTime { get { return Runtime.unscaledDeltaTime; } }
-        internal static int frameCount { get { return Runtime.frameCount; } }
         public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value < 0f ? 0f : value; } }
     }
 

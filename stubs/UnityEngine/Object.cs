@@ -50,12 +50,6 @@ namespace UnityEngine
             Runtime.pendingDestroy.Add(obj);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!Alive(obj)) return;
-            Runtime.DestroyNow(obj);
-        }
-
         public static Object Instantiate(Object original)
         {
             return Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity);

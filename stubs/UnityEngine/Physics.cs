@@ -99,11 +99,8 @@ namespace UnityEngine
     {
         Vector3 m_Point;
         internal Collider m_Collider;
-        internal float m_Distance;
         public Vector3 point { get { return m_Point; } set { m_Point = value; } }
         public Collider collider { get { return m_Collider; } }
-        public float distance { get { return m_Distance; } set { m_Distance = value; } }
-        public Transform transform { get { return m_Collider?.transform; } }
     }
 
     public static class Physics
@@ -148,7 +145,6 @@ namespace UnityEngine
             }
             if (bestCol is null) return false;
             hit.point = origin + d * best;
-            hit.m_Distance = best;
             hit.m_Collider = bestCol;
             return true;
         }

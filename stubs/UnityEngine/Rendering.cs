@@ -87,11 +87,6 @@ namespace UnityEngine
         public void SetTexture(string propertyName, Texture texture) { m_Textures[propertyName] = texture; }
         public void SetVector(string propertyName, Vector4 vector) { m_Vectors[propertyName] = vector; }
         public Vector4 GetVector(string propertyName) { return m_Vectors.TryGetValue(propertyName, out var v) ? v : default(Vector4); }
-        public Texture mainTexture
-        {
-            get { return m_Textures.TryGetValue("_MainTex", out var t) ? t : null; }
-            set { m_Textures["_MainTex"] = value; }
-        }
 
         internal override Object CloneAsset() { return new Material(this); }
 
@@ -99,7 +94,6 @@ namespace UnityEngine
         internal Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         internal readonly Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
         internal void SetTextureOffset(string propertyName, Vector2 offset) { m_Offsets[propertyName] = offset; }
-        internal Vector2 GetTextureOffset(string propertyName) { return m_Offsets.TryGetValue(propertyName, out var o) ? o : new Vector2(0f, 0f); }
     }
 
     public class Renderer : Component
@@ -148,8 +142,8 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] m_Positions = new Vector3[2];
-        public void SetVertexCount(int count) { Array.Resize(ref m_Positions, Math.Max(0, count)); }
-        public void SetPosition(int index, Vector3 position)
+        internal void SetVertexCount(int count) { Array.Resize(ref m_Positions, Math.Max(0, count)); }
+        internal void SetPosition(int index, Vector3 position)
         {
             if (index >= 0 && index < m_Positions.Length) m_Positions[index] = position;
         }

@@ -362,7 +362,6 @@ namespace UnityEngine
             unscaledDeltaTime = deltaTime;
             float scaled = deltaTime * Time.s_TimeScale;
             time += scaled;
-            Time.s_DeltaTime = scaled;
             StartPass();
             float fdt = Time.s_FixedDeltaTime;
             if (fdt > 0f)
@@ -371,9 +370,7 @@ namespace UnityEngine
                 while (fixedAccumulator >= fdt - 1e-6)
                 {
                     fixedAccumulator -= fdt;
-                    Time.s_DeltaTime = fdt;
                     Pass(fixedUpdaters, fix);
-                    Time.s_DeltaTime = scaled;
                 }
             }
             StartPass();
@@ -394,7 +391,7 @@ namespace UnityEngine
         {
             time = fixedAccumulator = 0;
             frameCount = 0;
-            unscaledDeltaTime = Time.s_DeltaTime = 0f;
+            unscaledDeltaTime = 0f;
             Time.s_TimeScale = 1f;
             Array.Clear(Input.held, 0, Input.held.Length);
             Input.EndFrame();

@@ -10,8 +10,8 @@ namespace UnityEngine
         public static int PendingLevel = -1;
         public static bool QuitRequested;
         public static Vector3 MousePosition;
-        public static int ScreenWidth = 1280, ScreenHeight = 720;
-        public static string PlayerPrefsPath = "PlayerPrefs.txt";
+        internal static int ScreenWidth = 1280, ScreenHeight = 720;
+        internal static string PlayerPrefsPath = "PlayerPrefs.txt";
         // The layers the A* graph is scanned on (a scene's graph settings); elsewhere is water.
         public static int PathLayers = ~0;
 

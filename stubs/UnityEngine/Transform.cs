@@ -98,7 +98,6 @@ namespace UnityEngine
 
         internal Affine localToWorld { get { Refresh(); return m_World; } }
         internal Vector3 lossyScale { get { Refresh(); return m_WorldScale; } }
-        internal Vector3 TransformPoint(Vector3 p) { Refresh(); return m_World.Point(p); }
         internal Vector3 InverseTransformPoint(Vector3 p) { Refresh(); return m_World.InversePoint(p); }
 
         public Vector3 localPosition
