@@ -46,6 +46,8 @@ public class Host
 				break;
 			case "click":
 				if ((go = Find(rest, o)) == null) break;
+				// NGUI sends no click to an object whose collider is switched off.
+				if (go.collider != null && !go.collider.enabled) return "not clickable: " + rest + "\n";
 				go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 				Frame();
 				break;

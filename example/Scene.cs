@@ -142,11 +142,16 @@ public static partial class Scene
 	{
 		Transform menu = Obj("Menu", ui).transform;
 		state.MenuAnchors.Add(menu.gameObject);
-		Transform slots = Obj("Slots", menu).transform;
-		for (int i = 1; i <= 3; i++)
+		// Two rows of slots: Slots to choose one for a new game, loadgame_slots the load menu's, whose
+		// free slots SlotDataDisplay makes unclickable.
+		foreach (string row in new[] { "Slots", "loadgame_slots" })
 		{
-			GameObject slot = Button(i.ToString(), slots, state.gameObject, "SelectSlot");
-			Add<SlotDataDisplay>(slot).LABEL = Label("Label", slot.transform);
+			Transform slots = Obj(row, menu).transform;
+			for (int i = 1; i <= 3; i++)
+			{
+				GameObject slot = Button(i.ToString(), slots, state.gameObject, "SelectSlot");
+				Add<SlotDataDisplay>(slot).LABEL = Label("Label", slot.transform);
+			}
 		}
 		state.ui_captainname = Label("CaptainName", menu, "Captain");
 		state.ui_worldname = Label("WorldName", menu, "World");

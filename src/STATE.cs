@@ -183,7 +183,7 @@ public class STATE : MonoBehaviour
             for (int index = 0; index < IslandGenerator.instance.RawIslandData[i].size; index++)
             {
                 // Every island entry is followed by '/', so each record ends in a trailing '/'. On
-                // load, RemoveEmptyEntries drops the empty piece this leaves.
+                // load, the empty piece after it is dropped; empty entries inside are kept.
                 _data_segment += IslandGenerator.instance.RawIslandData[i][index] + "/";
             }
             _data_segment += "=";
@@ -370,7 +370,7 @@ public class STATE : MonoBehaviour
             Simulation.instance.Y = int.Parse(initial_values[10]);
             // The world description is '_'-joined. Each piece is appended to WorldDescription,
             // which is not cleared here.
-            string[] meta = initial_values[11].Split('_');
+            string[] meta = initial_values[11].Split(new char[] { '_' }, System.StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < meta.Length; i++)
             {
                 instance.WorldDescription.Add(meta[i]);
@@ -457,9 +457,9 @@ public class STATE : MonoBehaviour
                     // One BetterList is added per island record before its entries are filled. The
                     // index count is the list just added.
                     IslandGenerator.instance.RawIslandData.Add(new BetterList<string>());
-                    string[] parsed = gamedata[i].Split(new char[] { '/' }, System.StringSplitOptions.RemoveEmptyEntries);
+                    string[] parsed = gamedata[i].Split('/');
                     int count = IslandGenerator.instance.RawIslandData.size - 1;
-                    for (int index = 0; index < parsed.Length; index++)
+                    for (int index = 0; index < parsed.Length - 1; index++)
                     {
                         IslandGenerator.instance.RawIslandData[count].Add(parsed[index]);
                     }
@@ -1006,6 +1006,7 @@ public class STATE : MonoBehaviour
         {
             metaworld += instance.WorldDescription[i] + "_";
         }
+        _data += metaworld + "\n";
         _data += "[game_data_begin]\n" + _core;
 
         File.WriteAllText(string.Empty + SLOT + ".save", _data);

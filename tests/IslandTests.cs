@@ -103,6 +103,23 @@ public class IslandTests : Play
 	}
 
 	[Fact]
+	public void AnIslandWhosePeopleAreGoneContinuesWithItsRecordIntact()
+	{
+		NewGameOnDeck();
+		int wild = Nearest("0");
+		SailTo(Islands.RawIslandData[wild][1]);
+		foreach (Pirate p in Enumerable.Range(0, Ship.Crew.size).Select(i => Ship.Crew[i]).Where(p => p.STATS.TEAM != 0).ToArray())
+			Ship.TakeDamage(p, 1000);
+		Run("wait 2");
+		string[] record = Enumerable.Range(0, Islands.RawIslandData[wild].size).Select(i => Islands.RawIslandData[wild][i]).ToArray();
+		Assert.Equal("", record[3]);
+		Run("key Space\nwait 1\nclick MainMenu\nwait 4\nclick loadgame_slots/1\nclick Continue\nwait 6");
+		Assert.Equal(record, Enumerable.Range(0, Islands.RawIslandData[wild].size).Select(i => Islands.RawIslandData[wild][i]));
+		Assert.Equal(wild, Islands.index);
+		Assert.Equal(record.Length - 8, Islands.LoadedTiles.size);
+	}
+
+	[Fact]
 	public void OpeningAChestPaysGoldAndMarksTheRecord()
 	{
 		NewGameOnDeck();

@@ -24,11 +24,16 @@ public class MenuTests : Play
 	{
 		Run(NewGame);
 		int islands = IslandGenerator.instance.RawIslandData.size;
+		// The story's three answers describe the world, in header line 12.
+		Assert.Equal("sick_peace_coward_", File.ReadAllLines("1.save")[11]);
 		host = new Host();
 		Assert.Contains("Jack", Run("wait 1\nshow"));
-		Run("click Slots/1\nclick Continue\nwait 6");
+		// The load menu's free slot can't be clicked; the saved one continues.
+		Assert.Equal("not clickable: loadgame_slots/3\n", Run("click loadgame_slots/3"));
+		Run("click loadgame_slots/1\nclick Continue\nwait 6");
 		Assert.Equal("Jack", STATE.instance.captain_name);
 		Assert.Equal(500, Engine.instance.OurShipDATA.GOLD);
 		Assert.Equal(islands, IslandGenerator.instance.RawIslandData.size);
+		Assert.Equal(new[] { "sick", "peace", "coward" }, STATE.instance.WorldDescription);
 	}
 }
