@@ -4,7 +4,8 @@ using System.Collections.Generic;
 /// <summary>
 /// Lists a town shop's offers, the tavern crowd for hire, or the ship's inventory for sale, one
 /// ShopItem each under ENTRIES. Each entry's BUY button sends Buy to this object; the button is
-/// named "tile_id", "wep_id", "hire_crewindex" or "sell_itemsindex" so Buy knows the deal.
+/// named "tile_id", "wep_id" (melee), "rwep_id" (ranged), "hire_crewindex" or "sell_itemsindex"
+/// so Buy knows the deal.
 /// </summary>
 public class ShopSystem : MonoBehaviour {
 	public static ShopSystem instance;
@@ -42,11 +43,16 @@ public class ShopSystem : MonoBehaviour {
 		for(int a = 1; a < parts.Length; a++) {
 			int id = int.Parse(parts[a]);
 			if(parts[0] == "weapon_shop") {
-				WeaponProgression wp = Progression(id);
-				WeaponTemplate w = Template(wp);
-				AddEntry("wep_" + id, w.TAG.ToUpper(), ship.SIM_LOGIC.GetFinalShopPrice(WeaponPrice(w)),
-				         "DAMAGE " + (int)w.DAMAGE[0] + "  RANGE " + string.Format("{0:0.00}", w.RANGE[0] / 100f),
-				         wp.TAG == "ranged" ? "AMMO " + w.AMMO[0] : "DELAY " + string.Format("{0:0.00}", w.DELAY[0]));
+				// Melee and ranged templates share WEAPON_IDs: an id offers both, the ranged one
+				// ("rwep_id") once the crew's combined levels unlock it.
+				for(int r = 0; r < 2; r++) {
+					WeaponProgression wp = Progression(id, r == 0 ? "melee" : "ranged");
+					if(wp == null || r == 1 && wp.COMBINED_LV_REQUIRED > ship.SIM_LOGIC.GetCombinedLevels()) continue;
+					WeaponTemplate w = Template(wp);
+					AddEntry((r == 0 ? "wep_" : "rwep_") + id, w.TAG.ToUpper(), ship.SIM_LOGIC.GetFinalShopPrice(WeaponPrice(w)),
+					         "DAMAGE " + (int)w.DAMAGE[0] + "  RANGE " + string.Format("{0:0.00}", w.RANGE[0] / 100f),
+					         wp.TAG == "ranged" ? "AMMO " + w.AMMO[0] : "DELAY " + string.Format("{0:0.00}", w.DELAY[0]));
+				}
 			} else {
 				Tile t = Engine.instance.Tiles[id];
 				AddEntry("tile_" + id, t.NAME, ship.SIM_LOGIC.GetFinalShopPrice(t.COST), t.INFO, t.FUNNY);
@@ -65,7 +71,7 @@ public class ShopSystem : MonoBehaviour {
 			Item it = ship.ITEMS[i];
 			string title;
 			if(it.category == "tiles") title = Engine.instance.Tiles[it.index].NAME;
-			else if(it.category == "wep") title = Engine.instance.Equips.ITEMS[it.index].WEAPON_NAME.ToUpper();
+			else if(it.category == "wep" || it.category == "r wep") title = Engine.instance.Equips.ITEMS[it.index].WEAPON_NAME.ToUpper();
 			else title = Engine.instance.Equips.PassiveItems[it.index].TAG.ToUpper();
 			AddEntry("sell_" + i, title, ship.SIM_LOGIC.GetFinalShopSellPrice(ItemPrice(it)), "AMOUNT " + it.amount, string.Empty);
 		}
@@ -94,8 +100,8 @@ public class ShopSystem : MonoBehaviour {
 		if(split[0] == "hire") {
 			if(id >= ship.Crew.size || ship.Crew[id].STATS.TEAM != 3) return;
 			price = (int)ship.Crew[id].STATS.SALARY;
-		} else if(split[0] == "wep") {
-			wp = Progression(id);
+		} else if(split[0] == "wep" || split[0] == "rwep") {
+			wp = Progression(id, split[0] == "wep" ? "melee" : "ranged");
 			price = ship.SIM_LOGIC.GetFinalShopPrice(WeaponPrice(Template(wp)));
 		} else {
 			price = ship.SIM_LOGIC.GetFinalShopPrice(Engine.instance.Tiles[id].COST);
@@ -110,7 +116,7 @@ public class ShopSystem : MonoBehaviour {
 			pi.STATS.BOUNDTO = Vector3.zero;
 			pi.STATS.BOUNDTO_RANGE = 0;
 			IslandGenerator.instance.RemovePirateFromIslandRegistery(pi.name);
-		} else if(split[0] == "wep") {
+		} else if(wp != null) {
 			// The rarity is the entry's own level, so GenerateWeapon always has a candidate; the
 			// randomizer then picks this template.
 			int index = Engine.instance.Equips.GenerateWeapon(wp.TAG == "melee", wp.LV_REQUIRED, 0, id);
@@ -118,7 +124,7 @@ public class ShopSystem : MonoBehaviour {
 			Engine.instance.Equips.ITEMS[index].PRICE = WeaponPrice(Template(wp));
 			Item it = new Item();
 			it.index = index;
-			it.category = "wep";
+			it.category = wp.TAG == "ranged" ? "r wep" : "wep";
 			it.amount = 1;
 			ship.ITEMS.Add(it);
 		} else {
@@ -156,11 +162,11 @@ public class ShopSystem : MonoBehaviour {
 		}
 	}
 
-	// The first WeaponProgression entry of a weapon shop id; its TAG tells melee from ranged.
-	WeaponProgression Progression(int id) {
+	// The first WeaponProgression entry of a weapon shop id with that TAG ("melee" or "ranged").
+	WeaponProgression Progression(int id, string tag) {
 		List<WeaponProgression> list = Engine.instance.Equips.WeaponProgression;
 		for(int i = 0; i < list.Count; i++) {
-			if(list[i].WEAPON_ID == id && (list[i].TAG == "melee" || list[i].TAG == "ranged")) return list[i];
+			if(list[i].WEAPON_ID == id && list[i].TAG == tag) return list[i];
 		}
 		return null;
 	}
@@ -177,7 +183,7 @@ public class ShopSystem : MonoBehaviour {
 
 	int ItemPrice(Item it) {
 		if(it.category == "tiles") return Engine.instance.Tiles[it.index].COST;
-		if(it.category == "wep") return (int)Engine.instance.Equips.ITEMS[it.index].PRICE;
+		if(it.category == "wep" || it.category == "r wep") return (int)Engine.instance.Equips.ITEMS[it.index].PRICE;
 		return 0;
 	}
 }

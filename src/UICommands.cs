@@ -263,6 +263,23 @@ public class UICommands : MonoBehaviour
             Engine.instance.OurShipDATA.Crew[equip_pi_index].Weapon.GetComponent<Renderer>().material.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[skin]);
             Engine.instance.OurShipDATA.Crew[equip_pi_index].STATS.Ranged = false;
         }
+        else if (equip_wep == "r wep")
+        {
+            int oldweapon = Engine.instance.OurShipDATA.Crew[equip_pi_index].STATS.EQUIP2;
+            Engine.instance.OurShipDATA.Crew[equip_pi_index].STATS.EQUIP2 = int.Parse(caller.name);
+
+            //remove new weapon and return old
+            for (int i = 0; i < Engine.instance.OurShipDATA.ITEMS.size; i++)
+            {
+                if (Engine.instance.OurShipDATA.Crew[equip_pi_index].STATS.EQUIP2 == Engine.instance.OurShipDATA.ITEMS[i].index && Engine.instance.OurShipDATA.ITEMS[i].category == "r wep")
+                {
+                    // An empty slot (-1) has nothing to return, so the entry leaves the inventory.
+                    if (oldweapon == -1) Engine.instance.OurShipDATA.ITEMS.Remove(Engine.instance.OurShipDATA.ITEMS[i]);
+                    else Engine.instance.OurShipDATA.ITEMS[i].index = oldweapon;
+                    break;
+                }
+            }
+        }
         else if (equip_wep == "passive")
         {
             int oldpassive = Engine.instance.OurShipDATA.Crew[equip_pi_index].STATS.EQUIP3;

@@ -48,6 +48,30 @@ public class ScreenTests : Play
 	}
 
 	[Fact]
+	public void ARangedWeaponBoughtInTheWeaponShopIsEquippedFromTheRangedPicker()
+	{
+		Run(NewGame);
+		int cap = Member(0), gold = Ship.GOLD;
+		// The captain's level 2 unlocks the Throwing Dagger (ranged 1): two bought.
+		ShopSystem.instance.OpenShop("weapon_shop<1");
+		Run("click rwep_1");
+		int price = gold - Ship.GOLD;
+		Run("click rwep_1");
+		Assert.True(price > 0);
+		Assert.Equal(gold - 2 * price, Ship.GOLD);
+		int[] bought = Enumerable.Range(0, Ship.ITEMS.size).Where(i => Ship.ITEMS[i].category == "r wep").Select(i => Ship.ITEMS[i].index).ToArray();
+		Assert.Equal(2, bought.Length);
+
+		Run("key Space\nwait 1\nclick PIRATE CREW\nclick POINT/" + cap + "/eq2/" + cap + "_2\nclick ITEM_POINTER/" + bought[0] + "/equip");
+		Assert.Equal(bought[0], Ship.Crew[cap].STATS.EQUIP2);
+		Assert.DoesNotContain(Enumerable.Range(0, Ship.ITEMS.size), i => Ship.ITEMS[i].category == "r wep" && Ship.ITEMS[i].index == bought[0]);
+		Run("click ITEM_POINTER/" + bought[1] + "/equip");
+		Assert.Equal(bought[1], Ship.Crew[cap].STATS.EQUIP2);
+		Assert.Equal(new[] { bought[0] }, Enumerable.Range(0, Ship.ITEMS.size).Where(i => Ship.ITEMS[i].category == "r wep").Select(i => Ship.ITEMS[i].index));
+		Assert.Contains("CharSheet/Equip2: Throwing Dagger", Run("click PIRATE CREW\nkey Space\nwait 0.1\nshow"));
+	}
+
+	[Fact]
 	public void ShipBuildingPlacesAndRemovesTilesWithTheMouse()
 	{
 		Run(NewGame);
