@@ -4,7 +4,8 @@ using System.Collections.Generic;
 /// <summary>
 /// Wildlife and distant scenery around our ship. SpawnNewDistant runs on every area change: it
 /// removes the earlier spawns, then places the scenery of the area (main land or open sea), the
-/// wildlife, and fish in the water along the ship, so a fisher on board has one within reach.
+/// wildlife, and fish in the water along the ship, so a fisher on board has one within reach. When
+/// the ship grows, the fish follow its new span.
 /// </summary>
 public class Wild : MonoBehaviour {
 
@@ -22,6 +23,10 @@ public class Wild : MonoBehaviour {
 	public float FishSpacing = 2f;
 
 	internal List<WildSpawn> SpawnedWilds = new List<WildSpawn>();
+	// The x of the first and last fish laid along the ship, and the ship's child count then (-1
+	// before an area is loaded).
+	float fishFirst, fishLast;
+	int shipSeen = -1;
 
 	void Start() {
 		instance = this;
@@ -32,14 +37,8 @@ public class Wild : MonoBehaviour {
 			if (SpawnedWilds[i] != null) Destroy(SpawnedWilds[i].gameObject);
 		SpawnedWilds.Clear();
 
-		// The ship's span in x from its tiles (they sit at world positions; building starts at -17).
-		float min = -17f, max = -17f;
-		ShipItemData[] tiles = Engine.instance.OurShip.GetComponentsInChildren<ShipItemData>();
-		for (int i = 0; i < tiles.Length; i++) {
-			float x = tiles[i].transform.position.x;
-			if (i == 0 || x < min) min = x;
-			if (i == 0 || x > max) max = x;
-		}
+		float min, max;
+		ShipSpan(out min, out max);
 		float mid = (min + max) / 2f;
 
 		List<GameObject> scenery = mainland ? DistantMainland : Distant;
@@ -47,9 +46,32 @@ public class Wild : MonoBehaviour {
 			Spawn(scenery[i], mid + scenery[i].transform.position.x + Random.Range(-10f, 10f), 0);
 		for (int i = 0; i < Wildlife.Count; i++)
 			Spawn(Wildlife[i], mid + Wildlife[i].transform.position.x + Random.Range(-5f, 5f), 0);
-		if (Fish.Count > 0)
-			for (float x = min - 1f; x <= max + 1f; x += FishSpacing)
-				Spawn(Fish[Random.Range(0, Fish.Count)], x, 1);
+		fishFirst = min - 1f;
+		fishLast = fishFirst - FishSpacing;
+		FishAlong();
+	}
+
+	// The ship's span in x from its tiles (they sit at world positions; building starts at -17).
+	void ShipSpan(out float min, out float max) {
+		min = max = -17f;
+		ShipItemData[] tiles = Engine.instance.OurShip.GetComponentsInChildren<ShipItemData>();
+		for (int i = 0; i < tiles.Length; i++) {
+			float x = tiles[i].transform.position.x;
+			if (i == 0 || x < min) min = x;
+			if (i == 0 || x > max) max = x;
+		}
+	}
+
+	// Lays more fish beyond the first and last ones until they reach 1 past the ship's ends.
+	void FishAlong() {
+		shipSeen = Engine.instance.OurShip.transform.childCount;
+		if (Fish.Count == 0) return;
+		float min, max;
+		ShipSpan(out min, out max);
+		while (fishFirst - FishSpacing >= min - 1f)
+			Spawn(Fish[Random.Range(0, Fish.Count)], fishFirst -= FishSpacing, 1);
+		while (fishLast + FishSpacing <= max + 1f)
+			Spawn(Fish[Random.Range(0, Fish.Count)], fishLast += FishSpacing, 1);
 	}
 
 	void Spawn(GameObject prefab, float x, int index) {
@@ -64,8 +86,10 @@ public class Wild : MonoBehaviour {
 	}
 
 	// A caught creature glides to its catched point and is removed there; a new fish takes the
-	// caught one's place below the fisher.
+	// caught one's place below the fisher. Tiles built or removed since the fish were laid may
+	// widen the ship.
 	void Update() {
+		if (shipSeen >= 0 && Engine.instance.OurShip.transform.childCount != shipSeen) FishAlong();
 		for (int i = SpawnedWilds.Count - 1; i >= 0; i--) {
 			WildSpawn w = SpawnedWilds[i];
 			if (w == null) { SpawnedWilds.RemoveAt(i); continue; }

@@ -64,6 +64,19 @@ public class WorldTests : Play
 	}
 
 	[Fact]
+	public void AFishingSpotBuiltAfterArrivingAtTheFarEndOfALongDeckCatches()
+	{
+		Run(NewGame);
+		ShipData ship = Engine.instance.OurShipDATA;
+		for (int x = -17; x >= -28; x--) Engine.instance.ConstructTile(new Vector3(x, -7, 0), 1, false, false);
+		Engine.instance.ConstructTile(new Vector3(-27, -6, 1), 13, true, false);
+		ship.AddCrew("Fisher", 0, 0, new Vector3(-25, -6, 0), true).SetGroup((int)Groups.Animal_Collector);
+		// The fish stock (tile 20) rises with the first catch.
+		for (int i = 0; i < 40 && !Enumerable.Range(0, ship.ITEMS.size).Any(k => ship.ITEMS[k].category == "tiles" && ship.ITEMS[k].index == 20); i++) Run("wait 5");
+		Assert.Contains(Enumerable.Range(0, ship.ITEMS.size), k => ship.ITEMS[k].category == "tiles" && ship.ITEMS[k].index == 20);
+	}
+
+	[Fact]
 	public void TheTownShopsSellHireAndBuy()
 	{
 		Run(NewGame);
