@@ -2,6 +2,8 @@
 // sounds, credits and quit, the clock and sky.
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -12,16 +14,28 @@ public class FlowTests : Play
 	{
 		Run(NewGame);
 		ShipData ship = Engine.instance.OurShipDATA;
-		ship.AddCrew("Bill Bones", 0, 0, ship.IslandCenter(), true);
-		// Mid-voyage (past the first waypoint) the ship reaches open sea, where a crew event comes up.
-		Simulation.instance.SAILING = 2;
-		IslandGenerator.instance.SailToArea(1, 1);
-		string asked = Run("wait 8\nshow");
+		Pirate bill = ship.AddCrew("Bill Bones", 0, 0, ship.IslandCenter(), true);
+		STATE.instance.SHIPS.Clear(); // open sea: no ship on the way
+		// The captain on a deck beside the island (built as ship building does), a place on the
+		// world map (it recentres half a second of real time after it opens), Sail, and the first
+		// leg of the voyage to a sea point, where a crew event comes up.
+		for (int x = -17; x <= -13; x++) Engine.instance.ConstructTile(new Vector3(x, -7, 0), 1, true, false);
+		Run("mouse MainCamera -15 -6.5\npress 0\nrelease 0\nwait 10\nkey Space\nwait 1\nclick WORLD MAP\nwait 1");
+		Thread.Sleep(600);
+		Run("wait 0.1");
+		Vector3 place = PauseMenu.instance.MapLocations.First(a => a.transform.localScale.x > 0.01f && a.name != Simulation.instance.X + "_" + Simulation.instance.Y).transform.position;
+		Run("mouse NGUICamera " + place.x + " " + place.y + "\nwait 0.1\npress 0\nrelease 0\nclick WORLD MAP\nkey Space\nwait 1");
+		Vector3 at = ship.Crew[Engine.instance.selected_pirate].prefab.transform.position;
+		string asked = Run("mouse MainCamera " + at.x + " " + at.y + "\npress 1\nrelease 1\nclick MAIN/SAIL\nkey Space\nwait 30\nshow");
 		Assert.Contains("Story/Panel/Text: Bill Bones ", asked);
-		Assert.Contains("Story/Panel/Answers/2: ", asked);
+		// This world's event: he asks for gold (a raise), and answer 2 gives it.
+		Match give = Regex.Match(asked, "Story/Panel/Answers/2: Give ([0-9]+) gold\n");
+		Assert.True(give.Success);
+		int gold = ship.GOLD;
 		string told = Run("click Answers/2\nwait 6\nshow");
 		TextLibrary library = Engine.instance.LIBRARY;
 		Assert.Contains(library.AgreeMessages.Concat(library.NegativeMessages), m => told.Contains("Story/Panel/Text: " + m + "\n"));
+		Assert.Equal(gold - int.Parse(give.Groups[1].Value), ship.GOLD);
 		Assert.Contains("Story/Panel/Answers/2: Close", told);
 		Assert.DoesNotContain("Story/Panel", Run("click Answers/2\nwait 4\nshow"));
 		Assert.False(STATE.instance.story.writing);

@@ -95,7 +95,13 @@ public class ScreenTests : Play
 		Assert.Equal(float.Parse(grid[0]), Simulation.instance.SAIL_x);
 		Assert.Equal(float.Parse(grid[1]), Simulation.instance.SAIL_y);
 		Assert.NotNull(map.path_destionation);
-		Assert.NotEmpty(Simulation.instance.SAIL_PATH);
+		// The route runs over sea points between here and there, none more than 26 map units
+		// from the next.
+		var route = Simulation.instance.SAIL_PATH;
+		string[] sea = route.Skip(1).Take(route.Count - 2).ToArray();
+		Assert.True(sea.Length > 1);
+		Assert.All(sea, n => Assert.Contains(map.MapLocationsPoints, p => p.name == n));
+		Assert.All(sea.Skip(1), (n, i) => Assert.InRange(Vector2.Distance(Grid(n), Grid(sea[i])), 1, 26));
 
 		// Back in the game: a right click on the captain selects him and opens the orders ring.
 		Run("click WORLD MAP\nkey Space\nwait 1");
@@ -110,6 +116,12 @@ public class ScreenTests : Play
 		at = Ship.Crew[cap].prefab.transform.position;
 		Run("mouse MainCamera " + at.x + " " + at.y + "\npress 1\nrelease 1\nclick MAIN/SAIL");
 		Assert.Equal(1, Simulation.instance.SAILING);
+	}
+
+	static Vector2 Grid(string place)
+	{
+		string[] xy = place.Split('_');
+		return new Vector2(float.Parse(xy[0]), float.Parse(xy[1]));
 	}
 
 	// Within hover reach (0.03 units) of each other, with a margin.
