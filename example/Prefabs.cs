@@ -91,6 +91,7 @@ public static partial class Scene
 		Add<Rigidbody>(engine.BloodCube);
 		engine.Coin = Skin(Prefab("COIN"));
 		Add<Rigidbody>(engine.Coin);
+		Add<BoxCollider>(engine.Coin).size = Vector3.one * 0.3f; // lands on the deck or ground
 		Add<IfAboveThenSlow>(engine.Coin); // loot that falls into the sea sinks
 		engine.HitEffects.Add(Fx("HIT"));
 		engine.DeathEffects.Add(Fx("DEATH"));
@@ -110,14 +111,21 @@ public static partial class Scene
 		for (int i = 0; i < 2; i++)
 		{
 			GameObject ball = Shot("CANNONBALL_" + i, engine.Cannons);
-			Add<Rigidbody>(ball);
+			// SpawnCannon's AddForce (Force mode, one step) gives it the launch velocity that
+			// GetTrajectoryVelocity works out: force * fixedDeltaTime / mass, so the mass is 0.02.
+			Add<Rigidbody>(ball).mass = 0.02f;
 			Box(ball, 1).enabled = false; // CannonCollider switches it on after 2 s
 			Add<CannonCollider>(ball);
-			Add<IfAboveThenSlow>(ball);
+			Add<IfAboveThenSlow>(ball).drag = 0; // flies undragged until the sea
 		}
+		// The boarding hook flies straight (20 units a second from ShootHookAndGo's one-step force)
+		// and holds where its box meets a deck or the ground.
 		engine.Graple = Prefab("GRAPPLE");
 		Add<Grapple>(engine.Graple);
-		Add<Rigidbody>(engine.Graple);
+		Rigidbody hook = Add<Rigidbody>(engine.Graple);
+		hook.mass = 0.02f;
+		hook.useGravity = false;
+		Add<BoxCollider>(engine.Graple).size = Vector3.one * 0.2f;
 		Add<AnimateTiledTexture>(Skin(Obj("HOOK", engine.Graple.transform)));
 		// 0 stays on a corpse, 1 on the mess tile; 2, the equip picker entry, is the screens'.
 		engine.RandomPrefabs.Add(Prefab("CORPSE"));
@@ -235,7 +243,8 @@ public static partial class Scene
 	// ShipLibrary.ShipPrefabs: an enemy ship for each rank STATE gives the map's ships (1 plus a
 	// 35th of the distance on the 256-wide map) and one for each boss (1000 + Equips.Boss index).
 	// Markers are AnimateTiledTexture children named "x_y" (world position) whose sprite is the
-	// tile: 1 deck blocks, 51 hostile crew (team 2), 53 a chest.
+	// tile: 1 deck blocks, 51 hostile crew (team 2), 53 a chest, 2 a cannon and 7 the crate of
+	// cannons its gunners carry to it.
 	static void BuildShips()
 	{
 		for (int rank = 1; rank <= 8; rank++) AddShip("SHIP_RANK_" + rank, rank, -1, 5 + rank, 1 + rank / 2);
@@ -249,6 +258,8 @@ public static partial class Scene
 		for (int x = 1; x <= width; x++) Marker(ship, 1, x, -7);
 		for (int c = 0; c < crew; c++) Marker(ship, 51, 2 + c * (width - 2) / crew, -7);
 		Marker(ship, 53, width - 1, -6);
+		Marker(ship, 7, 1, -6);
+		Marker(ship, 2, 3, -6);
 		ShipLibraryItem item = new ShipLibraryItem();
 		item.TAG = name;
 		item.Prefab = ship;

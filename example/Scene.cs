@@ -176,6 +176,8 @@ public static partial class Scene
 		metro.pointer = Obj("Pointer", metro.transform);
 		GameObject cannon = Prefab("MenuCannon");
 		Add<Rigidbody>(cannon);
+		Box(cannon, 1);
+		Add<CannonCollider>(cannon); // explodes where it lands
 		Add<DestroyAfterSome>(cannon)._time = 10;
 		GameObject cannons = Obj("MenuCannons");
 		Add<MenuCannonSpawner>(cannons).body = new List<GameObject> { cannon };

@@ -12,7 +12,10 @@ public class FlowTests : Play
 	{
 		Run(NewGame);
 		ShipData ship = Engine.instance.OurShipDATA;
-		ship.AddCrew("Bill Bones", 0, 0, ship.IslandCenter(), true);
+		// Aboard a deck: crew left on the island would fall into the sea when the ship leaves it.
+		for (int x = -17; x <= -13; x++) Engine.instance.ConstructTile(new Vector3(x, -7, 0), 1, true, false);
+		Enumerable.Range(0, ship.Crew.size).Select(i => ship.Crew[i]).First(p => p.STATS.GROUP == 10).prefab.transform.position = ship.ShipCenter();
+		ship.AddCrew("Bill Bones", 0, 0, ship.ShipCenter(), true);
 		// Mid-voyage (past the first waypoint) the ship reaches open sea, where a crew event comes up.
 		Simulation.instance.SAILING = 2;
 		IslandGenerator.instance.SailToArea(1, 1);

@@ -58,6 +58,24 @@ public class IslandTests : Play
 		return Enumerable.Range(0, Ship.Crew.size).Where(i => Ship.Crew[i].STATS.TEAM != 0).Select(i => Ship.Crew[i].name).OrderBy(n => n).ToArray();
 	}
 
+	static Pirate[] Team(int team)
+	{
+		return Enumerable.Range(0, Ship.Crew.size).Select(i => Ship.Crew[i]).Where(p => p.STATS.TEAM == team).ToArray();
+	}
+
+	// The HP of the deck blocks among items.
+	static float Hull(System.Collections.Generic.IEnumerable<ShipItemData> items)
+	{
+		return items.Where(i => i != null && Engine.instance.Tiles[i.TILE_INDEX].BLOCK).Sum(i => i.HP);
+	}
+
+	// Runs the game a quarter second at a time until done, at most seconds long.
+	bool Until(System.Func<bool> done, float seconds)
+	{
+		for (float t = 0; t < seconds && !done(); t += 0.25f) Run("wait 0.25");
+		return done();
+	}
+
 	[Fact]
 	public void ArrivingInATownBuildsAndRecordsItWithItsPeopleAndShopSigns()
 	{
@@ -109,6 +127,8 @@ public class IslandTests : Play
 		int wild = Nearest("0");
 		SailTo(Islands.RawIslandData[wild][1]);
 		GameObject chest = GameObject.FindGameObjectsWithTag("chest").Single();
+		// The wild people on the ground would fight the captain: made friendly, the chest is all he meets.
+		for (int i = 0; i < Ship.Crew.size; i++) if (Ship.Crew[i].STATS.TEAM == 2) Ship.Crew[i].STATS.TEAM = 1;
 		Land(chest.transform.position.x);
 
 		Vector3 at = Captain.prefab.transform.position;
@@ -147,5 +167,51 @@ public class IslandTests : Play
 		Run("wait 3");
 		Assert.DoesNotContain(enemy, Enumerable.Range(0, ships.size).Select(i => ships[i]));
 		Assert.Equal(-1, ShipLibrary.instance.SHIP_ENCOUNTER_ID);
+	}
+
+	[Fact]
+	public void ContinuedTwiceTheCrewStandsOnTheDeckEatsAndHooksOverToTheIsland()
+	{
+		NewGameOnDeck();
+		Engine.instance.ConstructTile(new Vector3(-16, -6, 1), 8, true, false); // salted pork
+		Ship.AddCrew("Gus Hand", 0, 0, new Vector3(-14, -6, -2), true);
+		Run("wait 2");
+		float[] heights = Team(0).Select(p => p.prefab.transform.position.y).ToArray();
+		for (int i = 0; i < 2; i++)
+			Run("key Space\nwait 1\nclick MainMenu\nwait 4\nclick Slots/1\nclick Continue\nwait 6");
+		Pirate[] crew = Team(0);
+		Assert.Equal(heights.Length, crew.Length);
+		for (int i = 0; i < crew.Length; i++) Assert.InRange(crew[i].prefab.transform.position.y, heights[i] - 0.1f, heights[i] + 0.1f);
+
+		Pirate hand = crew.Single(p => p.name == "Gus Hand");
+		hand.STATS.HUNGER = 10;
+		Assert.True(Until(() => hand.STATS.HUNGER > 100, 5), "eats from the pork barrel");
+		Land(5);
+		Assert.True(Captain.prefab.transform.position.x > 0, "hooked over onto the island");
+	}
+
+	[Fact]
+	public void CannonShotsFlyBetweenTheShipsAndHurtHullAndCrew()
+	{
+		NewGameOnDeck();
+		// A longer deck with the captain in its middle, and a cannon at its end, loaded.
+		for (int x = -24; x < -17; x++) Engine.instance.ConstructTile(new Vector3(x, -7, 0), 1, true, false);
+		Run("mouse MainCamera -20 -6.5\npress 0\nrelease 0\nwait 3");
+		Engine.instance.ConstructTile(new Vector3(-14, -6, 1), 2, true, false).GetComponent<ShipItemData>().CANNONS = 1;
+		BetterList<MapShip> ships = STATE.instance.SHIPS;
+		Vector2 here = new Vector2(Simulation.instance.X, Simulation.instance.Y);
+		MapShip enemy = Enumerable.Range(0, ships.size).Select(i => ships[i]).OrderBy(s => Vector2.Distance(here, s.location)).First();
+		SailTo(enemy.location.x + "_" + enemy.location.y);
+		Run("click Answers/2\nwait 3\nclick Answers/2");
+		float ours = Hull(Ship.ShipItems), theirs = Hull(ShipLibrary.instance.ITEMS), life = Team(2).Sum(p => p.STATS.LIFE);
+
+		// Their crew carries a cannon from their crate to their gun and fires it at ours.
+		Assert.True(Until(() => Hull(Ship.ShipItems) < ours, 12), "their shot hits our deck");
+		// Our gunner, hired now, fires ours back.
+		Pirate gunner = Ship.AddCrew("Gus Gunner", 0, 0, new Vector3(-15, -6, -2), true);
+		gunner.STATS.GROUP = 7;
+		gunner.SetGroup(7);
+		Assert.True(Until(() => Hull(ShipLibrary.instance.ITEMS) < theirs, 12), "our shot hits their deck");
+		Assert.True(Team(2).Sum(p => p.STATS.LIFE) < life, "and their crew");
 	}
 }

@@ -44,6 +44,11 @@ namespace UnityEngine
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
 
+        internal float this[int i]
+        {
+            get { return i == 0 ? x : i == 1 ? y : z; }
+            set { if (i == 0) x = value; else if (i == 1) y = value; else z = value; }
+        }
         internal float sqrMagnitude { get { return x * x + y * y + z * z; } }
         internal float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
         internal Vector3 normalized

@@ -1,6 +1,8 @@
-// Stand-in for UnityEngine physics (Unity 4): colliders as world-space boxes for Raycast, Rigidbody
-// as plain fields (no simulation, no collision callbacks). Written for this project; it is not Unity.
+// Stand-in for UnityEngine physics (Unity 4): colliders as world-space boxes for Raycast, and a plain
+// fixed step for rigid bodies: velocity, gravity, drag, mass; a body stops at the boxes it meets and
+// is sent OnCollisionEnter and OnTriggerEnter/Stay/Exit. Written for this project; it is not Unity.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -65,14 +67,15 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        Vector3 m_Velocity = Vector3.zero;
-        internal float m_Mass = 1f;
-        float m_Drag;
-        bool m_UseGravity = true, m_IsKinematic;
+        internal Vector3 m_Velocity = Vector3.zero;
+        float m_Mass = 1f;
+        internal float m_Drag;
+        internal bool m_UseGravity = true, m_IsKinematic;
         RigidbodyConstraints m_Constraints;
         CollisionDetectionMode m_Mode;
 
         public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
+        public float mass { get { return m_Mass; } set { m_Mass = value; } }
         public float drag { get { return m_Drag; } set { m_Drag = value; } }
         public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
         public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
@@ -170,6 +173,109 @@ namespace UnityEngine
             if (a > t0) t0 = a;
             if (b < t1) t1 = b;
             return t0 <= t1;
+        }
+
+        // ---- the fixed step (Runtime runs it after FixedUpdate) ----
+
+        // Pairs (body's collider, other collider) in touch or overlapping at the last step, in the
+        // order they were met (messages go out in that order).
+        static List<(Collider, Collider)> s_Touching = new List<(Collider, Collider)>();
+        static List<(Collider, Collider)> s_Overlapping = new List<(Collider, Collider)>();
+
+        struct Box { public Collider c; public Vector3 min, max; public bool moving; }
+        const float Hair = 1e-4f;
+
+        // Each non-kinematic body gains gravity, loses speed by drag and moves by its velocity, one
+        // axis at a time (y, x, z). Moving bodies pass through one another; any other enabled
+        // non-trigger box stops a body at its surface when the body's centre was still outside that
+        // face, and the body's velocity is then zero. Triggers are boxes a body overlaps.
+        internal static void Step(float dt)
+        {
+            var boxes = new List<Box>();
+            foreach (Collider c in Runtime.colliders)
+            {
+                if (!Live(c)) continue;
+                Rigidbody r = c.m_GameObject.rigidbody;
+                var b = new Box { c = c, moving = r != null && !r.m_IsKinematic };
+                c.WorldBounds(out b.min, out b.max);
+                boxes.Add(b);
+            }
+            var touching = new List<(Collider, Collider)>();
+            var overlapping = new List<(Collider, Collider)>();
+            foreach (Rigidbody body in Runtime.bodies.ToArray())
+            {
+                GameObject g = body.m_GameObject;
+                if (body.m_Destroyed || body.m_IsKinematic || !g.InScene || !g.activeInHierarchy) continue;
+                if (body.m_UseGravity) body.m_Velocity += s_Gravity * dt;
+                body.m_Velocity *= Math.Max(0f, 1f - body.m_Drag * dt);
+                Collider c = g.collider;
+                if (c is null || !Live(c)) { g.m_Transform.position += body.m_Velocity * dt; continue; }
+                foreach (int a in new[] { 1, 0, 2 })
+                {
+                    float move = body.m_Velocity[a] * dt;
+                    if (move == 0f) continue;
+                    c.WorldBounds(out Vector3 min, out Vector3 max);
+                    float centre = (min[a] + max[a]) * 0.5f;
+                    Collider hit = null;
+                    foreach (Box o in boxes)
+                    {
+                        if (o.moving || o.c.isTrigger || c.isTrigger || Own(g, o.c) || !Across(a, min, max, o)) continue;
+                        float gap = move > 0f ? o.min[a] - max[a] : o.max[a] - min[a];
+                        // A body sunk wholly into a box's height (loot spawned in the ground) lands on its top.
+                        bool outside = move > 0f ? centre <= o.min[a] : centre >= o.max[a] || a == 1 && min[a] > o.min[a] + Hair && max[a] < o.max[a];
+                        if (outside && (move > 0f ? gap < move : gap > move)) { move = gap; hit = o.c; }
+                    }
+                    Vector3 p = g.m_Transform.position;
+                    p[a] += move;
+                    g.m_Transform.position = p;
+                    if (hit is null) continue;
+                    body.m_Velocity = Vector3.zero;
+                    if (!touching.Contains((c, hit))) touching.Add((c, hit));
+                }
+                c.WorldBounds(out Vector3 bmin, out Vector3 bmax);
+                foreach (Box o in boxes)
+                    if ((c.isTrigger || o.c.isTrigger) && !Own(g, o.c) && Across(-1, bmin, bmax, o)) overlapping.Add((c, o.c));
+            }
+            var touched = new HashSet<(Collider, Collider)>(s_Touching);
+            var overlapped = new HashSet<(Collider, Collider)>(s_Overlapping);
+            var overlaps = new HashSet<(Collider, Collider)>(overlapping);
+            foreach (var p in touching)
+                if (!touched.Contains(p)) { Send(p.Item1, "OnCollisionEnter", new Collision(p.Item2)); Send(p.Item2, "OnCollisionEnter", new Collision(p.Item1)); }
+            foreach (var p in overlapping)
+            {
+                string m = overlapped.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter";
+                Send(p.Item1, m, p.Item2); Send(p.Item2, m, p.Item1);
+            }
+            foreach (var p in s_Overlapping)
+                if (!overlaps.Contains(p)) { Send(p.Item1, "OnTriggerExit", p.Item2); Send(p.Item2, "OnTriggerExit", p.Item1); }
+            s_Touching = touching;
+            s_Overlapping = overlapping;
+        }
+
+        static bool Live(Collider c)
+        {
+            return !c.m_Destroyed && c.enabled && c.m_GameObject.InScene && c.m_GameObject.activeInHierarchy;
+        }
+
+        // The collider belongs to the body's own object or one of its children.
+        static bool Own(GameObject g, Collider c)
+        {
+            for (Transform t = c.m_GameObject.m_Transform; !(t is null); t = t.m_Parent)
+                if (t.m_GameObject == g) return true;
+            return false;
+        }
+
+        // The boxes overlap on every axis but a (by more than a hair, so touching faces do not count).
+        static bool Across(int a, Vector3 min, Vector3 max, Box o)
+        {
+            for (int i = 0; i < 3; i++)
+                if (i != a && (min[i] >= o.max[i] - Hair || max[i] <= o.min[i] + Hair)) return false;
+            return true;
+        }
+
+        static void Send(Collider c, string message, object arg)
+        {
+            if (!c.m_Destroyed) c.m_GameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
         }
     }
 }

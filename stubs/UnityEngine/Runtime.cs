@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine (Unity 4): the player loop behind StandIn.Frame — lifecycle messages,
-// activation, deferred destruction, coroutines, SendMessage. Written for this project; it is not Unity.
+// activation, deferred destruction, coroutines, SendMessage, the physics step after FixedUpdate.
+// Written for this project; it is not Unity.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -58,6 +59,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> fixedUpdaters = new List<MonoBehaviour>();
         internal static readonly List<MonoBehaviour> lateUpdaters = new List<MonoBehaviour>();
         internal static readonly List<Collider> colliders = new List<Collider>();
+        internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
         internal static readonly List<Camera> cameras = new List<Camera>();
         internal static List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
@@ -80,6 +82,7 @@ namespace UnityEngine
                 if (life.LateUpdate != null) lateUpdaters.Add(mb);
             }
             else if (c is Collider col) colliders.Add(col);
+            else if (c is Rigidbody body) bodies.Add(body);
             else if (c is Camera cam) cameras.Add(cam);
         }
 
@@ -230,6 +233,7 @@ namespace UnityEngine
             fixedUpdaters.RemoveAll(dead);
             lateUpdaters.RemoveAll(dead);
             colliders.RemoveAll(c => c.m_Destroyed || c.m_GameObject.m_IsPrefab);
+            bodies.RemoveAll(b => b.m_Destroyed || b.m_GameObject.m_IsPrefab);
             cameras.RemoveAll(c => c.m_Destroyed || c.m_GameObject.m_IsPrefab);
         }
 
@@ -371,6 +375,7 @@ namespace UnityEngine
                 {
                     fixedAccumulator -= fdt;
                     Pass(fixedUpdaters, fix);
+                    Physics.Step(fdt);
                 }
             }
             StartPass();
