@@ -195,7 +195,7 @@ public class IslandTests : Play
 		Run("wait 2");
 		float[] heights = Team(0).Select(p => p.prefab.transform.position.y).ToArray();
 		for (int i = 0; i < 2; i++)
-			Run("key Space\nwait 1\nclick MainMenu\nwait 4\nclick Slots/1\nclick Continue\nwait 6");
+			Run("key Space\nwait 1\nclick MainMenu\nwait 4\nclick loadgame_slots/1\nclick Continue\nwait 6");
 		Pirate[] crew = Team(0);
 		Assert.Equal(heights.Length, crew.Length);
 		for (int i = 0; i < crew.Length; i++) Assert.InRange(crew[i].prefab.transform.position.y, heights[i] - 0.1f, heights[i] + 0.1f);
