@@ -40,12 +40,6 @@ public class IslandTests : Play
 			.OrderBy(i => Vector2.Distance(here, Grid(Islands.RawIslandData[i][1]))).First();
 	}
 
-	static Vector2 Grid(string place)
-	{
-		string[] xy = place.Split('_');
-		return new Vector2(float.Parse(xy[0]), float.Parse(xy[1]));
-	}
-
 	// From the deck, a click on the island ground at x: the first click closes the orders ring,
 	// the next hooks the captain over, the last walks him to x.
 	void Land(float x)

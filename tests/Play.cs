@@ -32,6 +32,13 @@ public abstract class Play : IDisposable
 		return string.Concat(commands.Split('\n').Select(line => host.Run(line)));
 	}
 
+	// The world-map place "x_y" as a point.
+	protected static UnityEngine.Vector2 Grid(string place)
+	{
+		string[] xy = place.Split('_');
+		return new UnityEngine.Vector2(float.Parse(xy[0]), float.Parse(xy[1]));
+	}
+
 	// A new game in slot 1 through the story to its first save.
 	protected const string NewGame = @"
 		wait 1

@@ -142,12 +142,6 @@ public class ScreenTests : Play
 		Assert.Equal(1, Simulation.instance.SAILING);
 	}
 
-	static Vector2 Grid(string place)
-	{
-		string[] xy = place.Split('_');
-		return new Vector2(float.Parse(xy[0]), float.Parse(xy[1]));
-	}
-
 	// Within hover reach (0.03 units) of each other, with a margin.
 	static bool Near(GameObject a, GameObject b)
 	{
