@@ -25,6 +25,9 @@ public static partial class Scene
 		engine.destroymask = 1 << DestroyedLayer;
 		// The walking graph lies on the ship tiles (10-13, 21) and the island ground (15).
 		StandIn.PathLayers = (0xF << WalkLayer) | (1 << VillageLayer) | (1 << DestroyedLayer);
+		// On a ship it is a grid over the tiles: a cell stands on a block, whole or broken, or holds a ladder.
+		StandIn.GridBlock = go => TileIs(go, t => t.BLOCK || t.DESTROYD);
+		StandIn.GridLadder = go => TileIs(go, t => t.LADDER);
 
 		// Ship tile (Engine.ConstructTile): its own AnimateTiledTexture, box and material.
 		GameObject tile = Skin(Prefab("TILE"));
@@ -97,6 +100,8 @@ public static partial class Scene
 		engine.DeathEffects.Add(Fx("DEATH"));
 		engine.BloodEffects.Add(Fx("BLOOD"));
 		for (int i = 0; i <= 27; i++) engine.OtherEffects.Add(Fx("EFFECT_" + i));
+		// But 25 is the cannon a gunner carries from the crate to a mount (Simulation): it lasts until placed.
+		engine.OtherEffects[25].Effect = Skin(Prefab("CARRIED_CANNON"));
 		Effects guts = Fx("GUTS");
 		Add<Rigidbody>(guts.Effect);
 		Add<IfAboveThenSlow>(guts.Effect);
@@ -278,6 +283,13 @@ public static partial class Scene
 	{
 		Add<Renderer>(go).material = new Material();
 		return go;
+	}
+
+	// Whether go is a ship tile (Engine.ConstructTile) of a kind that passes the test.
+	static bool TileIs(GameObject go, System.Predicate<Tile> test)
+	{
+		ShipItemData item = go.GetComponent<ShipItemData>();
+		return item != null && test(Engine.instance.Tiles[item.TILE_INDEX]);
 	}
 
 	// A box of unit width and height, depth deep, scaled with its object.

@@ -75,6 +75,37 @@ public class CrewTests : Play
 	}
 
 	[Fact]
+	public void HandClimbsTheLadderToEatOnTheUpperDeckAndComesBackDown()
+	{
+		NewGameWithDeck();
+		// An upper deck at x -22 and -21 (its floor at y -4), and a ladder up to it at x -20.
+		Engine.instance.ConstructTile(new Vector3(-22, -4, 0), 1, true, false);
+		Engine.instance.ConstructTile(new Vector3(-21, -4, 0), 1, true, false);
+		for (int y = -6; y <= -3; y++) Engine.instance.ConstructTile(new Vector3(-20, y, Engine.instance.Tiles[4].LAYER), 4, true, false);
+		ShipItemData above = Engine.instance.ConstructTile(new Vector3(-22, -3, Engine.instance.Tiles[8].LAYER), 8, true, false).GetComponent<ShipItemData>();
+		for (int i = 0; i < Ship.Crew.size; i++) Ship.Crew[i].STATS.HUNGER = Ship.Crew[i].STATS.HUNGER_MAX;
+		Pirate pi = Hire(6, -17);
+		// Frame by frame until he has eaten the pork up, never inside a block of either deck.
+		Action<ShipItemData> eatsUp = pork =>
+		{
+			pi.STATS.HUNGER = 10;
+			for (float t = 0; pork != null && t < 8; t += 0.02f)
+			{
+				Run("wait 0.02");
+				Vector3 p = pi.prefab.transform.position;
+				Assert.False(p.y < -6.5f || (p.x > -22.5f && p.x < -20.5f && p.y > -4.5f && p.y < -3.5f), "inside a deck at " + p);
+			}
+			Assert.True(pork == null, "the pork eaten up");
+		};
+		eatsUp(above);
+		Vector3 at = pi.prefab.transform.position;
+		Assert.True(at.x < -21.4f && Mathf.Abs(at.y + 3) < 0.1f, "on the upper deck: " + at);
+		eatsUp(Place(8, -17));
+		at = pi.prefab.transform.position;
+		Assert.True(at.x > -17.6f && Mathf.Abs(at.y + 6) < 0.1f, "on the lower deck: " + at);
+	}
+
+	[Fact]
 	public void CookTurnsFishIntoFood()
 	{
 		NewGameWithDeck();

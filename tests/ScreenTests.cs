@@ -126,6 +126,8 @@ public class ScreenTests : Play
 		Assert.True(sea.Length > 1);
 		Assert.All(sea, n => Assert.Contains(map.MapLocationsPoints, p => p.name == n));
 		Assert.All(sea.Skip(1), (n, i) => Assert.InRange(Vector2.Distance(Grid(n), Grid(sea[i])), 1, 26));
+		// No place twice in a row: the start and end points stand in for the first and last node.
+		Assert.All(route.Skip(1), (n, i) => Assert.NotEqual(route[i], n));
 
 		// Back in the game: a right click on the captain selects him and opens the orders ring.
 		Run("click WORLD MAP\nkey Space\nwait 1");

@@ -1,9 +1,11 @@
 // Stand-in for the A* Pathfinding Project 3.x (Aron Granberg), written for this project from the
-// game's calls. Two graphs: on the ship and islands every point is a walkable node, a route is
-// possible between points over the same ground (see IsPathPossible) and runs straight start -> end;
-// on the world map (far from them) the nodes are the objects tagged "water_point", and a route that
-// starts near one runs over them by the shortest way (Dijkstra). A Seeker answers at the end of the
-// frame (LateUpdate), so the route is there from the next frame's Update on.
+// game's calls. Three graphs: on a ship built of tiles a grid graph of node size 1 (ShipGrid); on
+// islands every point is a walkable node, a route is possible between points over the same ground
+// (see IsPathPossible) and runs straight start -> end; on the world map (far from them) the nodes
+// are the objects tagged "water_point", and a route that starts near one runs over them by the
+// shortest way (Dijkstra). As A*'s start/end modifier does, the exact start and end points take the
+// place of a route's first and last node. A Seeker answers at the end of the frame (LateUpdate), so
+// the route is there from the next frame's Update on.
 using System.Collections.Generic;
 using UnityEngine;
 using Pathfinding;
@@ -14,11 +16,14 @@ namespace Pathfinding
     {
         public bool walkable { get; set; } = true;
         internal Vector3 position;
+        // A*'s area: nodes that a way joins share it (the ground under them, or a ship grid's part).
+        internal object area;
     }
 
     public class NNConstraint
     {
-        public static NNConstraint Default { get { return new NNConstraint(); } }
+        internal bool constrainWalkability;
+        public static NNConstraint Default { get { return new NNConstraint { constrainWalkability = true }; } }
     }
 
     public struct NNInfo
@@ -35,13 +40,118 @@ namespace Pathfinding
 
     public static class PathUtilities
     {
-        // Water splits the graph into areas: two nodes connect when the same ground (our ship, the
-        // island or an enemy ship) lies under both.
+        // Water splits the graph into areas: two nodes connect when the same ground (the island)
+        // lies under both, or the same part of a ship's grid holds both.
         public static bool IsPathPossible(GraphNode n1, GraphNode n2)
         {
             if (n1 == null || n2 == null || !n1.walkable || !n2.walkable) return false;
-            Transform area = AstarPath.Area(n1.position);
-            return area != null && area == AstarPath.Area(n2.position);
+            return n1.area != null && n1.area.Equals(n2.area);
+        }
+    }
+
+    // The grid graph over a ship's tiles (ours or an enemy's), taken from them as they stand: cells
+    // are whole units from the tiles' centres. A cell is walkable where a block lies right under it
+    // or a ladder stands in it, and no block fills it; cells left and right join when both are
+    // walkable, up and down when a ladder stands in either.
+    internal class ShipGrid
+    {
+        Transform root;
+        Vector3 origin;
+        HashSet<(int x, int y)> blocks = new HashSet<(int x, int y)>(), ladders = new HashSet<(int x, int y)>();
+
+        // The grid of the ship under a point (StandIn.GridBlock and GridLadder tell its tiles), or
+        // null where the ground holds no blocks: an island's, or none.
+        internal static ShipGrid Under(Vector3 p)
+        {
+            Transform root = AstarPath.Area(p);
+            if (root == null) return null;
+            List<Transform> blocks = new List<Transform>(), ladders = new List<Transform>();
+            foreach (Collider c in root.GetComponentsInChildren<Collider>())
+            {
+                if (StandIn.GridBlock(c.gameObject)) blocks.Add(c.transform);
+                else if (StandIn.GridLadder(c.gameObject)) ladders.Add(c.transform);
+            }
+            if (blocks.Count == 0) return null;
+            // The origin is the leftmost block (the lowest of them), so each grid of the ship numbers its
+            // cells alike.
+            ShipGrid g = new ShipGrid { root = root, origin = blocks[0].position };
+            foreach (Transform b in blocks)
+                if (b.position.x < g.origin.x - 0.5f || (b.position.x < g.origin.x + 0.5f && b.position.y < g.origin.y)) g.origin = b.position;
+            foreach (Transform b in blocks) g.blocks.Add(g.CellOf(b.position));
+            foreach (Transform l in ladders) g.ladders.Add(g.CellOf(l.position));
+            return g;
+        }
+
+        (int x, int y) CellOf(Vector3 p)
+        {
+            return ((int)System.Math.Floor(p.x - origin.x + 0.5f), (int)System.Math.Floor(p.y - origin.y + 0.5f));
+        }
+
+        bool Walkable((int x, int y) c)
+        {
+            return !blocks.Contains(c) && (ladders.Contains(c) || blocks.Contains((c.x, c.y - 1)));
+        }
+
+        IEnumerable<(int x, int y)> Neighbours((int x, int y) c)
+        {
+            foreach ((int x, int y) n in new[] { (c.x - 1, c.y), (c.x + 1, c.y) })
+                if (Walkable(n)) yield return n;
+            foreach ((int x, int y) n in new[] { (c.x, c.y - 1), (c.x, c.y + 1) })
+                if (Walkable(n) && (ladders.Contains(c) || ladders.Contains(n))) yield return n;
+        }
+
+        // Each cell that a way from c reaches, with the one before it (c's own is c).
+        Dictionary<(int x, int y), (int x, int y)> Reach((int x, int y) c)
+        {
+            Dictionary<(int x, int y), (int x, int y)> previous = new Dictionary<(int x, int y), (int x, int y)> { { c, c } };
+            Queue<(int x, int y)> open = new Queue<(int x, int y)>();
+            open.Enqueue(c);
+            while (open.Count > 0)
+            {
+                (int x, int y) u = open.Dequeue();
+                foreach ((int x, int y) v in Neighbours(u))
+                    if (!previous.ContainsKey(v)) { previous.Add(v, u); open.Enqueue(v); }
+            }
+            return previous;
+        }
+
+        // The walkable cell nearest p among cells (all walkable cells when null).
+        (int x, int y)? Nearest(Vector3 p, IEnumerable<(int x, int y)> cells)
+        {
+            List<(int x, int y)> all = new List<(int x, int y)>(ladders);
+            foreach ((int x, int y) b in blocks) all.Add((b.x, b.y + 1));
+            (int x, int y)? best = null;
+            foreach ((int x, int y) c in cells ?? all)
+                if (Walkable(c) && (best == null || Vector3.Distance(Position(c), p) < Vector3.Distance(Position(best.Value), p))) best = c;
+            return best;
+        }
+
+        Vector3 Position((int x, int y) c) { return origin + new Vector3(c.x, c.y, 0); }
+
+        // The node at p (its cell, walkable or not), or with the constraint the walkable one nearest.
+        internal GraphNode Node(Vector3 p, bool walkable)
+        {
+            (int x, int y)? c = walkable ? Nearest(p, null) : CellOf(p);
+            if (c == null) return null;
+            (int x, int y) least = c.Value;
+            foreach ((int x, int y) r in Reach(c.Value).Keys)
+                if (r.x < least.x || (r.x == least.x && r.y < least.y)) least = r;
+            return new GraphNode { position = Position(c.Value), walkable = Walkable(c.Value), area = (root, least) };
+        }
+
+        // The shortest way from the node nearest start to the one nearest end of those it reaches.
+        internal Path Route(Vector3 start, Vector3 end)
+        {
+            Path p = new Path();
+            (int x, int y)? from = Nearest(start, null);
+            p.error = from == null;
+            if (p.error) return p;
+            Dictionary<(int x, int y), (int x, int y)> previous = Reach(from.Value);
+            for ((int x, int y) c = Nearest(end, previous.Keys).Value; ; c = previous[c])
+            {
+                p.path.Insert(0, new GraphNode { position = Position(c) });
+                if (c == from.Value) return p;
+            }
         }
     }
 }
@@ -76,8 +186,8 @@ public class AstarPath : MonoBehaviour
     }
 
     // A world-map route: the shortest way over the sea points (Dijkstra) from the one nearest the
-    // start to the one nearest the end, with the start and end points at its ends; an error when
-    // no links join them. Null when no sea point lies near the start: the ship's or an island's.
+    // start to the one nearest the end; an error when no links join them. Null when no sea point
+    // lies near the start: the ship's or an island's.
     internal Path SeaRoute(Vector3 start, Vector3 end)
     {
         List<Vector3> nodes = new List<Vector3>();
@@ -103,9 +213,6 @@ public class AstarPath : MonoBehaviour
         p.error = float.IsPositiveInfinity(length[to]);
         if (p.error) return p;
         for (int i = to; i >= 0; i = previous[i]) p.path.Insert(0, new GraphNode { position = nodes[i] });
-        p.vectorPath.Add(start);
-        foreach (GraphNode n in p.path) p.vectorPath.Add(n.position);
-        p.vectorPath.Add(end);
         return p;
     }
 
@@ -136,12 +243,18 @@ public class AstarPath : MonoBehaviour
         return t;
     }
 
-    /// <summary>Nothing to scan: every point of the ship and islands is walkable, and the sea points
-    /// come into the point graph as they come up (LateUpdate).</summary>
+    /// <summary>Nothing to scan: the ship grids are taken from the tiles at each request, every point
+    /// of the islands is walkable, and the sea points come into the point graph as they come up
+    /// (LateUpdate).</summary>
     public void Scan() { }
 
-    public NNInfo GetNearest(Vector3 position) { return new NNInfo { node = new GraphNode { position = position } }; }
-    public NNInfo GetNearest(Vector3 position, NNConstraint constraint) { return GetNearest(position); }
+    public NNInfo GetNearest(Vector3 position) { return GetNearest(position, new NNConstraint()); }
+    public NNInfo GetNearest(Vector3 position, NNConstraint constraint)
+    {
+        ShipGrid grid = ShipGrid.Under(position);
+        if (grid != null) return new NNInfo { node = grid.Node(position, constraint.constrainWalkability) };
+        return new NNInfo { node = new GraphNode { position = position, area = Area(position) } };
+    }
 }
 
 public class Seeker : MonoBehaviour
@@ -154,11 +267,18 @@ public class Seeker : MonoBehaviour
     {
         if (pending != null) pending.error = true;
         Path p = AstarPath.active.SeaRoute(start, end);
+        ShipGrid grid = p == null ? ShipGrid.Under(start) : null;
+        if (grid != null) p = grid.Route(start, end);
         if (p == null)
         {
             p = new Path();
-            p.vectorPath.Add(start); p.vectorPath.Add(end);
             p.path.Add(new GraphNode { position = start }); p.path.Add(new GraphNode { position = end });
+        }
+        if (!p.error)
+        {
+            p.vectorPath.Add(start);
+            for (int i = 1; i < p.path.Count - 1; i++) p.vectorPath.Add(p.path[i].position);
+            p.vectorPath.Add(end);
         }
         pending = p; this.callback = callback;
         return p;

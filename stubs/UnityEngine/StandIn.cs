@@ -14,6 +14,9 @@ namespace UnityEngine
         internal static string PlayerPrefsPath = "PlayerPrefs.txt";
         // The layers the A* graph is scanned on (a scene's graph settings); elsewhere is water.
         public static int PathLayers = ~0;
+        // The tiles of a ship's grid graph (a scene's graph settings): the blocks that a cell stands
+        // on, and the ladders.
+        public static System.Predicate<GameObject> GridBlock = go => false, GridLadder = go => false;
 
         // One frame of deltaTime seconds (game time advances by deltaTime * Time.timeScale):
         // pending Start calls, FixedUpdate per Time.fixedDeltaTime of game time, Update, coroutines,
