@@ -99,9 +99,9 @@ public static partial class Scene
 		engine.HitEffects.Add(Fx("HIT"));
 		engine.DeathEffects.Add(Fx("DEATH"));
 		engine.BloodEffects.Add(Fx("BLOOD"));
-		for (int i = 0; i <= 27; i++) engine.OtherEffects.Add(Fx("EFFECT_" + i));
 		// But 25 is the cannon a gunner carries from the crate to a mount (Simulation): it lasts until placed.
-		engine.OtherEffects[25].Effect = Skin(Prefab("CARRIED_CANNON"));
+		for (int i = 0; i <= 27; i++)
+			engine.OtherEffects.Add(i == 25 ? new Effects { Effect = Skin(Prefab("CARRIED_CANNON")) } : Fx("EFFECT_" + i));
 		Effects guts = Fx("GUTS");
 		Add<Rigidbody>(guts.Effect);
 		Add<IfAboveThenSlow>(guts.Effect);

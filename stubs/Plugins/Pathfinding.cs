@@ -115,13 +115,17 @@ namespace Pathfinding
             return previous;
         }
 
-        // The walkable cell nearest p among cells (all walkable cells when null).
+        // The walkable cell nearest p among cells (when null, among the ladders and the cells on blocks).
         (int x, int y)? Nearest(Vector3 p, IEnumerable<(int x, int y)> cells)
         {
-            List<(int x, int y)> all = new List<(int x, int y)>(ladders);
-            foreach ((int x, int y) b in blocks) all.Add((b.x, b.y + 1));
+            if (cells == null)
+            {
+                List<(int x, int y)> all = new List<(int x, int y)>(ladders);
+                foreach ((int x, int y) b in blocks) all.Add((b.x, b.y + 1));
+                cells = all;
+            }
             (int x, int y)? best = null;
-            foreach ((int x, int y) c in cells ?? all)
+            foreach ((int x, int y) c in cells)
                 if (Walkable(c) && (best == null || Vector3.Distance(Position(c), p) < Vector3.Distance(Position(best.Value), p))) best = c;
             return best;
         }
