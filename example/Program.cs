@@ -2,7 +2,6 @@
 // frames of 0.02 s and turns typed commands into the input a player would give (see README).
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -13,8 +12,6 @@ public class Host
 
 	public Host()
 	{
-		// Numbers in saves and tile names are written with '.' decimals, whatever the machine's culture.
-		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		// A new host starts afresh, as a new run of the game would.
 		StandIn.UnloadAll();
 		StandIn.Restart();

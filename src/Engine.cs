@@ -759,7 +759,7 @@ public class Engine : MonoBehaviour
         }
         else
         {
-            ob.renderer.material = new Material(TileMaterialNonBlock);
+            ob.renderer.material = new Material(TileMaterial);
         }
 
         ob.renderer.material.name = _tile_index.ToString();

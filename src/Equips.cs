@@ -109,11 +109,11 @@ public class Equips {
             // Picks one of the template's texture variants at random.
             itemnew.SKIN = Engine.instance.Equips.Weapons[value].textures[UnityEngine.Random.Range(0, Engine.instance.Equips.Weapons[value].textures.Length)];
             itemnew.WEAPON_NAME = Engine.instance.Equips.Weapons[value].TAG;
-            itemnew.DELAY = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].DELAY[0], Engine.instance.Equips.Weapons[value].DELAY[0]);
-            itemnew.DAMAGE = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].DAMAGE[0], Engine.instance.Equips.Weapons[value].DAMAGE[0]);
-            itemnew.KNOK = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].KNOK[0], Engine.instance.Equips.Weapons[value].KNOK[0]);
+            itemnew.DELAY = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].DELAY[0], Engine.instance.Equips.Weapons[value].DELAY[1]);
+            itemnew.DAMAGE = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].DAMAGE[0], Engine.instance.Equips.Weapons[value].DAMAGE[1]);
+            itemnew.KNOK = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].KNOK[0], Engine.instance.Equips.Weapons[value].KNOK[1]);
             itemnew.DELAY_DAMAGE = Engine.instance.Equips.Weapons[value].DELAY_DAMAGE;
-            itemnew.RANGE = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].RANGE[0], Engine.instance.Equips.Weapons[value].RANGE[0]);
+            itemnew.RANGE = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].RANGE[0], Engine.instance.Equips.Weapons[value].RANGE[1]);
         }
         else
         {
@@ -142,12 +142,12 @@ public class Equips {
 
             itemnew.SKIN = Engine.instance.Equips.RangedWeapons[value].textures[UnityEngine.Random.Range(0, Engine.instance.Equips.RangedWeapons[value].textures.Length)];
             itemnew.WEAPON_NAME = Engine.instance.Equips.RangedWeapons[value].TAG;
-            itemnew.DELAY = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].DELAY[0], Engine.instance.Equips.RangedWeapons[value].DELAY[0]);
-            itemnew.DAMAGE = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].DAMAGE[0], Engine.instance.Equips.RangedWeapons[value].DAMAGE[0]);
-            itemnew.KNOK = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].KNOK[0], Engine.instance.Equips.RangedWeapons[value].KNOK[0]);
+            itemnew.DELAY = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].DELAY[0], Engine.instance.Equips.RangedWeapons[value].DELAY[1]);
+            itemnew.DAMAGE = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].DAMAGE[0], Engine.instance.Equips.RangedWeapons[value].DAMAGE[1]);
+            itemnew.KNOK = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].KNOK[0], Engine.instance.Equips.RangedWeapons[value].KNOK[1]);
             itemnew.DELAY_DAMAGE = Engine.instance.Equips.RangedWeapons[value].DELAY_DAMAGE;
-            itemnew.RANGE = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].RANGE[0], Engine.instance.Equips.RangedWeapons[value].RANGE[0]);
-            itemnew.ammo_max = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].AMMO[0], Engine.instance.Equips.RangedWeapons[value].AMMO[0]);
+            itemnew.RANGE = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].RANGE[0], Engine.instance.Equips.RangedWeapons[value].RANGE[1]);
+            itemnew.ammo_max = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].AMMO[0], Engine.instance.Equips.RangedWeapons[value].AMMO[1]);
             // Integer Range excludes the upper bound, so starting ammo is from 0 to ammo_max - 1.
             // Example: ammo_max 6 gives 0..5.
             itemnew.ammo = UnityEngine.Random.Range(0, itemnew.ammo_max);

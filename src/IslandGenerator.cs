@@ -83,6 +83,9 @@ public class IslandGenerator : MonoBehaviour
 	
 	void Start ()
 	{
+		// Records and saves write and read numbers with '.' decimals whatever the machine's
+		// culture: a ',' decimal would split a record's comma-separated fields.
+		System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 		// Integer Range excludes the upper bound, so this yields only 1 or 2.
 		MENU_STYLE = UnityEngine.Random.Range(1,3);
 		// Restores normal speed in case the previous scene left time paused.
@@ -197,7 +200,8 @@ public class IslandGenerator : MonoBehaviour
 
 						// Removes the matching live chest object. It is matched by name and the
 						// same 1.5 unit window, because the record holds no reference to the
-						// object.
+						// object. It is untagged too, so the tag search below does not pay it
+						// again before the deferred Destroy.
 						for(int b = 0; b < LoadedTiles.size; b++)
 						{
 							if(LoadedTiles[b].name .Contains("CHEST"))
@@ -206,6 +210,7 @@ public class IslandGenerator : MonoBehaviour
 								{
 									if(Mathf.Abs(pos.y - LoadedTiles[b].transform.position.y) < 1.5f)
 									{
+										LoadedTiles[b].tag = "Untagged";
 										GameObject.Destroy(LoadedTiles[b]);
 										LoadedTiles.RemoveAt(b);
 									}
@@ -486,6 +491,7 @@ public class IslandGenerator : MonoBehaviour
 			{
 				GameObject.Destroy(Engine.instance.DroppedItems[a]);
 				Engine.instance.DroppedItems.RemoveAt(a);
+				Engine.instance.DroppedItemsCD.RemoveAt(a);
 				a--;
 			}
 		}
@@ -521,7 +527,7 @@ public class IslandGenerator : MonoBehaviour
 		{
 			// Keeps team 0 (the ship's own crew) and anyone shackled. All other characters belong
 			// to the island being left and are removed with it.
-			if(Engine.instance.OurShipDATA.Crew[a].STATS.TEAM != 0 && Engine.instance.OurShipDATA.Crew[a].STATS.shacklepos == Vector3.zero  && Engine.instance.OurShipDATA.Crew[a].prefab.transform.parent != Engine.instance.OurShipDATA) // Removed for parrot chests
+			if(Engine.instance.OurShipDATA.Crew[a].STATS.TEAM != 0 && Engine.instance.OurShipDATA.Crew[a].STATS.shacklepos == Vector3.zero  && Engine.instance.OurShipDATA.Crew[a].prefab.transform.parent != Engine.instance.OurShipDATA.transform) // Removed for parrot chests
 			{
 				GameObject.Destroy(Engine.instance.OurShipDATA.Crew[a].prefab);
 				GameObject.Destroy(Engine.instance.OurShipDATA.Crew[a].emblem);
@@ -539,7 +545,7 @@ public class IslandGenerator : MonoBehaviour
 			// Remove village & hideout lights (enchantment!)
 			Light2D sunlight = Simulation.instance.SunLight;
 			// Takes the village layer out of the sun's shadow mask on arrival at an island.
-			sunlight.ShadowLayer -= (LayerMask) Engine.instance.villagelayermask;
+			sunlight.ShadowLayer = sunlight.ShadowLayer & ~(int)Engine.instance.villagelayermask;
 			// Builds only if the simulation is already at x,y (see the guard in
 			// GenerateIslandMemory).
 			instance.GenerateIslandMemory(x,y);
@@ -1219,6 +1225,7 @@ public class IslandGenerator : MonoBehaviour
 				#region TAVERN_HOUSE
 				else if(randomhouse == 9 && !RawIslandData[_index][6].Contains("tavern") || ac == 1)
 				{
+					randomhouse = 9; // the second pass builds a tavern whatever house was rolled
 					RawIslandData[_index][6] +=",tavern";
 					island = Instantiate(IslandTile[village].Prefab[randomhouse]) as GameObject;
 					island.transform.parent = gameObject.transform;
@@ -1562,7 +1569,7 @@ public class IslandGenerator : MonoBehaviour
 		string[] Entries = RawIslandData[index][3].Split (new char[] {'?'}, StringSplitOptions.RemoveEmptyEntries);
 		for(int h = 0; h < Entries.Length; h++)
 		{
-			if(!Entries[h].Contains(_name))
+			if(!Entries[h].StartsWith(_name + "&"))
 			{
 				FinalNew += Entries[h] + "?";
 			}

@@ -78,7 +78,7 @@ public class PauseMenu : MonoBehaviour {
         instance = this;
         // Parking the radial overlay at a far-off position is how this class marks it as hidden.
         // UpdateSelectPirate tests for that by measuring the distance to (10000,10000,10000).
-        Engine.instance.RadialOverlay.transform.position = new Vector3(10000, 10000, 1000);
+        Engine.instance.RadialOverlay.transform.position = new Vector3(10000, 10000, 10000);
     }
 
     internal List<GameObject> objs = new List<GameObject>();

@@ -306,7 +306,7 @@ public class Pirate
 					
 				}
 				
-				if(path != null)
+				if(path != null && path.vectorPath.Count > currentWaypoint)
 				{
 					Vector3 jpp = path.vectorPath[currentWaypoint];
 					// Within 0.85 s of the waypoint timeout and still off the waypoint in x, the

@@ -152,9 +152,9 @@ public class RadialController : MonoBehaviour
             if (i != Engine.instance.selected_pirate && Engine.instance.OurShipDATA.Crew[i].STATS.TEAM == 0 && Engine.instance.OurShipDATA.Crew[i].STATS.AI_GRAPPLE == 1)
             {
                 Vector3 center = new Vector3(Engine.instance.OurShipDATA.Crew[i].prefab.transform.position.x, Engine.instance.OurShipDATA.Crew[i].prefab.transform.position.y, PauseMenu.instance.initial_radial.z);
-                // The distance is taken in full 3D from initial_radial, so a depth difference also
-                // counts against shout_distance.
-                if (Vector3.Distance(Engine.instance.OurShipDATA.Crew[i].prefab.transform.position, PauseMenu.instance.initial_radial) < shout_distance)
+                // The distance is taken at initial_radial's depth, so only x and y count against
+                // shout_distance.
+                if (Vector3.Distance(center, PauseMenu.instance.initial_radial) < shout_distance)
                 {
                     StartCoroutine(GrappleInitiator(i));
                 }
@@ -324,17 +324,15 @@ public class RadialController : MonoBehaviour
                                 Engine.instance.OurShipDATA.Crew[sel].GOTO(ship_center);
                                 Engine.instance.OurShipDATA.Crew[sel].goingto = ship_center;
                                 Engine.instance.OurShipDATA.Crew[sel].GRAPPLESHOOTLOCATION = ship_center;
+
+                                Engine.instance.OurShipDATA.Crew[sel].GrappleToIsland = Time.time + 60;
+                                Engine.instance.OurShipDATA.Crew[sel].pathdelay = Time.time + 6;
+                                Engine.instance.OurShipDATA.Crew[sel].Talk(Engine.instance.LIBRARY.AgreeMessages[Random.Range(0, Engine.instance.LIBRARY.AgreeMessages.Count)], 15f, 30f);
                                 break;
                             }
 
                         }
                     }
-
-                    // These timers and the agree line are set even when no reachable point was
-                    // found.
-                    Engine.instance.OurShipDATA.Crew[sel].GrappleToIsland = Time.time + 60;
-                    Engine.instance.OurShipDATA.Crew[sel].pathdelay = Time.time + 6;
-                    Engine.instance.OurShipDATA.Crew[sel].Talk(Engine.instance.LIBRARY.AgreeMessages[Random.Range(0, Engine.instance.LIBRARY.AgreeMessages.Count)], 15f, 30f);
                 }
             }//ship destination 
             else if (Physics.Raycast(Engine.instance.OurShipDATA.Crew[sel].prefab.transform.position + new Vector3(0, 100, 0), -Vector3.up, out hit, 200f, (int)Engine.instance.blocklayermask))

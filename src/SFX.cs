@@ -72,11 +72,10 @@ public class SFX : MonoBehaviour
         for (int i = 0; i < sources.Count; i++)
         {
 
-            // Only the first source holding a clip with this name is checked, even if another copy
-            // is playing.
-            if (sources[i].clip.name == _name)
+            // Any source playing a clip with this name counts.
+            if (sources[i].clip.name == _name && sources[i].isPlaying)
             {
-                return sources[i].isPlaying;
+                return true;
             }
         }
 
@@ -149,17 +148,17 @@ public class SFX : MonoBehaviour
 
     IEnumerator FadeOut( AudioSource sourc)
     {
-        
+        // The rename to "-" comes first, so Update does not raise the volume of a looping source
+        // again while it fades.
+        sourc.name = "-";
 
         while (sourc.volume > 0)
         {
-            // Steps down 0.01 every 0.01 s, so a volume of 1 takes about 100 steps; the rename to
-            // "-" keeps Update from raising the volume of looping sources again.
+            // Steps down 0.01 every 0.01 s, so a volume of 1 takes about 100 steps.
             sourc.volume -= 0.01f;
 
             yield return new WaitForSeconds(0.01f);
         }
-        sourc.name = "-";
         sourc.Stop();
     }
     IEnumerator FadeTo(AudioSource sourc, float val)

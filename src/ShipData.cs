@@ -322,9 +322,7 @@ public class ShipData : MonoBehaviour
 		prev_stat = (int)(1 + Mathf.Ceil(base_stat/50) + ((pi.STATS.AGE-1) * ((2 * base_stat + (pi.STATS.AGE-1))/3f) )/ 99);
 		pi.STATS.AGI += new_stat - prev_stat;
 		
-		// This reads the current LUCK, not BASE_LUCK as the other five stats do, so the base grows
-		// as LUCK grows.
-		base_stat = (int)pi.STATS.LUCK;
+		base_stat = (int)pi.STATS.BASE_LUCK;
 		new_stat = (int)(1 + Mathf.Ceil(base_stat/50) + (pi.STATS.AGE * ((2 * base_stat + pi.STATS.AGE)/3f) )/ 99);
 		prev_stat = (int)(1 + Mathf.Ceil(base_stat/50) + ((pi.STATS.AGE-1) * ((2 * base_stat + (pi.STATS.AGE-1))/3f) )/ 99);
 		pi.STATS.LUCK += new_stat - prev_stat;
@@ -1384,6 +1382,7 @@ public class ShipData : MonoBehaviour
 		{
 			if(!Pathfinding.PathUtilities.IsPathPossible(node.node, select.node))
 			{
+				return false;
 			}
 		}
 		
@@ -1391,7 +1390,7 @@ public class ShipData : MonoBehaviour
 		{
 		}
 		
-		// Only the destination's walkability decides the result. The checks above have no effect.
+		// A known disconnection or an unwalkable destination rules the trip out.
 		if(!AstarPath.active.GetNearest(po2).node.walkable)
 		{
 			return false;
@@ -1718,12 +1717,13 @@ public class ShipData : MonoBehaviour
 			Engine.instance.ShakeMainCamera(new Vector3(1f, 0f, 0f));
 			SFX.instance.PlaySound2("explosion", false, Vector3.zero, UnityEngine.Random.Range(0.6f, 1.2f));
 			
-			// Passive 12 explodes on death, hurting everything within range 3. This may recurse
-			// into TakeDamage for nearby crew.
+			// Passive 12 explodes on death, hurting everything else within range 3 (the victim's
+			// own death is its caller's). This may recurse into TakeDamage for nearby crew.
 			GameObject ob = Instantiate(Engine.instance.Cannons[1]) as GameObject;
 			ob.transform.position = victim.prefab.transform.position;
 			
-			DamageHull(ob, 3f, UnityEngine.Random.Range(6, 10));
+			DamageHull(ob, 3f, UnityEngine.Random.Range(6, 10), victim);
+			UnityEngine.Object.Destroy(ob);
 		}
 	}
 	
@@ -1811,7 +1811,8 @@ public class ShipData : MonoBehaviour
 		ClosePirateMenu(victim);
 		
 		// The victim is removed before any physics changes. Callers looping over Crew by index
-		// must step back one slot.
+		// must step back one slot, and so does a selection listed after the victim.
+		for(int i = 0; i < Engine.instance.selected_pirate; i++) if(Crew[i] == victim) { Engine.instance.selected_pirate--; break; }
 		Crew.Remove(victim);
 		
 		
@@ -2020,6 +2021,7 @@ public class ShipData : MonoBehaviour
 		
 		ClosePirateMenu(victim);
 		
+		for(int i = 0; i < Engine.instance.selected_pirate; i++) if(Crew[i] == victim) { Engine.instance.selected_pirate--; break; }
 		Crew.Remove(victim);
 		
 		
@@ -2208,7 +2210,7 @@ public class ShipData : MonoBehaviour
 		}
 	}
 	
-	internal void DamageHull(GameObject _cannon, float range, int damage)
+	internal void DamageHull(GameObject _cannon, float range, int damage, Pirate spared = null)
 	{
 		bool anyy = false;
 		DamageHullInternal(ShipItems, _cannon, range, damage);
@@ -2223,12 +2225,13 @@ public class ShipData : MonoBehaviour
 			
 			int dmg = damage;
 			
-			if(ff < range)
+			if(ff < range && Crew[i] != spared)
 			{
 				bool kill = false;
-				// A hit this large will kill, and KillPirate removes the member from Crew. The
-				// index is stepped back afterwards so the pirate that shifts into slot i is not
-				// skipped.
+				// A hit this large may kill, and KillPirate removes the member from Crew. The
+				// index is stepped back afterwards, if it was removed, so the pirate that shifts
+				// into slot i is not skipped.
+				Pirate hit = Crew[i];
 				if(Crew[i].STATS.LIFE <= dmg)
 				{
 					Crew[i].prefab.rigidbody.AddForce(new Vector3(UnityEngine.Random.Range(-1f, 1f), 
@@ -2260,7 +2263,7 @@ public class ShipData : MonoBehaviour
 				//Asures the next might die too
 				TakeDamage(Crew[i], dmg);
 				
-				if(kill)
+				if(kill && (Crew.size <= i || Crew[i] != hit))
 				{
 					i--;
 				}

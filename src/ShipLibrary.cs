@@ -23,9 +23,8 @@ public class ShipLibrary : MonoBehaviour {
 	/// </summary>
 	internal void CreateShip(int special_index) {
 		Light2D l = Simulation.instance.SunLight;
-		// Adds the village mask to the shadow layer on every call, so repeated calls keep adding
-		// it again.
-		l.ShadowLayer = l.ShadowLayer + (int)Engine.instance.villagelayermask;
+		// Sets the village bits in the shadow layer; a repeated call leaves them set.
+		l.ShadowLayer = l.ShadowLayer | (int)Engine.instance.villagelayermask;
 		for(int i = 0; i < ITEMS.Count; i++) {
 			if(ITEMS[i] != null) {
 				if(ITEMS[i].gameObject != null) {

@@ -502,7 +502,7 @@ public class Simulation : MonoBehaviour
                                         pi.STATS.TEAM = 2;
                                         pi.STATS.MORALE = 0f;
                                         pi.SetGroup(1);
-                                        pi.Talk(Engine.instance.LIBRARY.NegativeMessages[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.CombatMessages.Count)], 15f, 30f);
+                                        pi.Talk(Engine.instance.LIBRARY.NegativeMessages[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.NegativeMessages.Count)], 15f, 30f);
                                     }
                                     else if (pi.STATS.MORALE > pi.STATS.MORALE_MAX)
                                     {
@@ -1156,7 +1156,7 @@ public class Simulation : MonoBehaviour
             }
             else if (pi.STATS.TalkDelay - 5f < Time.time)
             {
-                pi.Talk(Engine.instance.LIBRARY.NegativeMessages[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.AgreeMessages.Count)], 15f, 30f);
+                pi.Talk(Engine.instance.LIBRARY.NegativeMessages[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.NegativeMessages.Count)], 15f, 30f);
             }
         }
     }
@@ -1439,10 +1439,10 @@ public class Simulation : MonoBehaviour
                             }
                         }
                     }
-                }
-                else if (pi.STATS.TalkDelay - 5f < Time.time)
-                {
-                    pi.Talk(Engine.instance.LIBRARY.NegativeMessages[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.AgreeMessages.Count)], 15f, 30f);
+                    else if (pi.STATS.TalkDelay - 5f < Time.time)
+                    {
+                        pi.Talk(Engine.instance.LIBRARY.NegativeMessages[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.NegativeMessages.Count)], 15f, 30f);
+                    }
                 }
             }
         }
@@ -1618,7 +1618,7 @@ public class Simulation : MonoBehaviour
             {
                 if (!Engine.instance.HasWebsNear(pos + new Vector3(0f, (float)(-rnd), 0f)))
                 {
-                    if (!Engine.instance.OurShipDATA.PiratesNear(new Vector3(0f, (float)(-rnd), 0f), 6f, 1f))
+                    if (!Engine.instance.OurShipDATA.PiratesNear(pos + new Vector3(0f, (float)(-rnd), 0f), 6f, 1f))
                     {
                         var emp = Engine.instance.GetPostionOfWall(pos + new Vector3(0f, (float)(-rnd), 0f));
                         if (emp != Vector3.zero)

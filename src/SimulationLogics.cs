@@ -64,7 +64,7 @@ public class SimulationLogics
 				Item item = new Item();
 				item.index = index;
 				item.category = "passive";
-				item.amount = 1;
+				item.amount = amount;
 				Engine.instance.OurShipDATA.ITEMS.Add(item);
 			}
 		}

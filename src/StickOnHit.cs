@@ -10,6 +10,8 @@ public class StickOnHit : MonoBehaviour
     private Quaternion rot;
     void OnCollisionEnter(Collision collision)
     {
+        // A second contact before the deferred Destroy keeps it on the first object hit.
+        if (sticked) return;
         sticked = true;
         // Parenting to the hit collider makes the projectile move with the target.
         transform.parent = collision.collider.transform;

@@ -545,9 +545,9 @@ public class StoryWriter : MonoBehaviour
 					}
 					else if(_evenID == 5){
 						// For event 5, the theft is taken from the gold as soon as the event is
-						// picked, and only if the ship can afford it.
+						// picked, and only if the ship can afford it and it is not the last event.
 						EVENT_DATA = UnityEngine.Random.Range(200,800);
-						if(Engine.instance.OurShipDATA.GOLD >= EVENT_DATA){
+						if(Engine.instance.OurShipDATA.GOLD >= EVENT_DATA && old_event != _evenID){
 							Engine.instance.OurShipDATA.GOLD -= EVENT_DATA;
 						}else{
 							_evenID = -1;

@@ -180,13 +180,13 @@ public class TextLibrary : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Splits each asset on '\n' only, so with "\r\n" line endings every entry keeps a trailing
-	/// '\r'. A line holding just "\r" is longer than zero and is still added.
+	/// Splits each asset on '\n' and '\r', so "\r\n" line endings leave empty pieces, which are
+	/// skipped.
 	/// </summary>
 	void LoadNames()
 	{
 		string part = Prefab_FirstNames.text;
-		string[] _split =  part.Split(new Char [] {'\n'});
+		string[] _split =  part.Split(new Char [] {'\n', '\r'});
 		
 		for(int i=0; i < _split.Length; i++)
 		{
@@ -200,7 +200,7 @@ public class TextLibrary : MonoBehaviour
 		
 		
 		part = Prefab_SurrNames.text;
-		_split =  part.Split(new Char [] {'\n'});
+		_split =  part.Split(new Char [] {'\n', '\r'});
 		
 		for(int i=0; i < _split.Length; i++)
 		{
@@ -213,7 +213,7 @@ public class TextLibrary : MonoBehaviour
 		
 		
 		part = Prefab_TownsNames.text;
-		_split =  part.Split(new Char [] {'\n'});
+		_split =  part.Split(new Char [] {'\n', '\r'});
 		
 		for(int i=0; i < _split.Length; i++)
 		{
@@ -225,7 +225,7 @@ public class TextLibrary : MonoBehaviour
 		
 		
 		part = Prefab_CrewNames.text;
-		_split =  part.Split(new Char [] {'\n'});
+		_split =  part.Split(new Char [] {'\n', '\r'});
 		
 		for(int i=0; i < _split.Length; i++)
 		{

@@ -600,7 +600,7 @@ public class UICommands : MonoBehaviour
 		{     
             IslandGenerator.instance.OpenChest(Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].prefab.transform.position);
 		}
-		else if (caller.name == "sail" && sail_delay < Time.time && !STATE.instance.story.writing && ShipLibrary.instance.SHIP_ENCOUNTER_ID == -1 && Simulation.instance.SAILING == 0)
+		else if (caller.name == "sail" && sail_delay < Time.time && !STATE.instance.story.writing && ShipLibrary.instance.SHIP_ENCOUNTER_ID == -1)
 		{
            
             // A 2 second cooldown is set even when the raycast misses, so repeated clicks are
