@@ -2,6 +2,7 @@
 // sounds, credits and quit, the clock and sky.
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
@@ -39,6 +40,33 @@ public class FlowTests : Play
 		Assert.Contains("Story/Panel/Answers/2: Close", told);
 		Assert.DoesNotContain("Story/Panel", Run("click Answers/2\nwait 4\nshow"));
 		Assert.False(STATE.instance.story.writing);
+	}
+
+	// Right after a theft event the next crew event is picked again; when the pick lands on the theft
+	// once more it is turned down as a repeat, and no gold goes with it. Bill, a thief, is the only
+	// hand; the pick is made as PirateStory(-1) makes it, with StoryWriter's memory of the last event
+	// set to the theft (5) each time.
+	[Fact]
+	public void ATheftPickedAgainAsARepeatTakesNoGold()
+	{
+		Run(NewGame);
+		ShipData ship = Engine.instance.OurShipDATA;
+		Stats bill = ship.AddCrew("Bill Bones", 0, 0, ship.ShipCenter(), true).STATS;
+		bill.ABILITY1 = bill.ABILITY2 = "Thief";
+		ship.GOLD = 10000;
+		StoryWriter story = STATE.instance.story;
+		for (int i = 0; i < 30; i++)
+		{
+			Set(story, "old_event", 5);
+			Set(story, "EVENT_ID", -1);
+			story.PirateStoryLogic(false, 0);
+			Assert.Equal(10000, ship.GOLD);
+		}
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
 	}
 
 	[Fact]
@@ -86,6 +114,10 @@ public class FlowTests : Play
 		Assert.Equal(0.25f, PlayerPrefs.GetFloat("options_music"));
 		Assert.Equal(0.5f, PlayerPrefs.GetFloat("options_sfx"));
 		Assert.Equal(0.25f, SFX.instance.sources.Find(s => s.clip.name == "adventure").volume, 3);
+		// Stopped in the menu, the music fades out for good: the menu's upkeep of the music volume
+		// leaves a fading loop alone.
+		SFX.instance.StopClip("adventure");
+		Assert.DoesNotContain("sound: adventure", Run("wait 2\nshow"));
 
 		Run(NewGame);
 		string island = IslandGenerator.instance.RawIslandData[IslandGenerator.instance.index][2];

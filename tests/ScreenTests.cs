@@ -27,6 +27,7 @@ public class ScreenTests : Play
 		ShopSystem.instance.OpenShop("weapon_shop<1");
 		Run("click wep_1");
 		int sabre = Ship.ITEMS[Ship.ITEMS.size - 1].index, old = Ship.Crew[cap].STATS.EQUIP1;
+		Assert.True(AboveTheMinimum(Engine.instance.Equips.ITEMS[sabre], Engine.instance.Equips.Weapons[1]));
 		Stats stats = Ship.Crew[hand].STATS;
 		stats.MORALE = 10;
 		int gold = Ship.GOLD, salary = (int)stats.SALARY;
@@ -61,6 +62,12 @@ public class ScreenTests : Play
 		Assert.Equal(gold - 2 * price, Ship.GOLD);
 		int[] bought = Enumerable.Range(0, Ship.ITEMS.size).Where(i => Ship.ITEMS[i].category == "r wep").Select(i => Ship.ITEMS[i].index).ToArray();
 		Assert.Equal(2, bought.Length);
+		// Each dagger rolls its own stats between the template's bounds.
+		PirateEquip[] daggers = bought.Select(i => Engine.instance.Equips.ITEMS[i]).ToArray();
+		WeaponTemplate dagger = Engine.instance.Equips.RangedWeapons[1];
+		Assert.All(daggers, d => Assert.True(AboveTheMinimum(d, dagger)));
+		Assert.NotEqual(daggers[0].DAMAGE, daggers[1].DAMAGE);
+		Assert.Contains(daggers, d => d.ammo_max > dagger.AMMO[0]);
 
 		Run("key Space\nwait 1\nclick PIRATE CREW\nclick POINT/" + cap + "/eq2/" + cap + "_2\nclick ITEM_POINTER/" + bought[0] + "/equip");
 		Assert.Equal(bought[0], Ship.Crew[cap].STATS.EQUIP2);
@@ -69,6 +76,12 @@ public class ScreenTests : Play
 		Assert.Equal(bought[1], Ship.Crew[cap].STATS.EQUIP2);
 		Assert.Equal(new[] { bought[0] }, Enumerable.Range(0, Ship.ITEMS.size).Where(i => Ship.ITEMS[i].category == "r wep").Select(i => Ship.ITEMS[i].index));
 		Assert.Contains("CharSheet/Equip2: Throwing Dagger", Run("click PIRATE CREW\nkey Space\nwait 0.1\nshow"));
+	}
+
+	// A generated weapon's delay, damage, knock-back and range, each above the template's minimum.
+	static bool AboveTheMinimum(PirateEquip w, WeaponTemplate t)
+	{
+		return w.DELAY > t.DELAY[0] && w.DAMAGE > t.DAMAGE[0] && w.KNOK > t.KNOK[0] && w.RANGE > t.RANGE[0];
 	}
 
 	[Fact]
