@@ -1,6 +1,7 @@
 // Crew needs and station jobs (Simulation.InnerSimulator and the Simulation_* jobs) on a deck built
 // by the game's own ship-building call, with crew spawned as the game spawns them.
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -168,12 +169,78 @@ public class CrewTests : Play
 		NewGameWithDeck();
 		Pirate pi = Hire(7, -20);
 		int crew = Ship.SIM_LOGIC.GetCrewSize();
+		OneRefusalLine();
 		pi.STATS.MORALE = 1;
 		Run("wait 0.5");
 		Assert.True(pi.STATS.MORALE < 1 && pi.STATS.TEAM == 0, "morale falls");
 		Assert.True(Until(() => pi.STATS.TEAM == 2, 3), "mutiny below zero morale");
+		Assert.Contains("HELL no!", Run("show"));
 		Assert.Equal(1, pi.STATS.GROUP);
 		Assert.Equal(crew - 1, Ship.SIM_LOGIC.GetCrewSize());
+	}
+
+	// A library of other lengths than the host's: one refusal line (NegativeMessages), "HELL no!",
+	// and a hundred battle cries and agreements (CombatMessages, AgreeMessages).
+	static void OneRefusalLine()
+	{
+		TextLibrary library = Engine.instance.LIBRARY;
+		library.NegativeMessages.RemoveRange(1, library.NegativeMessages.Count - 1);
+		while (library.CombatMessages.Count < 100) library.CombatMessages.Add("Arr!");
+		while (library.AgreeMessages.Count < 100) library.AgreeMessages.Add("Aye!");
+	}
+
+	// A cook by a fish and a landlubber by a mess, both below a fifth of their morale, refuse aloud.
+	[Fact]
+	public void LowMoraleCookAndCleanerRefuseWork()
+	{
+		NewGameWithDeck();
+		OneRefusalLine();
+		ShipItemData fish = Place(20, -23);
+		Engine.instance.ConstructTile(new Vector3(-19, -6.1f, Engine.instance.Tiles[54].LAYER), 54, false, false); // a mess
+		Pirate cook = Hire(3, -22), cleaner = Hire(6, -18);
+		cook.STATS.MORALE = cleaner.STATS.MORALE = 10;
+		cook.STATS.TalkDelay = cleaner.STATS.TalkDelay = 0; // past a new hire's first silence
+		TextWriter stderr = Console.Error;
+		StringWriter errors = new StringWriter();
+		Console.SetError(errors);
+		try { Run("wait 1"); }
+		finally { Console.SetError(stderr); }
+		Assert.DoesNotContain("ArgumentOutOfRangeException", errors.ToString());
+		Assert.Equal(0, fish.FOOD);
+		Assert.Equal(1, Simulation.instance.CRAP_COUNT);
+		string shown = Run("show");
+		Assert.Equal(2, shown.Split("HELL no!").Length - 1);
+	}
+
+	// On the hour a cobweb grows on a back wall 1 or 2 below a block, but not where a pirate stands:
+	// a block with back walls under it at y -6 and -7 at x -18 (the deck fills -7) and off the deck at -32.
+	[Fact]
+	public void WebsGrowOnTheHourAwayFromPirates()
+	{
+		NewGameWithDeck();
+		Pirate pi = Hire(6, -18);
+		foreach (float x in new float[] { -18, -32 })
+		{
+			Engine.instance.ConstructTile(new Vector3(x, -5, 0), 1, true, false);
+			for (int y = -7; y <= -6; y++) Engine.instance.ConstructTile(new Vector3(x, y, Engine.instance.Tiles[3].LAYER), 3, true, false);
+		}
+		Func<float, bool> web = x => Array.Exists(Ship.GetComponentsInChildren<ShipItemData>(), it => it.TILE_INDEX == 56 && Mathf.Abs(it.transform.position.x - x) < 0.5f);
+		Simulation.instance.minute = 59;
+		pi.prefab.transform.position = new Vector3(-18, -6, -2);
+		Run("wait 0.5");
+		Assert.True(web(-32), "a web on the free wall");
+		Assert.False(web(-18), "no web beside the pirate");
+	}
+
+	// Passive items the ship gains several at once are all kept.
+	[Fact]
+	public void PassiveItemsAddedSeveralAtOnceAreKept()
+	{
+		Run(NewGame);
+		Ship.SIM_LOGIC.SetPassiveItemAmount(13, 3);
+		Assert.Equal(3, Ship.SIM_LOGIC.GetPassiveItemAmount(13));
+		Ship.SIM_LOGIC.SetPassiveItemAmount(13, 2);
+		Assert.Equal(5, Ship.SIM_LOGIC.GetPassiveItemAmount(13));
 	}
 
 	[Fact]
