@@ -142,8 +142,15 @@ public class IslandTests : Play
 		for (int i = 0; i < Ship.Crew.size; i++) if (Ship.Crew[i].STATS.TEAM == 2) Ship.Crew[i].STATS.TEAM = 1;
 		Land(chest.transform.position.x);
 
+		// A moment at the chest, then the order.
+		Run("wait 3");
 		Vector3 at = Captain.prefab.transform.position;
-		Run("mouse MainCamera " + at.x + " " + at.y + "\npress 1\nrelease 1\nclick MAIN/ORDERS\nclick ORDERS/CHEST\nwait 3");
+		int dropped = Engine.instance.DroppedItems.Count;
+		Run("mouse MainCamera " + at.x + " " + at.y + "\npress 1\nrelease 1\nclick MAIN/ORDERS\nclick ORDERS/CHEST");
+		// Paid once: one reward's 5 to 29 coins, then at most two heals and two passive items.
+		string paid = string.Concat(Engine.instance.DroppedItems.Skip(dropped).Select(o => o.name.StartsWith("Coin_") ? "c" : "p"));
+		Assert.Matches("^c{5,29}p{0,4}$", paid);
+		Run("wait 3");
 		Assert.True(Ship.GOLD > 500);
 		Assert.True(chest == null);
 		BetterList<string> record = Islands.RawIslandData[wild];
@@ -178,6 +185,53 @@ public class IslandTests : Play
 		Run("wait 3");
 		Assert.DoesNotContain(enemy, Enumerable.Range(0, ships.size).Select(i => ships[i]));
 		Assert.Equal(-1, ShipLibrary.instance.SHIP_ENCOUNTER_ID);
+	}
+
+	// The enemy ship built again, as the next encounter builds it: the sun's shadow mask holds the
+	// village bits once, no more.
+	[Fact]
+	public void AnEnemyShipBuiltAgainSetsTheVillageShadowBitsOnce()
+	{
+		NewGameOnDeck();
+		BetterList<MapShip> ships = STATE.instance.SHIPS;
+		Vector2 here = new Vector2(Simulation.instance.X, Simulation.instance.Y);
+		MapShip enemy = Enumerable.Range(0, ships.size).Select(i => ships[i]).OrderBy(s => Vector2.Distance(here, s.location)).First();
+		SailTo(enemy.location.x + "_" + enemy.location.y);
+		int shadows = Simulation.instance.SunLight.ShadowLayer;
+		Run("click Answers/2\nwait 3");
+		Assert.NotEmpty(ShipLibrary.instance.ITEMS);
+		ShipLibrary.instance.CreateShip(-1);
+		Assert.Equal(shadows | Engine.instance.villagelayermask, (int)Simulation.instance.SunLight.ShadowLayer);
+	}
+
+	// A town whose record already lists every shop (as after its first houses): each house then
+	// finds its shop there and, on the second pass, becomes a tavern, in the tavern's house.
+	[Fact]
+	public void AHouseWhoseShopTheTownHasIsATavernInTheTavernHouse()
+	{
+		NewGameOnDeck();
+		int town = Nearest("1");
+		Islands.RawIslandData[town][6] += ",weapons,tavern,food,ships,goods";
+		SailTo(Islands.RawIslandData[town][1]);
+		BetterList<string> record = Islands.RawIslandData[town];
+		string[][] tiles = Enumerable.Range(8, record.size - 8).Select(i => record[i].Split(',')).ToArray();
+		Assert.Contains(tiles, f => f[0] == "8" && f[1] == "1"); // a tavern sign
+		Assert.All(tiles.Where(f => f[0] == "5" && int.Parse(f[1]) >= 8), f => Assert.Equal("9", f[1]));
+	}
+
+	// An islander aboard (parented to our ship, as a hook climb to our deck does) sails on with
+	// us; arriving at the island leaves the sun's shadow mask without the village bits, no other change.
+	[Fact]
+	public void AnIslanderAboardSailsOnAndTheIslandClearsOnlyTheVillageShadowBits()
+	{
+		NewGameOnDeck();
+		Pirate guest = Ship.AddCrew("Gus Guest", 0, 1, new Vector3(-14, -6, -2), true);
+		guest.prefab.transform.parent = Ship.transform;
+		int shadows = Simulation.instance.SunLight.ShadowLayer;
+		SailTo(Islands.RawIslandData[Nearest("0")][1]);
+		Assert.Contains(guest, Enumerable.Range(0, Ship.Crew.size).Select(i => Ship.Crew[i]));
+		Assert.True(guest.prefab != null);
+		Assert.Equal(shadows & ~Engine.instance.villagelayermask, (int)Simulation.instance.SunLight.ShadowLayer);
 	}
 
 	[Fact]
