@@ -1794,6 +1794,8 @@ public class ShipData : MonoBehaviour
 				Engine.instance.selected_pirate = -1;
 			}
 		}
+		// A selection listed after the victim steps back with its removal.
+		for(int i = 0; i < Engine.instance.selected_pirate; i++) if(Crew[i] == victim) { Engine.instance.selected_pirate--; break; }
 	}
 	
 	public void KillPirate(Pirate victim, Pirate attacker, int parts)
@@ -1811,8 +1813,7 @@ public class ShipData : MonoBehaviour
 		ClosePirateMenu(victim);
 		
 		// The victim is removed before any physics changes. Callers looping over Crew by index
-		// must step back one slot, and so does a selection listed after the victim.
-		for(int i = 0; i < Engine.instance.selected_pirate; i++) if(Crew[i] == victim) { Engine.instance.selected_pirate--; break; }
+		// must step back one slot.
 		Crew.Remove(victim);
 		
 		
@@ -2021,7 +2022,6 @@ public class ShipData : MonoBehaviour
 		
 		ClosePirateMenu(victim);
 		
-		for(int i = 0; i < Engine.instance.selected_pirate; i++) if(Crew[i] == victim) { Engine.instance.selected_pirate--; break; }
 		Crew.Remove(victim);
 		
 		

@@ -1,5 +1,5 @@
-// Crew needs and station jobs (Simulation.InnerSimulator and the Simulation_* jobs) on a deck built
-// by the game's own ship-building call, with crew spawned as the game spawns them.
+// Crew needs, station jobs (Simulation.InnerSimulator and the Simulation_* jobs) and deaths, mostly on a
+// deck built by the game's own ship-building call, with crew spawned as the game spawns them.
 using System;
 using System.IO;
 using UnityEngine;
@@ -254,6 +254,47 @@ public class CrewTests : Play
 		starving.STATS.LIFE = 3;
 		Assert.True(Until(() => !InCrew(starving), 3), "starved to death and gone from the crew");
 		Assert.True(Until(() => wounded.STATS.LIFE == life + 2, 20), "one life a game hour");
+	}
+
+	// After a new game the islanders come before the captain in the crew list.
+	[Fact]
+	public void KillingAnIslanderListedFirstKeepsTheCaptainSelected()
+	{
+		Run(NewGame);
+		Pirate captain = Ship.Crew[Engine.instance.selected_pirate];
+		Ship.TakeDamage(Ship.Crew[0], 1000);
+		Ship.KillPirate(Ship.Crew[0]);
+		Assert.Equal(captain.name, Ship.Crew[Engine.instance.selected_pirate]?.name);
+		Assert.Contains("CharSheet/Nimi: " + captain.name, Run("wait 0.1\nshow"));
+	}
+
+	// A bomber (passive 12) dies next to a hand whose passive 1 revives him at 1 LIFE.
+	[Fact]
+	public void BomberDiesOnceAndHisBlastLeavesTheRevivedHandAlive()
+	{
+		Run(NewGame);
+		Pirate bomber = Hire(2, -20), hand = Hire(2, -19);
+		bomber.STATS.EQUIP3 = 12;
+		hand.STATS.EQUIP3 = 1;
+		hand.STATS.LIFE = 5;
+		Ship.TakeDamage(bomber, 1000);
+		Assert.Single(Engine.instance.DroppedItems, d => d == bomber.Weapon);
+		Assert.Equal(1, hand.STATS.LIFE);
+		Assert.True(InCrew(hand));
+	}
+
+	// A swimmer whose path ends where he is reaches its last waypoint and drops the path.
+	[Fact]
+	public void SwimmerDropsThePathAtItsLastWaypoint()
+	{
+		Run(NewGame);
+		Pirate swimmer = Ship.AddCrew(Engine.instance.LIBRARY.GenerateRandomName(), 0, 0, new Vector3(-20, -8, -2), true);
+		Run("wait 0.1");
+		Pathfinding.Path path = new Pathfinding.Path();
+		path.vectorPath.Add(swimmer.prefab.transform.position);
+		swimmer.OnPathComplete(path);
+		Run("wait 0.2");
+		Assert.Null(swimmer.path);
 	}
 
 	[Fact]

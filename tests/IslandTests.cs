@@ -31,6 +31,16 @@ public class IslandTests : Play
 		Run("mouse MainCamera " + at.x + " " + at.y + "\npress 1\nrelease 1\nclick MAIN/SAIL\nkey Space\nwait 35");
 	}
 
+	// Sails to the nearest enemy ship on the map, which starts its encounter.
+	MapShip SailToNearestShip()
+	{
+		BetterList<MapShip> ships = STATE.instance.SHIPS;
+		Vector2 here = new Vector2(Simulation.instance.X, Simulation.instance.Y);
+		MapShip enemy = Enumerable.Range(0, ships.size).Select(i => ships[i]).OrderBy(s => Vector2.Distance(here, s.location)).First();
+		SailTo(enemy.location.x + "_" + enemy.location.y);
+		return enemy;
+	}
+
 	// The record of the nearest island of a type (0 wild, 1 town) other than the one we are at.
 	static int Nearest(string type)
 	{
@@ -163,9 +173,7 @@ public class IslandTests : Play
 	{
 		NewGameOnDeck();
 		BetterList<MapShip> ships = STATE.instance.SHIPS;
-		Vector2 here = new Vector2(Simulation.instance.X, Simulation.instance.Y);
-		MapShip enemy = Enumerable.Range(0, ships.size).Select(i => ships[i]).OrderBy(s => Vector2.Distance(here, s.location)).First();
-		SailTo(enemy.location.x + "_" + enemy.location.y);
+		MapShip enemy = SailToNearestShip();
 		Assert.Contains("Attack Enemy!", Run("show"));
 
 		// Attack, then close the story: the ship's markers become its tiles and its crew.
@@ -193,10 +201,7 @@ public class IslandTests : Play
 	public void AnEnemyShipBuiltAgainSetsTheVillageShadowBitsOnce()
 	{
 		NewGameOnDeck();
-		BetterList<MapShip> ships = STATE.instance.SHIPS;
-		Vector2 here = new Vector2(Simulation.instance.X, Simulation.instance.Y);
-		MapShip enemy = Enumerable.Range(0, ships.size).Select(i => ships[i]).OrderBy(s => Vector2.Distance(here, s.location)).First();
-		SailTo(enemy.location.x + "_" + enemy.location.y);
+		SailToNearestShip();
 		int shadows = Simulation.instance.SunLight.ShadowLayer;
 		Run("click Answers/2\nwait 3");
 		Assert.NotEmpty(ShipLibrary.instance.ITEMS);
@@ -263,10 +268,7 @@ public class IslandTests : Play
 		for (int x = -24; x < -17; x++) Engine.instance.ConstructTile(new Vector3(x, -7, 0), 1, true, false);
 		Run("mouse MainCamera -20 -6.5\npress 0\nrelease 0\nwait 3");
 		Engine.instance.ConstructTile(new Vector3(-14, -6, 1), 2, true, false).GetComponent<ShipItemData>().CANNONS = 1;
-		BetterList<MapShip> ships = STATE.instance.SHIPS;
-		Vector2 here = new Vector2(Simulation.instance.X, Simulation.instance.Y);
-		MapShip enemy = Enumerable.Range(0, ships.size).Select(i => ships[i]).OrderBy(s => Vector2.Distance(here, s.location)).First();
-		SailTo(enemy.location.x + "_" + enemy.location.y);
+		SailToNearestShip();
 		Run("click Answers/2\nwait 3\nclick Answers/2");
 		float ours = Hull(Ship.ShipItems), theirs = Hull(ShipLibrary.instance.ITEMS), life = Team(2).Sum(p => p.STATS.LIFE);
 
