@@ -1,4 +1,4 @@
-// The world prefabs of the host's scene (issues 6 and 8): blank placeholders carrying only the
+// The world prefabs of the host's scene: blank placeholders carrying only the
 // components, named children and inspector values that the game's scripts look up on them.
 using UnityEngine;
 using System.Collections.Generic;

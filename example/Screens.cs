@@ -1,4 +1,4 @@
-// The in-game screens of the host's scene (issue 7): the pause panel and its three screens (crew
+// The in-game screens of the host's scene: the pause panel and its three screens (crew
 // cards with the equip picker, ship building, the world map), the radial orders menu and the move
 // marker. Blank placeholders carrying only the components, names and inspector values the
 // scripts read; buttons send the handler names the scripts define.

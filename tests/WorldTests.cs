@@ -1,5 +1,5 @@
-// The world of a new game: the noise map and its islands (issue 3), wildlife and fishing (issue 4),
-// the town's shops and tavern (issue 5).
+// The world of a new game: the noise map and its islands, wildlife and fishing,
+// the town's shops and tavern.
 using System.Linq;
 using UnityEngine;
 using Xunit;
