@@ -58,10 +58,10 @@ public class Equips {
     /// Adds a passive item and returns its index in ITEMS. Items are only ever appended, so earlier
     /// indices stay valid.
     /// </summary>
-    public int GeneratePassiveItem(int _in)
+    public int GeneratePassiveItem(int passive)
     {
         PirateEquip itemnew = new PirateEquip();
-        itemnew.passive = _in;
+        itemnew.passive = passive;
         ITEMS.Add(itemnew);
 
         return ITEMS.Count - 1;
@@ -70,9 +70,9 @@ public class Equips {
 
     /// <summary>
     /// Builds a melee or ranged item from the entries unlocked at or below the level given as
-    /// rarity. Returns the new ITEMS index, or -1 when no ranged weapon is unlocked.
+    /// maxLevel. Returns the new ITEMS index, or -1 when no ranged weapon is unlocked.
     /// </summary>
-    public int GenerateWeapon(bool melee, int rarity, int unit_type, int randomizer)
+    public int GenerateWeapon(bool melee, int maxLevel, int unit_type, int forcedTemplate)
     {
         PirateEquip itemnew = new PirateEquip();
 
@@ -81,7 +81,7 @@ public class Equips {
             List<int> possible_weapons = new List<int>();
             for (int i = 0; i < WeaponProgression.Count; i++)
             {
-                if (WeaponProgression[i].LV_REQUIRED <= rarity)
+                if (WeaponProgression[i].LV_REQUIRED <= maxLevel)
                 {
                     if (WeaponProgression[i].TAG == "melee")
                     {
@@ -93,34 +93,34 @@ public class Equips {
 
             // Unity's integer Random.Range excludes the upper bound, so any unlocked entry can be
             // picked. Example: 3 candidates give index 0, 1 or 2.
-            int value = possible_weapons[UnityEngine.Random.Range(0, possible_weapons.Count)];
+            int templateIndex = possible_weapons[UnityEngine.Random.Range(0, possible_weapons.Count)];
 
 
-            // A non-negative randomizer forces a specific template index and skips the level
-            // filter.
-            if (randomizer >= 0)
-                value = randomizer;
+            // A non-negative forcedTemplate replaces the random pick with that template index, which
+            // need not pass the level filter.
+            if (forcedTemplate >= 0)
+                templateIndex = forcedTemplate;
 
             // Unit types 1 and 3 always get templates 5 and 7, overriding both the random pick and
-            // randomizer.
-            if (unit_type == 1) value = 5;
-            if (unit_type == 3) value = 7;
+            // forcedTemplate.
+            if (unit_type == 1) templateIndex = 5;
+            if (unit_type == 3) templateIndex = 7;
 
             // Picks one of the template's texture variants at random.
-            itemnew.SKIN = Engine.instance.Equips.Weapons[value].textures[UnityEngine.Random.Range(0, Engine.instance.Equips.Weapons[value].textures.Length)];
-            itemnew.WEAPON_NAME = Engine.instance.Equips.Weapons[value].TAG;
-            itemnew.DELAY = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].DELAY[0], Engine.instance.Equips.Weapons[value].DELAY[1]);
-            itemnew.DAMAGE = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].DAMAGE[0], Engine.instance.Equips.Weapons[value].DAMAGE[1]);
-            itemnew.KNOK = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].KNOK[0], Engine.instance.Equips.Weapons[value].KNOK[1]);
-            itemnew.DELAY_DAMAGE = Engine.instance.Equips.Weapons[value].DELAY_DAMAGE;
-            itemnew.RANGE = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[value].RANGE[0], Engine.instance.Equips.Weapons[value].RANGE[1]);
+            itemnew.SKIN = Engine.instance.Equips.Weapons[templateIndex].textures[UnityEngine.Random.Range(0, Engine.instance.Equips.Weapons[templateIndex].textures.Length)];
+            itemnew.WEAPON_NAME = Engine.instance.Equips.Weapons[templateIndex].TAG;
+            itemnew.DELAY = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[templateIndex].DELAY[0], Engine.instance.Equips.Weapons[templateIndex].DELAY[1]);
+            itemnew.DAMAGE = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[templateIndex].DAMAGE[0], Engine.instance.Equips.Weapons[templateIndex].DAMAGE[1]);
+            itemnew.KNOK = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[templateIndex].KNOK[0], Engine.instance.Equips.Weapons[templateIndex].KNOK[1]);
+            itemnew.DELAY_DAMAGE = Engine.instance.Equips.Weapons[templateIndex].DELAY_DAMAGE;
+            itemnew.RANGE = UnityEngine.Random.Range(Engine.instance.Equips.Weapons[templateIndex].RANGE[0], Engine.instance.Equips.Weapons[templateIndex].RANGE[1]);
         }
         else
         {
             List<int> possible_weapons = new List<int>();
             for (int i = 0; i < WeaponProgression.Count; i++)
             {
-                if (WeaponProgression[i].LV_REQUIRED <= rarity)
+                if (WeaponProgression[i].LV_REQUIRED <= maxLevel)
                 {
                     if (WeaponProgression[i].TAG == "ranged")
                     {
@@ -132,22 +132,23 @@ public class Equips {
             if (possible_weapons.Count == 0)
                 return -1;
 
-            // Same selection rules as the melee branch, but indexing RangedWeapons.
-            int value = possible_weapons[UnityEngine.Random.Range(0, possible_weapons.Count)];
+            // Same random pick and forcedTemplate override as the melee branch (no unit_type override),
+            // indexing RangedWeapons.
+            int templateIndex = possible_weapons[UnityEngine.Random.Range(0, possible_weapons.Count)];
 
-            if (randomizer >= 0)
-                value = randomizer;
+            if (forcedTemplate >= 0)
+                templateIndex = forcedTemplate;
 
 
 
-            itemnew.SKIN = Engine.instance.Equips.RangedWeapons[value].textures[UnityEngine.Random.Range(0, Engine.instance.Equips.RangedWeapons[value].textures.Length)];
-            itemnew.WEAPON_NAME = Engine.instance.Equips.RangedWeapons[value].TAG;
-            itemnew.DELAY = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].DELAY[0], Engine.instance.Equips.RangedWeapons[value].DELAY[1]);
-            itemnew.DAMAGE = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].DAMAGE[0], Engine.instance.Equips.RangedWeapons[value].DAMAGE[1]);
-            itemnew.KNOK = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].KNOK[0], Engine.instance.Equips.RangedWeapons[value].KNOK[1]);
-            itemnew.DELAY_DAMAGE = Engine.instance.Equips.RangedWeapons[value].DELAY_DAMAGE;
-            itemnew.RANGE = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].RANGE[0], Engine.instance.Equips.RangedWeapons[value].RANGE[1]);
-            itemnew.ammo_max = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[value].AMMO[0], Engine.instance.Equips.RangedWeapons[value].AMMO[1]);
+            itemnew.SKIN = Engine.instance.Equips.RangedWeapons[templateIndex].textures[UnityEngine.Random.Range(0, Engine.instance.Equips.RangedWeapons[templateIndex].textures.Length)];
+            itemnew.WEAPON_NAME = Engine.instance.Equips.RangedWeapons[templateIndex].TAG;
+            itemnew.DELAY = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[templateIndex].DELAY[0], Engine.instance.Equips.RangedWeapons[templateIndex].DELAY[1]);
+            itemnew.DAMAGE = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[templateIndex].DAMAGE[0], Engine.instance.Equips.RangedWeapons[templateIndex].DAMAGE[1]);
+            itemnew.KNOK = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[templateIndex].KNOK[0], Engine.instance.Equips.RangedWeapons[templateIndex].KNOK[1]);
+            itemnew.DELAY_DAMAGE = Engine.instance.Equips.RangedWeapons[templateIndex].DELAY_DAMAGE;
+            itemnew.RANGE = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[templateIndex].RANGE[0], Engine.instance.Equips.RangedWeapons[templateIndex].RANGE[1]);
+            itemnew.ammo_max = UnityEngine.Random.Range(Engine.instance.Equips.RangedWeapons[templateIndex].AMMO[0], Engine.instance.Equips.RangedWeapons[templateIndex].AMMO[1]);
             // Integer Range excludes the upper bound, so starting ammo is from 0 to ammo_max - 1.
             // Example: ammo_max 6 gives 0..5.
             itemnew.ammo = UnityEngine.Random.Range(0, itemnew.ammo_max);

@@ -100,13 +100,13 @@ public class Grapple : MonoBehaviour
     {
         yield return new WaitForSeconds(10.05f);
         Engine.instance.Grapples.Remove(this);
-        float bab = 1;
-        while (bab > 0)
+        float alpha = 1;
+        while (alpha > 0)
         {
             yield return new WaitForSeconds(0.05f);
-            bab -= 0.025f;
-            liner.material.SetColor("_TintColor", new Color(0, 0, 0, bab));
-            tile.renderer.material.SetColor("_TintColor", new Color(1, 1, 1, bab));
+            alpha -= 0.025f;
+            liner.material.SetColor("_TintColor", new Color(0, 0, 0, alpha));
+            tile.renderer.material.SetColor("_TintColor", new Color(1, 1, 1, alpha));
         }
 
         Destroy(rope.gameObject); Destroy(rope.ropeEnd); Destroy(rope); Destroy(gameObject); Destroy(this);

@@ -11,15 +11,15 @@ public class MenuCannonSpawner : MonoBehaviour {
 
 	#region Functions
 
-	private float delau;
+	private float nextDropTime;
 
 	void Update () 
 	{
-		if(this.delau < Time.time)
+		if(this.nextDropTime < Time.time)
 		{
-			// delau starts at zero, so the first cannon drops on the first frame, then every 20
+			// nextDropTime starts at zero, so the first cannon drops on the first frame, then every 20
 			// seconds.
-			this.delau = Time.time + 20;
+			this.nextDropTime = Time.time + 20;
 			
 			// Integer Random.Range excludes the max, so any index can be picked; an empty list
 			// throws.

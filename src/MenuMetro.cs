@@ -19,11 +19,11 @@ public class MenuMetro : MonoBehaviour {
 		{
 			for(int j=0;j<20;j++)
 			{
-				GameObject _point = Instantiate(button_prefab) as GameObject;
-				_point.transform.parent = this.transform;
-				_point.transform.localScale = new Vector3(200,200,200);
+				GameObject button = Instantiate(button_prefab) as GameObject;
+				button.transform.parent = this.transform;
+				button.transform.localScale = new Vector3(200,200,200);
 				// Grid runs right and down from the pointer; i=2, j=3 sits 400 right, 600 down.
-				_point.transform.localPosition = pointer.transform.localPosition + new Vector3(i*200,-j*200);
+				button.transform.localPosition = pointer.transform.localPosition + new Vector3(i*200,-j*200);
 			}
 		}
 	}

@@ -6,15 +6,15 @@ using UnityEngine;
 /// </summary>
 public class RaycastParent : MonoBehaviour {
 
-	float del = 0;
+	float lastCheckTime = 0;
 	public bool loot = false;
 
 	void Update () 
 	{
-	    if (del < Time.time)
+	    if (lastCheckTime < Time.time)
 	    {
 		    RaycastHit hit = new RaycastHit();
-		    del = Time.time;
+		    lastCheckTime = Time.time;
 		    // Starts the ray half a unit above the pivot so a collider at the object's own base is
 		    // still hit; the block layer is checked before the village layer.
 		    if (Physics.Raycast(transform.position + new Vector3(0, 0.5f, 0), -Vector3.up, out hit, Mathf.Infinity, (int)Engine.instance.blocklayermask))

@@ -56,10 +56,10 @@ public class SFX : MonoBehaviour
         if (sources.Count >= MaxSourcesAllowed)
             return -1;
 
-        GameObject S1 = Instantiate(SoundSourceFileTemplate) as GameObject;
-        AudioSource S1S = S1.AddComponent<AudioSource>();
+        GameObject sourceObject = Instantiate(SoundSourceFileTemplate) as GameObject;
+        AudioSource source = sourceObject.AddComponent<AudioSource>();
 
-        sources.Add(S1S);
+        sources.Add(source);
 
   	    pitch.Add(1);
         vol.Add(1);
@@ -198,49 +198,49 @@ public class SFX : MonoBehaviour
 		    if (CLIP[i] != null && CLIP[i].CLIP != null)
 		    if (CLIP[i].CLIP.name == clipname)
 		    {
-				int reflection = reff();
-				if (reflection == -1)
+				int sourceIndex = reff();
+				if (sourceIndex == -1)
 					return;
-				AudioSource audio1 = sources[reflection];
+				AudioSource source = sources[sourceIndex];
 				
 			    // A zero position means non-positional: equal min and max distance of 10000 with
 			    // full spread keeps the volume flat.
 			    if (pos == Vector3.zero)
 			    {
-				    audio1.maxDistance = 10000;
-				    audio1.minDistance = 10000;
-				    audio1.spread = 1;
+				    source.maxDistance = 10000;
+				    source.minDistance = 10000;
+				    source.spread = 1;
 			    }
                 else
 			    {
-				    audio1.maxDistance = 30;
-				    audio1.minDistance = 1;
-				    audio1.spread = 0;
+				    source.maxDistance = 30;
+				    source.minDistance = 1;
+				    source.spread = 0;
 			    }
 				
 				
-				audio1.rolloffMode = AudioRolloffMode.Linear;
+				source.rolloffMode = AudioRolloffMode.Linear;
 
-				audio1.transform.position = pos;
+				source.transform.position = pos;
 
-				audio1.clip = CLIP[i].CLIP; 
-				audio1.name = audio1.clip.name;
-				audio1.loop = loop;
-				// Looping clips skip the sfx option; their volume is scaled by the music option in
-				// Update.
+				source.clip = CLIP[i].CLIP; 
+				source.name = source.clip.name;
+				source.loop = loop;
+				// Looping clips skip the sfx option; while the main menu is up, Update scales their
+				// volume by the music option.
 				if (loop)
-				    audio1.volume = CLIP[i].Volume;
+				    source.volume = CLIP[i].Volume;
 				else
-				    audio1.volume = CLIP[i].Volume * PlayerPrefs.GetFloat("options_sfx");
+				    source.volume = CLIP[i].Volume * PlayerPrefs.GetFloat("options_sfx");
 
 
-                audio1.pitch = Random.Range(0.85f, 1.15f);
+                source.pitch = Random.Range(0.85f, 1.15f);
                 // The base pitch is stored so Update can rescale it by Time.timeScale without
                 // losing it.
-                pitch[reflection] =  audio1.pitch;
-                vol[reflection] = audio1.volume;
+                pitch[sourceIndex] =  source.pitch;
+                vol[sourceIndex] = source.volume;
 
-				audio1.Play();
+				source.Play();
 			    return;
 		    }
 	    }
@@ -259,43 +259,43 @@ public class SFX : MonoBehaviour
             if (CLIP[i] != null && CLIP[i].CLIP != null)
                 if (CLIP[i].CLIP.name == clipname)
                 {
-                    int reflection = reff();
-                    if (reflection == -1)
+                    int sourceIndex = reff();
+                    if (sourceIndex == -1)
                         return;
-                    AudioSource audio1 = sources[reflection];
+                    AudioSource source = sources[sourceIndex];
 
                     if (pos == Vector3.zero)
                     {
-                        audio1.maxDistance = 10000;
-                        audio1.minDistance = 10000;
-                        audio1.spread = 1;
+                        source.maxDistance = 10000;
+                        source.minDistance = 10000;
+                        source.spread = 1;
                     }
                     else
                     {
-                        audio1.maxDistance = 30;
-                        audio1.minDistance = 1;
-                        audio1.spread = 0;
+                        source.maxDistance = 30;
+                        source.minDistance = 1;
+                        source.spread = 0;
                     }
 
 
-                    audio1.rolloffMode = AudioRolloffMode.Linear;
+                    source.rolloffMode = AudioRolloffMode.Linear;
 
-                    audio1.transform.position = pos;
+                    source.transform.position = pos;
 
-                    audio1.clip = CLIP[i].CLIP;
-                    audio1.name = audio1.clip.name;
-                    audio1.loop = loop;
+                    source.clip = CLIP[i].CLIP;
+                    source.name = source.clip.name;
+                    source.loop = loop;
                     if (loop)
-                        audio1.volume = CLIP[i].Volume;
+                        source.volume = CLIP[i].Volume;
                     else
-                        audio1.volume = CLIP[i].Volume * PlayerPrefs.GetFloat("options_sfx");
+                        source.volume = CLIP[i].Volume * PlayerPrefs.GetFloat("options_sfx");
 
 
-                    audio1.pitch = _pitch;
-                    pitch[reflection] = audio1.pitch;
-                    vol[reflection] = audio1.volume;
+                    source.pitch = _pitch;
+                    pitch[sourceIndex] = source.pitch;
+                    vol[sourceIndex] = source.volume;
 
-                    audio1.Play();
+                    source.Play();
                     return;
                 }
         }

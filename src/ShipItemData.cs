@@ -54,14 +54,14 @@ public class ShipItemData : MonoBehaviour {
 		gameObject.transform.eulerAngles += new Vector3(0, 0, UnityEngine.Random.Range(0, 360));
 		// Target size is captured before the scale is shrunk to 0.01, so the random 0.8 to 1.4
 		// factor applies to the prefab scale.
-		Vector3 orig = gameObject.transform.localScale * UnityEngine.Random.Range(0.8f, 1.4f);
+		Vector3 targetScale = gameObject.transform.localScale * UnityEngine.Random.Range(0.8f, 1.4f);
 		gameObject.transform.localScale = new Vector3(0.01f,0.01f,0.01f);
 		for(int i = 0; i < 10; i++) {
 			yield return new WaitForSeconds(0.1f);
-			gameObject.transform.localScale = Vector3.Lerp(gameObject.transform.localScale, orig, 0.2f);
+			gameObject.transform.localScale = Vector3.Lerp(gameObject.transform.localScale, targetScale, 0.2f);
 		}
 		// The lerp only gets about 89 percent of the way in ten steps of 0.2, so the final scale
 		// is snapped here.
-		gameObject.transform.localScale = orig;
+		gameObject.transform.localScale = targetScale;
 	}
 }

@@ -22,9 +22,9 @@ public class ShipLibrary : MonoBehaviour {
 	/// ShipPrefabs.
 	/// </summary>
 	internal void CreateShip(int special_index) {
-		Light2D l = Simulation.instance.SunLight;
+		Light2D sunLight = Simulation.instance.SunLight;
 		// Sets the village bits in the shadow layer; a repeated call leaves them set.
-		l.ShadowLayer = l.ShadowLayer | (int)Engine.instance.villagelayermask;
+		sunLight.ShadowLayer = sunLight.ShadowLayer | (int)Engine.instance.villagelayermask;
 		for(int i = 0; i < ITEMS.Count; i++) {
 			if(ITEMS[i] != null) {
 				if(ITEMS[i].gameObject != null) {
@@ -35,14 +35,14 @@ public class ShipLibrary : MonoBehaviour {
 		ITEMS.Clear();
 		List<int> available = new List<int>();
 		// A difficulty above 999 is matched against boss instead of rank.
-		int rank = STATE.instance.SHIPS[SHIP_ENCOUNTER_ID].dificulty;
+		int difficulty = STATE.instance.SHIPS[SHIP_ENCOUNTER_ID].dificulty;
 		for(int i = 0; i < ShipPrefabs.Count; i++) {
-			if(rank > 999) {
-				if(ShipPrefabs[i].boss == rank) {
+			if(difficulty > 999) {
+				if(ShipPrefabs[i].boss == difficulty) {
 					available.Add(i);
 				}
 			} else {
-				if(ShipPrefabs[i].rank == rank) {
+				if(ShipPrefabs[i].rank == difficulty) {
 					available.Add(i);
 				}
 			}
@@ -51,12 +51,12 @@ public class ShipLibrary : MonoBehaviour {
 		if(available.Count == 0) {
 			available.Add(0);
 		}
-		int r = available[Random.Range(0, available.Count)];
+		int prefabIndex = available[Random.Range(0, available.Count)];
 		if(special_index != -1) {
-			r = special_index;
+			prefabIndex = special_index;
 		}
-		GameObject o = Instantiate(ShipPrefabs[r].Prefab) as GameObject;
-		o.transform.parent = IslandGenerator.instance.transform;
-		o.transform.position = new Vector3(5, 0, 0);
+		GameObject ship = Instantiate(ShipPrefabs[prefabIndex].Prefab) as GameObject;
+		ship.transform.parent = IslandGenerator.instance.transform;
+		ship.transform.position = new Vector3(5, 0, 0);
 	}
 }

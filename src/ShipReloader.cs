@@ -25,7 +25,7 @@ public class ShipReloader : MonoBehaviour {
 	void Start () {
 		AnimateTiledTexture[] anis = GetComponentsInChildren<AnimateTiledTexture>();
 		for(int i = 0; i < anis.Length; i++) {
-			int s = anis[i]._sprite;
+			int tileId = anis[i]._sprite;
 			bool placed = true;
 			if(Engine.instance.Tiles[anis[i]._sprite].WEB == false) {
 				string[] split = anis[i].name.Split('_');
@@ -35,39 +35,39 @@ public class ShipReloader : MonoBehaviour {
 				pos.x = Mathf.Round(pos.x / 1f) * 1f;
 				pos.y = Mathf.Round(pos.y / 1f) * 1f;
 				// Rounding snaps to whole units, and z then takes the tile's LAYER value.
-				pos.z = Mathf.Round(pos.z / 1f) * 1f + Engine.instance.Tiles[s].LAYER;
-				if(s == 51 || s == 52 || s == 58) {
-					StartCoroutine(AddPirate(s, pos));
+				pos.z = Mathf.Round(pos.z / 1f) * 1f + Engine.instance.Tiles[tileId].LAYER;
+				if(tileId == 51 || tileId == 52 || tileId == 58) {
+					StartCoroutine(AddPirate(tileId, pos));
 					placed = false;
-				} else if(s == 53) {
+				} else if(tileId == 53) {
 					// Id 53 places a random prefab from island tile set 9, tagged as a chest.
 					int r = UnityEngine.Random.Range(0, IslandGenerator.instance.IslandTile[9].Prefab.Count);
-					GameObject lood = Instantiate(IslandGenerator.instance.IslandTile[9].Prefab[r]) as GameObject;
-					lood.transform.parent = transform;
-					lood.transform.rotation = Quaternion.identity;
-					lood.transform.localRotation = Quaternion.identity;
-					lood.transform.eulerAngles = new Vector3(0,
+					GameObject chest = Instantiate(IslandGenerator.instance.IslandTile[9].Prefab[r]) as GameObject;
+					chest.transform.parent = transform;
+					chest.transform.rotation = Quaternion.identity;
+					chest.transform.localRotation = Quaternion.identity;
+					chest.transform.eulerAngles = new Vector3(0,
 		                anis[i].transform.eulerAngles.y, 0);
-					lood.transform.parent = transform;
-					lood.transform.position = pos + new Vector3(0, -0.5f, 0);
-					lood.layer = 12;
-					lood.tag = "chest";
+					chest.transform.parent = transform;
+					chest.transform.position = pos + new Vector3(0, -0.5f, 0);
+					chest.layer = 12;
+					chest.tag = "chest";
 				} else {
-					GameObject o = Engine.instance.ConstructTile(pos, s, false, true);
+					GameObject tileObject = Engine.instance.ConstructTile(pos, tileId, false, true);
 					// Layer 10 is kept as it is; anything else goes to 15, and ladders always end
 					// up on 12.
-					if(o.layer != 10) {
-						o.layer = 15;
+					if(tileObject.layer != 10) {
+						tileObject.layer = 15;
 					}
-					if(Engine.instance.Tiles[s].LADDER == true) {
-						o.layer = 12;
+					if(Engine.instance.Tiles[tileId].LADDER == true) {
+						tileObject.layer = 12;
 					}
-					o.transform.rotation = Quaternion.identity;
-					o.transform.localRotation = Quaternion.identity;
-					o.transform.eulerAngles = new Vector3(0,
+					tileObject.transform.rotation = Quaternion.identity;
+					tileObject.transform.localRotation = Quaternion.identity;
+					tileObject.transform.eulerAngles = new Vector3(0,
 					 anis[i].transform.eulerAngles.y, 0);
-					o.transform.parent = transform;
-					ShipItemData ship_item_data = o.GetComponent<ShipItemData>();
+					tileObject.transform.parent = transform;
+					ShipItemData ship_item_data = tileObject.GetComponent<ShipItemData>();
 					ship_item_data.team = (int)GOODTEAM.TEAM_PIRATES;
 					ShipLibrary.instance.ITEMS.Add(ship_item_data);
 				}

@@ -42,8 +42,8 @@ public class ShopActivator : MonoBehaviour {
 				open = false;
 				GetComponentInChildren<AnimateTiledTexture>()._sprite = 0;
 				GetComponentInChildren<AnimateTiledTexture>().ApplyOffset();
-				// A near-zero scale hides the sign while its collider stays in place. Line 234
-				// checks for this exact value to restore the scale.
+				// A near-zero scale hides the sign while its collider stays in place. The check
+				// below looks for this exact value to restore the scale.
 				transform.localScale = new Vector3(0.00001f, 0.00001f, 0.00001f);
 				return;
 			}
@@ -63,10 +63,10 @@ public class ShopActivator : MonoBehaviour {
 				gameObject.SetActive(true);
 			}
 		}
-		int rind = 0;
+		int menuIndex = 0;
 		// Index 1 of InnerShopActons is the tavern menu; index 0 is the shop menu.
 		if(tavern) {
-			rind = 1;
+			menuIndex = 1;
 		}
 	    Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         RaycastHit hit;
@@ -79,16 +79,16 @@ public class ShopActivator : MonoBehaviour {
 				// Opens only if nothing is open, or if this sign is the single open one, which
 				// lets it toggle closed.
 				if(Opens() == 1 && open == true || Opens() == 0) {
-												 Engine.instance.InnerShopActons[rind].GetComponent<TweenScale>().Toggle();
-					Engine.instance.InnerShopActons[rind].transform.position =
+												 Engine.instance.InnerShopActons[menuIndex].GetComponent<TweenScale>().Toggle();
+					Engine.instance.InnerShopActons[menuIndex].transform.position =
 					hit.collider.gameObject.transform.position + new Vector3(-2,0,0);
 					SFX.instance.PlaySound("open_shop", false, Vector3.zero);
 					Engine.instance.ShopOverlay.transform.position =
 					hit.collider.gameObject.transform.position + new Vector3(-0.65f, 5.25f,10);
 				Engine.instance.ShopOverlay.GetComponent<TweenScale>().Toggle();
-									Engine.instance.InnerShopActons[rind].GetComponent<ShopActivator>().data = data;
-					Engine.instance.InnerShopActons[rind].GetComponentInChildren<AnimateTiledTexture>()._sprite = 1;
-				    Engine.instance.InnerShopActons[rind].GetComponentInChildren<AnimateTiledTexture>().ApplyOffset();
+									Engine.instance.InnerShopActons[menuIndex].GetComponent<ShopActivator>().data = data;
+					Engine.instance.InnerShopActons[menuIndex].GetComponentInChildren<AnimateTiledTexture>()._sprite = 1;
+				    Engine.instance.InnerShopActons[menuIndex].GetComponentInChildren<AnimateTiledTexture>().ApplyOffset();
 				// The direction after the toggle tells whether the overlay just opened or closed.
 				if(Engine.instance.ShopOverlay.GetComponent<TweenScale>().direction == 
 				   AnimationOrTween.Direction.Forward) {

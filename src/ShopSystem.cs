@@ -176,7 +176,7 @@ public class ShopSystem : MonoBehaviour {
 		return Engine.instance.Equips.Weapons[wp.WEAPON_ID];
 	}
 
-	// Templates carry no price: ten gold per point of damage (GenerateWeapon gives DAMAGE[0]).
+	// Templates carry no price: ten gold per point of the template's minimum damage, DAMAGE[0].
 	int WeaponPrice(WeaponTemplate w) {
 		return (int)(w.DAMAGE[0] * 10);
 	}

@@ -6,7 +6,7 @@ using UnityEngine;
 public class StickOnHit : MonoBehaviour
 {
     private bool sticked;
-    private Vector3 po;
+    private Vector3 localPos;
     private Quaternion rot;
     void OnCollisionEnter(Collision collision)
     {
@@ -15,7 +15,7 @@ public class StickOnHit : MonoBehaviour
         sticked = true;
         // Parenting to the hit collider makes the projectile move with the target.
         transform.parent = collision.collider.transform;
-        po = transform.localPosition;
+        localPos = transform.localPosition;
         rot = transform.localRotation;
 
         // Removing the physics stops further collisions and forces acting on the projectile.
@@ -29,7 +29,7 @@ public class StickOnHit : MonoBehaviour
         // the target.
         if (sticked)
         {
-            transform.localPosition = po;
+            transform.localPosition = localPos;
             transform.localRotation = rot;
         }
     }

@@ -185,8 +185,8 @@ public class TextLibrary : MonoBehaviour
 	/// </summary>
 	void LoadNames()
 	{
-		string part = Prefab_FirstNames.text;
-		string[] _split =  part.Split(new Char [] {'\n', '\r'});
+		string text = Prefab_FirstNames.text;
+		string[] _split =  text.Split(new Char [] {'\n', '\r'});
 		
 		for(int i=0; i < _split.Length; i++)
 		{
@@ -199,8 +199,8 @@ public class TextLibrary : MonoBehaviour
 		
 		
 		
-		part = Prefab_SurrNames.text;
-		_split =  part.Split(new Char [] {'\n', '\r'});
+		text = Prefab_SurrNames.text;
+		_split =  text.Split(new Char [] {'\n', '\r'});
 		
 		for(int i=0; i < _split.Length; i++)
 		{
@@ -212,8 +212,8 @@ public class TextLibrary : MonoBehaviour
 		
 		
 		
-		part = Prefab_TownsNames.text;
-		_split =  part.Split(new Char [] {'\n', '\r'});
+		text = Prefab_TownsNames.text;
+		_split =  text.Split(new Char [] {'\n', '\r'});
 		
 		for(int i=0; i < _split.Length; i++)
 		{
@@ -224,8 +224,8 @@ public class TextLibrary : MonoBehaviour
 		}
 		
 		
-		part = Prefab_CrewNames.text;
-		_split =  part.Split(new Char [] {'\n', '\r'});
+		text = Prefab_CrewNames.text;
+		_split =  text.Split(new Char [] {'\n', '\r'});
 		
 		for(int i=0; i < _split.Length; i++)
 		{
