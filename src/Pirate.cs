@@ -129,12 +129,12 @@ public class Pirate
 		}
 	}
 	
-	internal void AddTalkDelay(float a, float b)
+	internal void AddTalkDelay(float minDelay, float maxDelay)
 	{
-		STATS.TalkDelay = Time.time + Random.Range(a,b);
+		STATS.TalkDelay = Time.time + Random.Range(minDelay,maxDelay);
 	}
 	
-	internal void Talk(string message, float a, float b)
+	internal void Talk(string message, float minDelay, float maxDelay)
 	{	
 		// The "..." line skips the animal check, the voice and the talk delay, and shows for 1
 		// second instead of 3.
@@ -155,7 +155,7 @@ public class Pirate
 		}
 		
 		Engine.instance.DisplayText(Color.white, message, 3f, prefab.transform.position,Vector3.zero);
-		AddTalkDelay(a,b);
+		AddTalkDelay(minDelay,maxDelay);
 	}
 	
 	internal void Decay()
@@ -308,12 +308,12 @@ public class Pirate
 				
 				if(path != null && path.vectorPath.Count > currentWaypoint)
 				{
-					Vector3 jpp = path.vectorPath[currentWaypoint];
+					Vector3 waypoint = path.vectorPath[currentWaypoint];
 					// Within 0.85 s of the waypoint timeout and still off the waypoint in x, the
 					// swimmer gets an upward push and drops the path.
 					if(timetonextwaypoint < Time.time + 0.85f)
 					{
-						if(Mathf.Abs(jpp.x - prefab.transform.position.x) > 0.04f)
+						if(Mathf.Abs(waypoint.x - prefab.transform.position.x) > 0.04f)
 						{
 							Debug.DrawLine(prefab.transform.position, rt.point, Color.red);
 							prefab.rigidbody.AddForce(new Vector3(0f,10.35f,0f),ForceMode.Impulse);
@@ -391,7 +391,7 @@ public class Pirate
 		// of them it is freed after a 2 second delay.
 		if(STATS.shacklepos != Vector3.zero && !carried)
 		{
-			bool ooo = true;
+			bool awayFromShackles = true;
 			
 			for(int i=0;i<Engine.instance.OurShipDATA.ShipItems.Length;i++)
 			{
@@ -400,7 +400,7 @@ public class Pirate
 					if(Mathf.Abs(Engine.instance.OurShipDATA.ShipItems[i].transform.position.x - prefab.transform.position.x) < 0.8f)
 					if(Mathf.Abs(Engine.instance.OurShipDATA.ShipItems[i].transform.position.y - prefab.transform.position.y) < 2.4f)
 					{
-						ooo = false;
+						awayFromShackles = false;
 						Engine.instance.OurShipDATA.ShipItems[i].shackledpirate = this;
 						STATS.shacklepos = Engine.instance.OurShipDATA.ShipItems[i].transform.position;
 						prefab.transform.position = Vector3.Lerp(prefab.transform.position, STATS.shacklepos + new Vector3(0f,-0.4f,0.4f), 0.1f);
@@ -411,7 +411,7 @@ public class Pirate
 				}
 			}
 			
-			if(ooo)
+			if(awayFromShackles)
 			{
 				if(freedelay != 0 && freedelay < Time.time)
 				{
@@ -579,18 +579,17 @@ public class Pirate
 
 
 
-		bool ddd=true;
+		bool notSelected=true;
 		if(Engine.instance.selected_pirate!=-1)
 		{
 			if(Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate] == this)
 			{
-				ddd=false;
+				notSelected=false;
 			}
 		}
 		
-		if(Camera.main != null && ddd)
+		if(Camera.main != null && notSelected)
 		{
-			Ray r = Camera.main.ScreenPointToRay(Input.mousePosition);
 			if(Simulation.instance.menu == false)
 			if(!Simulation.instance.pause)
 			if(!Engine.instance.dragging)
@@ -760,15 +759,15 @@ public class Pirate
 			return;
 		}
 		
-		Vector3 dir = path.vectorPath[currentWaypoint];
-		float yy = prefab.transform.position.y;
+		Vector3 waypoint = path.vectorPath[currentWaypoint];
+		float targetY = prefab.transform.position.y;
 		float varian = 0.6f;
 		bool LOOKATDIR=true;
 		// On a ladder the waypoint height is aimed 0.5 higher and must be met within 0.25 instead
 		// of 0.6.
 		if(ladderLogic.onladder)
 		{
-			yy=dir.y + 0.5f;
+			targetY=waypoint.y + 0.5f;
 			varian= 0.25f;
 		}
 		
@@ -793,7 +792,7 @@ public class Pirate
 				Physics.Raycast(prefab.transform.position, prefab.transform.right,out r,0.1f,(int)Engine.instance.blocklayermask);	
 				if(r.collider==null)
 				{
-					prefab.transform.position = Vector3.Lerp(prefab.transform.position,  new Vector3(dir.x, prefab.transform.position.y,prefab.transform.position.z),spea);
+					prefab.transform.position = Vector3.Lerp(prefab.transform.position,  new Vector3(waypoint.x, prefab.transform.position.y,prefab.transform.position.z),spea);
 				}
 				else
 				{
@@ -808,9 +807,9 @@ public class Pirate
 			}
 		}
 		
-		if(Mathf.Abs(prefab.transform.position.x - dir.x) < 0.2f)
+		if(Mathf.Abs(prefab.transform.position.x - waypoint.x) < 0.2f)
 		{
-			if(Mathf.Abs(prefab.transform.position.y - yy) < varian)
+			if(Mathf.Abs(prefab.transform.position.y - targetY) < varian)
 			{
 				currentWaypoint++;
 				timetonextwaypoint = Time.time + 1;
@@ -822,7 +821,7 @@ public class Pirate
 		if(!STATS.INWATER)
 		if(LOOKATDIR)
 		{
-			prefab.transform.position = Vector3.Lerp(prefab.transform.position,  new Vector3(prefab.transform.position.x, yy,prefab.transform.position.z),0.1f);
+			prefab.transform.position = Vector3.Lerp(prefab.transform.position,  new Vector3(prefab.transform.position.x, targetY,prefab.transform.position.z),0.1f);
 		}
 	}
 	

@@ -151,10 +151,10 @@ public class RadialController : MonoBehaviour
         {
             if (i != Engine.instance.selected_pirate && Engine.instance.OurShipDATA.Crew[i].STATS.TEAM == 0 && Engine.instance.OurShipDATA.Crew[i].STATS.AI_GRAPPLE == 1)
             {
-                Vector3 center = new Vector3(Engine.instance.OurShipDATA.Crew[i].prefab.transform.position.x, Engine.instance.OurShipDATA.Crew[i].prefab.transform.position.y, PauseMenu.instance.initial_radial.z);
+                Vector3 crewPosition = new Vector3(Engine.instance.OurShipDATA.Crew[i].prefab.transform.position.x, Engine.instance.OurShipDATA.Crew[i].prefab.transform.position.y, PauseMenu.instance.initial_radial.z);
                 // The distance is taken at initial_radial's depth, so only x and y count against
                 // shout_distance.
-                if (Vector3.Distance(center, PauseMenu.instance.initial_radial) < shout_distance)
+                if (Vector3.Distance(crewPosition, PauseMenu.instance.initial_radial) < shout_distance)
                 {
                     StartCoroutine(GrappleInitiator(i));
                 }
@@ -165,7 +165,7 @@ public class RadialController : MonoBehaviour
 
 
     /// <summary>
-    /// Turns hostile only the first crew member not on team 0; the break stops after that one.
+    /// Calls MakeHostile(true) on the first crew member not on team 0, which also turns every other crew member not on team 0 hostile.
     /// </summary>
     public void COMMAND_ATTACK()
     {
@@ -274,17 +274,17 @@ public class RadialController : MonoBehaviour
     /// Per pirate grapple attempt: waits a random 0.5 to 2.4 s so the crew respond at staggered
     /// times, then checks for failure before picking a destination.
     /// </summary>
-    IEnumerator GrappleInitiator(int sel)
+    IEnumerator GrappleInitiator(int crewIndex)
     {
 
-        Engine.instance.OurShipDATA.Crew[sel].Talk("...", 99f, 99f);
+        Engine.instance.OurShipDATA.Crew[crewIndex].Talk("...", 99f, 99f);
         yield return new WaitForSeconds(Random.Range(0.5f, 2.4f));
         bool failed = false;
 
         // A pirate already being dragged by an existing grapple cannot start another.
         for (int i = 0; i < Engine.instance.Grapples.Count; i++)
         {
-            if (Engine.instance.Grapples[i].dragwith == Engine.instance.OurShipDATA.Crew[sel].prefab)
+            if (Engine.instance.Grapples[i].dragwith == Engine.instance.OurShipDATA.Crew[crewIndex].prefab)
             {
                 failed = true;
             }
@@ -292,11 +292,11 @@ public class RadialController : MonoBehaviour
 
         // Below half morale there is a one in three chance of refusal, since Random.Range(0, 3)
         // returns 0, 1 or 2; refusing costs 5 morale.
-        if (Engine.instance.OurShipDATA.Crew[sel].STATS.MORALE_MAX / 2f > Engine.instance.OurShipDATA.Crew[sel].STATS.MORALE && Random.Range(0, 3) == 1)
+        if (Engine.instance.OurShipDATA.Crew[crewIndex].STATS.MORALE_MAX / 2f > Engine.instance.OurShipDATA.Crew[crewIndex].STATS.MORALE && Random.Range(0, 3) == 1)
         {
             failed = true;
-            Engine.instance.OurShipDATA.Crew[sel].Talk( Engine.instance.LIBRARY.NegativeMessages[Random.Range(0, Engine.instance.LIBRARY.NegativeMessages.Count)] , 15f, 30f);
-            Engine.instance.OurShipDATA.Crew[sel].STATS.MORALE -= 5;
+            Engine.instance.OurShipDATA.Crew[crewIndex].Talk( Engine.instance.LIBRARY.NegativeMessages[Random.Range(0, Engine.instance.LIBRARY.NegativeMessages.Count)] , 15f, 30f);
+            Engine.instance.OurShipDATA.Crew[crewIndex].STATS.MORALE -= 5;
         }
 
         if (!failed)
@@ -304,13 +304,12 @@ public class RadialController : MonoBehaviour
             RaycastHit hit;
 
             //island destination
-            if (Physics.Raycast(Engine.instance.OurShipDATA.Crew[sel].prefab.transform.position + new Vector3(0, 100, 0), -Vector3.up, out hit, 200f, (int)Engine.instance.villagelayermask))
+            if (Physics.Raycast(Engine.instance.OurShipDATA.Crew[crewIndex].prefab.transform.position + new Vector3(0, 100, 0), -Vector3.up, out hit, 200f, (int)Engine.instance.villagelayermask))
             {
                 Vector3 ship_center = Engine.instance.OurShipDATA.ShipEnd();
                 if (ship_center != Vector3.zero)
                 {
 
-                    Vector3 new_ship_loc = Engine.instance.OurShipDATA.IslandCenter(0.01f);
                     Vector3 isle_center = Engine.instance.OurShipDATA.IslandCenter(0f);
                     if (isle_center != Vector3.zero)
                     {
@@ -319,15 +318,15 @@ public class RadialController : MonoBehaviour
                         for (int l = 0; l < 15; l++)
                         {
                             ship_center = Engine.instance.OurShipDATA.IslandCenter(0f + (l / 50f));
-                            if (Engine.instance.OurShipDATA.CanTravelTo(Engine.instance.OurShipDATA.Crew[sel].prefab.transform.position, ship_center))
+                            if (Engine.instance.OurShipDATA.CanTravelTo(Engine.instance.OurShipDATA.Crew[crewIndex].prefab.transform.position, ship_center))
                             {
-                                Engine.instance.OurShipDATA.Crew[sel].GOTO(ship_center);
-                                Engine.instance.OurShipDATA.Crew[sel].goingto = ship_center;
-                                Engine.instance.OurShipDATA.Crew[sel].GRAPPLESHOOTLOCATION = ship_center;
+                                Engine.instance.OurShipDATA.Crew[crewIndex].GOTO(ship_center);
+                                Engine.instance.OurShipDATA.Crew[crewIndex].goingto = ship_center;
+                                Engine.instance.OurShipDATA.Crew[crewIndex].GRAPPLESHOOTLOCATION = ship_center;
 
-                                Engine.instance.OurShipDATA.Crew[sel].GrappleToIsland = Time.time + 60;
-                                Engine.instance.OurShipDATA.Crew[sel].pathdelay = Time.time + 6;
-                                Engine.instance.OurShipDATA.Crew[sel].Talk(Engine.instance.LIBRARY.AgreeMessages[Random.Range(0, Engine.instance.LIBRARY.AgreeMessages.Count)], 15f, 30f);
+                                Engine.instance.OurShipDATA.Crew[crewIndex].GrappleToIsland = Time.time + 60;
+                                Engine.instance.OurShipDATA.Crew[crewIndex].pathdelay = Time.time + 6;
+                                Engine.instance.OurShipDATA.Crew[crewIndex].Talk(Engine.instance.LIBRARY.AgreeMessages[Random.Range(0, Engine.instance.LIBRARY.AgreeMessages.Count)], 15f, 30f);
                                 break;
                             }
 
@@ -335,7 +334,7 @@ public class RadialController : MonoBehaviour
                     }
                 }
             }//ship destination 
-            else if (Physics.Raycast(Engine.instance.OurShipDATA.Crew[sel].prefab.transform.position + new Vector3(0, 100, 0), -Vector3.up, out hit, 200f, (int)Engine.instance.blocklayermask))
+            else if (Physics.Raycast(Engine.instance.OurShipDATA.Crew[crewIndex].prefab.transform.position + new Vector3(0, 100, 0), -Vector3.up, out hit, 200f, (int)Engine.instance.blocklayermask))
             {
                 Vector3 island_center = Engine.instance.OurShipDATA.IslandCenter(0f);
                 if (island_center != Vector3.zero)
@@ -344,17 +343,17 @@ public class RadialController : MonoBehaviour
                     {
                         // Samples from 1.0 down to 0.72 in steps of 0.02, stopping at the first
                         // point CanTravelTo accepts.
-                        Vector3 new_island_center = Engine.instance.OurShipDATA.ShipCenter( 1f - (l / 50f));
+                        Vector3 shipPoint = Engine.instance.OurShipDATA.ShipCenter( 1f - (l / 50f));
 
-                        if (Engine.instance.OurShipDATA.CanTravelTo(Engine.instance.OurShipDATA.Crew[sel].prefab.transform.position, new_island_center))
+                        if (Engine.instance.OurShipDATA.CanTravelTo(Engine.instance.OurShipDATA.Crew[crewIndex].prefab.transform.position, shipPoint))
                         {
-                            Engine.instance.OurShipDATA.Crew[sel].GOTO(new_island_center);
-                            Engine.instance.OurShipDATA.Crew[sel].goingto = new_island_center;
-                            Engine.instance.OurShipDATA.Crew[sel].GRAPPLESHOOTLOCATION = new_island_center;
+                            Engine.instance.OurShipDATA.Crew[crewIndex].GOTO(shipPoint);
+                            Engine.instance.OurShipDATA.Crew[crewIndex].goingto = shipPoint;
+                            Engine.instance.OurShipDATA.Crew[crewIndex].GRAPPLESHOOTLOCATION = shipPoint;
 
-                            Engine.instance.OurShipDATA.Crew[sel].GrappleToIsland = Time.time + 60;
-                            Engine.instance.OurShipDATA.Crew[sel].pathdelay = Time.time + 6;
-                            Engine.instance.OurShipDATA.Crew[sel].Talk(Engine.instance.LIBRARY.AgreeMessages[Random.Range(0, Engine.instance.LIBRARY.AgreeMessages.Count)], 15f, 30f);
+                            Engine.instance.OurShipDATA.Crew[crewIndex].GrappleToIsland = Time.time + 60;
+                            Engine.instance.OurShipDATA.Crew[crewIndex].pathdelay = Time.time + 6;
+                            Engine.instance.OurShipDATA.Crew[crewIndex].Talk(Engine.instance.LIBRARY.AgreeMessages[Random.Range(0, Engine.instance.LIBRARY.AgreeMessages.Count)], 15f, 30f);
                             break;
                         }
 

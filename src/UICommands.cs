@@ -23,7 +23,7 @@ public class UICommands : MonoBehaviour
     public void SetNewUnitCategory(Transform caller)
     {
         SFX.instance.PlaySound("category");
-        Pirate pirate = Engine.instance.OurShipDATA.Crew[(int)Engine.instance.selected_pirate];
+        Pirate pirate = Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate];
         // The button name must be a number that fits in a short. It becomes both the group and the
         // emblem sprite frame.
         pirate.STATS.GROUP = short.Parse(caller.name);
@@ -31,7 +31,7 @@ public class UICommands : MonoBehaviour
         pirate.emblemtile.ApplyOffset();
 
         Engine.instance.OtherEffect(pirate.prefab.transform.position + new Vector3(0, 0, -10), 4);
-        Engine.instance.OurShipDATA.ShowFullCharCard((int)Engine.instance.selected_pirate);
+        Engine.instance.OurShipDATA.ShowFullCharCard(Engine.instance.selected_pirate);
     }
 
     private string equip_wep = "wep";
@@ -112,7 +112,7 @@ public class UICommands : MonoBehaviour
                 // Attack interval shown in tenths: 35 less AGI/12 less three times the weapon
                 // DELAY, divided by 10. Example: AGI 60 and DELAY 2 give (35 - 5 - 6) / 10 = 2.40.
                 // A higher AGI or DELAY lowers the value.
-                float speed = (35.0f -((float)Engine.instance.OurShipDATA.Crew[pindex].STATS.AGI / 12.0f) - (Engine.instance.Equips.ITEMS[eindex].DELAY * 3.0f)) / 10.0f;
+                float speed = (35.0f -(Engine.instance.OurShipDATA.Crew[pindex].STATS.AGI / 12.0f) - (Engine.instance.Equips.ITEMS[eindex].DELAY * 3.0f)) / 10.0f;
 
                 UILabel t = info.transform.FindChild("atk_text").GetComponent<UILabel>();
                 t.text = "" + (int)Engine.instance.Equips.ITEMS[eindex].DAMAGE;
@@ -121,10 +121,10 @@ public class UICommands : MonoBehaviour
                 t.text = "" + string.Format("{0:0.00}", speed);
 
                 t = info.transform.FindChild("knokback_text").GetComponent<UILabel>();
-                t.text = "" + string.Format("{0:0.00}", ((float)Engine.instance.Equips.ITEMS[eindex].KNOK/100.0f));
+                t.text = "" + string.Format("{0:0.00}", (Engine.instance.Equips.ITEMS[eindex].KNOK/100.0f));
 
                 t = info.transform.FindChild("range_text").GetComponent<UILabel>();
-                t.text = "" + string.Format("{0:0.00}", ((float)Engine.instance.Equips.ITEMS[eindex].RANGE/100.0f));
+                t.text = "" + string.Format("{0:0.00}", (Engine.instance.Equips.ITEMS[eindex].RANGE/100.0f));
 
                 //skin
                 int skin = Engine.instance.Equips.ITEMS[eindex].SKIN;
@@ -167,7 +167,7 @@ public class UICommands : MonoBehaviour
         // The button's parent must be named with the crew index.
         int pirateindex = int.Parse(caller.transform.parent.name);
 
-        // Toggles between 0 and 1. Any other stored value is treated as off and is set to 1.
+        // Toggles between 0 and 1. Any other value is treated as on and is set to 0.
         if (Engine.instance.OurShipDATA.Crew[pirateindex].STATS.AI_GRAPPLE == 0)
         {
             Engine.instance.OurShipDATA.Crew[pirateindex].STATS.AI_GRAPPLE = 1;
@@ -259,7 +259,7 @@ public class UICommands : MonoBehaviour
                 }
             }
 
-            int skin = Engine.instance.Equips.ITEMS[(int)Engine.instance.OurShipDATA.Crew[equip_pi_index].STATS.EQUIP1].SKIN;
+            int skin = Engine.instance.Equips.ITEMS[Engine.instance.OurShipDATA.Crew[equip_pi_index].STATS.EQUIP1].SKIN;
             Engine.instance.OurShipDATA.Crew[equip_pi_index].Weapon.GetComponent<Renderer>().material.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[skin]);
             Engine.instance.OurShipDATA.Crew[equip_pi_index].STATS.Ranged = false;
         }
@@ -442,8 +442,6 @@ public class UICommands : MonoBehaviour
             { //ammo 
                 if (Engine.instance.OurShipDATA.Crew[equip_pi_index].STATS.EQUIP2 != -1)
                 {
-                    // PirateEquip may be a struct, so the changed copy is written back to ITEMS
-                    // below. Dropping that write-back could lose the ammo change.
                     PirateEquip rangedequip = Engine.instance.Equips.ITEMS[Engine.instance.OurShipDATA.Crew[equip_pi_index].STATS.EQUIP2];
                     // Weapons with ammo_max 0 take no ammo. The item then stays in EQUIP3 and is
                     // not consumed, as it also does when EQUIP2 is -1.
@@ -741,18 +739,18 @@ public class UICommands : MonoBehaviour
 				{				
 					Vector3 dragfrom =Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].prefab.transform.position+new Vector3(0,0,0);
 					
-					var gg = Instantiate(Engine.instance.Graple) as GameObject;
-					gg.transform.position = dragfrom;
-					gg.GetComponent<Grapple>().dragwith = Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].prefab;
+					var grappleObject = Instantiate(Engine.instance.Graple) as GameObject;
+					grappleObject.transform.position = dragfrom;
+					grappleObject.GetComponent<Grapple>().dragwith = Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].prefab;
 					
 					// The pirate is parented to the ship so it moves with it. The island branch
 					// below detaches it instead.
 					Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].prefab.transform.parent = Engine.instance.OurShipDATA.transform;
 					
-					gg.transform.rigidbody.AddForce(Engine.instance.OurShipDATA.GetTrajectoryVelocity(dragfrom,pos,0.8f,Physics.gravity,3.8f));
-					gg.transform.parent = Engine.instance.OurShipDATA.transform;
+					grappleObject.transform.rigidbody.AddForce(Engine.instance.OurShipDATA.GetTrajectoryVelocity(dragfrom,pos,0.8f,Physics.gravity,3.8f));
+					grappleObject.transform.parent = Engine.instance.OurShipDATA.transform;
 					
-					Engine.instance.Grapples.Add(gg.GetComponent<Grapple>());
+					Engine.instance.Grapples.Add(grappleObject.GetComponent<Grapple>());
 				}
 			}
 			else if (Physics.Raycast(Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].prefab.transform.position+new Vector3(0,100,0), -Vector3.up, out hit, 200, (int)Engine.instance.blocklayermask)) 
@@ -763,16 +761,16 @@ public class UICommands : MonoBehaviour
 				{		
 					Vector3 dragfrom =Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].prefab.transform.position+new Vector3(0,0,0);
 
-					var gg = Instantiate(Engine.instance.Graple) as GameObject;
-					gg.transform.position = dragfrom;					
-					gg.GetComponent<Grapple>().dragwith = Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].prefab;
+					var grappleObject = Instantiate(Engine.instance.Graple) as GameObject;
+					grappleObject.transform.position = dragfrom;					
+					grappleObject.GetComponent<Grapple>().dragwith = Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].prefab;
 					
-					gg.transform.rigidbody.AddForce(Engine.instance.OurShipDATA.GetTrajectoryVelocity(dragfrom,pos,0.8f,Physics.gravity,3.8f));
+					grappleObject.transform.rigidbody.AddForce(Engine.instance.OurShipDATA.GetTrajectoryVelocity(dragfrom,pos,0.8f,Physics.gravity,3.8f));
 					
 					Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].prefab.transform.parent = null;
-					gg.transform.parent = Engine.instance.OurShipDATA.transform;
+					grappleObject.transform.parent = Engine.instance.OurShipDATA.transform;
 					
-					Engine.instance.Grapples.Add(gg.GetComponent<Grapple>());
+					Engine.instance.Grapples.Add(grappleObject.GetComponent<Grapple>());
 				}
 			}
 		}
