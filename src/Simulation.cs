@@ -125,14 +125,14 @@ public class Simulation : MonoBehaviour
     {
         if (shipitem != null && shipitem.team == pi.STATS.TEAM)
         {
-            var u = shipitem.INUSEBY;
+            var usedBy = shipitem.INUSEBY;
             // samez is shared state. The job methods measure the walk-or-perform distance against
             // it, so it must be set before they are called.
             samez = shipitem.transform.position;
             // The Z value is copied from the pirate so the distance checks only measure
             // differences in X and Y.
             samez = new Vector3(samez.x, samez.y, pi.prefab.transform.position.z); // set target at our level
-            if (u == -1 || u == i)
+            if (usedBy == -1 || usedBy == i)
             {
                 // Sleep and crap are checked before the SLEEPING test so that a pirate who is
                 // already asleep is still handled, for example woken in the morning.
@@ -223,7 +223,7 @@ public class Simulation : MonoBehaviour
             int we_land = 0;
             int we_ship = 0;
             var shackles = 0;
-            // The pathfinding graph is rescanned at most once per real second, because ship tiles
+            // The pathfinding graph is rescanned at most once per second of game time, because ship tiles
             // and items change while the game runs.
             if (rescan < Time.time)
             {
@@ -262,43 +262,43 @@ public class Simulation : MonoBehaviour
             }
             UpdateTime();
             //TIME
-            float currentcolor = 0f;
+            float daylight = 0f;
             // Daylight factor, from 0 to 1. Between hours 5 and 9 it ramps up over 5 hours; at
             // 07:30 it is (2 + 0.5) / 5 = 0.5. It stays at 1 from hour 10 to 17. Between hours 18
             // and 22 it ramps down; at 20:00 it is 1 - 2/5 = 0.6. Hour 23 and hours 0 to 4 keep it
             // at 0.
             if (hour > 4 && hour < 10)
             {
-                currentcolor = ((float)(hour - 5 + ((float)minute / 60f))) / 5f;
+                daylight = (hour - 5 + ((float)minute / 60f)) / 5f;
             }
             else if (hour >= 10 && hour <= 17)
             {
-                currentcolor = 1f;
+                daylight = 1f;
             }
             else if (hour >= 18 && hour < 23)
             {
-                currentcolor = 1f - ((float)((hour + ((float)minute / 60f)) - 18f)) / 5f;
+                daylight = 1f - ((hour + ((float)minute / 60f)) - 18f) / 5f;
             }
             // The photo filter is strongest at night. Its density is 0.5 at a factor of 0 and 0 at
             // full day.
-            var strength = 0.5f * (1f - currentcolor);
+            var strength = 0.5f * (1f - daylight);
             // Mathf.Lerp clamps t to the range 0 to 1. The argument is 23 minus the hour, so it is
             // 1, giving red, for every time before 22:00, and falls toward blue only between 22:00
             // and 23:00. Before hour 10 the colour is then overridden to plain blue.
-            Color newColor = new Color(Mathf.Lerp(0f, 1f, ((float)(23f - ((float)hour + (float)minute / 60f)))), 0f, Mathf.Lerp(1f, 0f, ((float)(23f - ((float)hour + (float)minute / 60f)))), 1f);
+            Color newColor = new Color(Mathf.Lerp(0f, 1f, 23f - ((float)hour + (float)minute / 60f)), 0f, Mathf.Lerp(1f, 0f, 23f - ((float)hour + (float)minute / 60f)), 1f);
             if (hour < 10)
             {
                 newColor = Color.blue;
             }
             Engine.instance.MAINCAMERA_PHOTOFILTER.density = strength;
             Engine.instance.MAINCAMERA_PHOTOFILTER.color = newColor;
-            Clouds.renderer.material.SetColor("_TintColor", new Color(alphacloud.r, alphacloud.g, alphacloud.b, alphacloud.a * currentcolor));
+            Clouds.renderer.material.SetColor("_TintColor", new Color(alphacloud.r, alphacloud.g, alphacloud.b, alphacloud.a * daylight));
                 SunLight.LightColor = new Color(SunLight.LightColor.r,SunLight.LightColor.g, SunLight.LightColor.b,SunLight.LightColor.a);
             // The stars and night overlay fade out four times faster than the day brightens. Any
             // factor of 0.25 or more gives a zero or negative alpha, which hides them.
-            Stars.renderer.material.SetColor("_TintColor", new Color(alphaStars.r, alphaStars.g, alphaStars.b, (float)((double)alphaStars.a * (1f - (double)currentcolor * 4.0))));
-            Night.renderer.material.SetColor("_TintColor", new Color(alphanight.r, alphanight.g, alphanight.b, (float)(0.300000011920929 * (1f - (double)currentcolor * 4.0))));
-            //CelestINIt eBodies
+            Stars.renderer.material.SetColor("_TintColor", new Color(alphaStars.r, alphaStars.g, alphaStars.b, (float)((double)alphaStars.a * (1f - (double)daylight * 4.0))));
+            Night.renderer.material.SetColor("_TintColor", new Color(alphanight.r, alphanight.g, alphanight.b, (float)(0.300000011920929 * (1f - (double)daylight * 4.0))));
+            // Celestial bodies
             var center = new Vector2(0f, -47f);
             // The sun moves on an ellipse centred at (0, -47). The semi-axes are -40 and -58, so
             // the negative signs mirror the orbit.
@@ -332,8 +332,8 @@ public class Simulation : MonoBehaviour
             //SHOOTING STARS
             if (hour > 0 && hour < 4 && UnityEngine.Random.Range(1, 200) < 5 && !menu)
             {
-                var meta = Instantiate(Comet, new Vector3(40f, UnityEngine.Random.Range(4f, 10f), 0f), new Quaternion(0f, 0f, 0f, 0f)) as GameObject;
-                meta.rigidbody.AddForce(new Vector3(-UnityEngine.Random.Range(60, 100), 5f, 0f), ForceMode.Impulse);
+                var meteor = Instantiate(Comet, new Vector3(40f, UnityEngine.Random.Range(4f, 10f), 0f), new Quaternion(0f, 0f, 0f, 0f)) as GameObject;
+                meteor.rigidbody.AddForce(new Vector3(-UnityEngine.Random.Range(60, 100), 5f, 0f), ForceMode.Impulse);
             }
             // The crew simulation pauses while story text is being written or the screen fader is
             // visible or moving.
@@ -352,12 +352,12 @@ public class Simulation : MonoBehaviour
                         {
                             if (ShipLibrary.instance.ITEMS[x] != null && !ShipLibrary.instance.ITEMS[x].deleting)
                             {
-                                var u = ShipLibrary.instance.ITEMS[x].INUSEBY;
-                                // Guarding against u reaching the crew size keeps a stale index,
+                                var usedBy = ShipLibrary.instance.ITEMS[x].INUSEBY;
+                                // Guarding against usedBy reaching the crew size keeps a stale index,
                                 // left after a crew member was removed, from going out of range.
-                                if (u != -1 && u < Engine.instance.OurShipDATA.Crew.size)
+                                if (usedBy != -1 && usedBy < Engine.instance.OurShipDATA.Crew.size)
                                 {
-                                    if (Engine.instance.OurShipDATA.Crew[u].STATS.PREFFERED_SHIPITEM == x)
+                                    if (Engine.instance.OurShipDATA.Crew[usedBy].STATS.PREFFERED_SHIPITEM == x)
                                     {
                                         continue;
                                     }
@@ -370,8 +370,8 @@ public class Simulation : MonoBehaviour
                     {
                         if (Engine.instance.OurShipDATA.ShipItems[x] != null && !Engine.instance.OurShipDATA.ShipItems[x].deleting)
                         {
-                            var u = Engine.instance.OurShipDATA.ShipItems[x].INUSEBY;
-                            if (u == -1 || u >= Engine.instance.OurShipDATA.Crew.size || Engine.instance.OurShipDATA.Crew[u].STATS.PREFFERED_SHIPITEM != x)
+                            var usedBy = Engine.instance.OurShipDATA.ShipItems[x].INUSEBY;
+                            if (usedBy == -1 || usedBy >= Engine.instance.OurShipDATA.Crew.size || Engine.instance.OurShipDATA.Crew[usedBy].STATS.PREFFERED_SHIPITEM != x)
                             {
                                 Engine.instance.OurShipDATA.ShipItems[x].INUSEBY = -1;
                             }
@@ -380,7 +380,7 @@ public class Simulation : MonoBehaviour
                             if (Engine.instance.Tiles[Engine.instance.OurShipDATA.ShipItems[x].TILE_INDEX].CRAP)
                             {
                                 // Every item tile marked CRAP adds 0.05 to each crew member's
-                                // hourly morale loss in this tick. For example, 3 such tiles give
+                                // morale loss for this tick. For example, 3 such tiles give
                                 // a loss of 0.15 + 0.15 = 0.30.
                                 craps += 0.05f;
                                 crap_count++;
@@ -724,7 +724,7 @@ public class Simulation : MonoBehaviour
                                 }
                             }
                             //XP
-                            var maxxp = (int)(pi.STATS.AGE * ((float)pi.STATS.BASE_XP + pi.STATS.AGE * 10f));
+                            var maxxp = (int)(pi.STATS.AGE * (pi.STATS.BASE_XP + pi.STATS.AGE * 10f));
                             // Pirates earn passive XP of 1 to 2 per tick only while sailing and
                             // out of combat.
                             if (Engine.instance.OurShipDATA.enhp == 0f && SAILING > 0)
@@ -971,7 +971,7 @@ public class Simulation : MonoBehaviour
             {
                 pi.STATS.PREFFERED_SHIPITEM = x;
                 busywithcombataction = true;
-                var TARGET = Engine.instance.OurShipDATA.FindAnyTargetForCannon(pi);
+                var targetIndex = Engine.instance.OurShipDATA.FindAnyTargetForCannon(pi);
                 busywithaction = true;
                 if (Vector3.Distance(pi.prefab.transform.position, samez) > closeby)
                 {
@@ -995,11 +995,11 @@ public class Simulation : MonoBehaviour
                     pi.prefab.transform.position = Vector3.Lerp(pi.prefab.transform.position, new Vector3(shipitem.transform.position.x, pi.prefab.transform.position.y, pi.prefab.transform.position.z), 0.2f);
                     // Fires only when the aim returned a valid crew index. Fire rate is one shot
                     // every 3 s.
-                    if (shipitem.cooldown_cannonfire < Time.time && TARGET >= 0)
+                    if (shipitem.cooldown_cannonfire < Time.time && targetIndex >= 0)
                     {
                         shipitem.cooldown_cannonfire = Time.time + 3f;
                         shipitem.CANNONS--;
-                        Engine.instance.OurShipDATA.SpawnCannon(shipitem.transform.position, Engine.instance.OurShipDATA.Crew[TARGET].prefab.transform.position, true, 0);
+                        Engine.instance.OurShipDATA.SpawnCannon(shipitem.transform.position, Engine.instance.OurShipDATA.Crew[targetIndex].prefab.transform.position, true, 0);
                         if (UnityEngine.Random.Range(1, 4) < 2)
                         {
                             pi.Talk(Engine.instance.LIBRARY.FireMessages[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.FireMessages.Count)], 20f, 50f);
@@ -1062,7 +1062,7 @@ public class Simulation : MonoBehaviour
 
     /// <summary>
     /// Repairers (group 4) fix items that still have some HP but are below MAXHP, adding 1 HP per
-    /// second of real time. The reach is four times the usual distance.
+    /// second of game time. The reach is four times the usual distance.
     /// </summary>
     private void Simulation_RepairHull(Pirate pi, ShipItemData shipitem, int x, int i)
     {
@@ -1424,16 +1424,16 @@ public class Simulation : MonoBehaviour
                             pi.STATS.XP = pi.STATS.XP + UnityEngine.Random.Range(10, 20);
                             pi.DragObject = shipitem;
                             Destroy(pi.DragObject.rigidbody);
-                            for (var yau = 0; yau < 15; yau++)
+                            for (var step = 0; step < 15; step++)
                             {
                                 // Searches 15 points from ShipCenter(1.0) down to ShipCenter(0.72)
                                 // in steps of 0.02. It takes the first point reachable from the
                                 // pirate.
-                                var emp = Engine.instance.OurShipDATA.ShipCenter(1f - ((float)yau / 50));
-                                if (Engine.instance.OurShipDATA.CanTravelTo(pi.prefab.transform.position, emp))
+                                var centerPoint = Engine.instance.OurShipDATA.ShipCenter(1f - ((float)step / 50));
+                                if (Engine.instance.OurShipDATA.CanTravelTo(pi.prefab.transform.position, centerPoint))
                                 {
-                                    pi.GOTO(emp);
-                                    pi.goingto = emp;
+                                    pi.GOTO(centerPoint);
+                                    pi.goingto = centerPoint;
                                     break;
                                 }
                             }
@@ -1455,16 +1455,16 @@ public class Simulation : MonoBehaviour
     /// </summary>
     internal int CanDoActionMorale(Pirate pi)
     {
-        var rnd = 2;
-        if ((float)pi.STATS.MORALE_MAX / 2f > (float)pi.STATS.MORALE)
+        var willingness = 2;
+        if (pi.STATS.MORALE_MAX / 2f > pi.STATS.MORALE)
         {
-            rnd = 1;
+            willingness = 1;
         }
-        if ((float)pi.STATS.MORALE_MAX / 5f > (float)pi.STATS.MORALE)
+        if (pi.STATS.MORALE_MAX / 5f > pi.STATS.MORALE)
         {
-            rnd = 0;
+            willingness = 0;
         }
-        return rnd;
+        return willingness;
     }
 
     /// <summary>
@@ -1484,13 +1484,13 @@ public class Simulation : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns true when any unarmed cannon mount is free or held by crew index x.
+    /// Returns true when any unarmed cannon mount is free or held by crewIndex.
     /// </summary>
-    private bool AnyFreeUnarmedCannons(int x, ShipItemData[] items)
+    private bool AnyFreeUnarmedCannons(int crewIndex, ShipItemData[] items)
     {
         for (var i = 0; i < items.Length; i++)
         {
-            if ((items[i].CANNONS == 0 && Engine.instance.Tiles[items[i].TILE_INDEX].CANNON && items[i].INUSEBY == x) || (items[i].CANNONS == 0 && Engine.instance.Tiles[items[i].TILE_INDEX].CANNON && items[i].INUSEBY == -1))
+            if ((items[i].CANNONS == 0 && Engine.instance.Tiles[items[i].TILE_INDEX].CANNON && items[i].INUSEBY == crewIndex) || (items[i].CANNONS == 0 && Engine.instance.Tiles[items[i].TILE_INDEX].CANNON && items[i].INUSEBY == -1))
             {
                 return true;
             }
@@ -1506,48 +1506,48 @@ public class Simulation : MonoBehaviour
     {
         for (var i = 0; i < Engine.instance.DroppedItems.Count; i++)
         {
-            var tk = Engine.instance.DroppedItems[i];
-            if (tk != null)
+            var dropped = Engine.instance.DroppedItems[i];
+            if (dropped != null)
             {
                 if (Engine.instance.DroppedItemsCD[i] < Time.time)
                 {
-                    if (Mathf.Abs(tk.transform.position.x - pi.prefab.transform.position.x) < 1.5f)
+                    if (Mathf.Abs(dropped.transform.position.x - pi.prefab.transform.position.x) < 1.5f)
                     {
-                        if (Mathf.Abs(tk.transform.position.y - pi.prefab.transform.position.y) < 2.5f)
+                        if (Mathf.Abs(dropped.transform.position.y - pi.prefab.transform.position.y) < 2.5f)
                         {
                             //COIN
-                            if (tk.name.Contains("Coin"))
+                            if (dropped.name.Contains("Coin"))
                             {
-                                var str = tk.name.Split('_');
-                                Engine.instance.OurShipDATA.GOLD += int.Parse(str[1]);
+                                var parts = dropped.name.Split('_');
+                                Engine.instance.OurShipDATA.GOLD += int.Parse(parts[1]);
                             }
-                            else if (tk.name.Contains("passive"))
+                            else if (dropped.name.Contains("passive"))
                             {
-                                var postoother = false;
-                                var splits = tk.name.Split('_');
+                                var addedToExisting = false;
+                                var parts = dropped.name.Split('_');
                                 for (var q = 0; q < Engine.instance.OurShipDATA.ITEMS.size; q++)
                                 {
-                                    if (Engine.instance.OurShipDATA.ITEMS[q].category == "passive" && Engine.instance.OurShipDATA.ITEMS[q].index == int.Parse(splits[1]))
+                                    if (Engine.instance.OurShipDATA.ITEMS[q].category == "passive" && Engine.instance.OurShipDATA.ITEMS[q].index == int.Parse(parts[1]))
                                     {
                                         Engine.instance.OurShipDATA.ITEMS[q].amount++;
-                                        postoother = true;
+                                        addedToExisting = true;
                                         break;
                                     }
                                 }
-                                if (!postoother)
+                                if (!addedToExisting)
                                 {
                                     var it = new Item();
-                                    it.index = int.Parse(splits[1]);
+                                    it.index = int.Parse(parts[1]);
                                     it.category = "passive";
                                     it.amount = 1;
                                     Engine.instance.OurShipDATA.ITEMS.Add(it);
                                 }
                             }
-                            else if (tk.name.Contains("weapon"))
+                            else if (dropped.name.Contains("weapon"))
                             {
-                                var splitss = tk.name.Split('_');
+                                var parts = dropped.name.Split('_');
                                 var it = new Item();
-                                it.index = int.Parse(splitss[1]);
+                                it.index = int.Parse(parts[1]);
                                 it.category = "wep";
                                 it.amount = 1;
                                 Engine.instance.OurShipDATA.ITEMS.Add(it);
@@ -1558,7 +1558,7 @@ public class Simulation : MonoBehaviour
                             Engine.instance.DroppedItems.RemoveAt(i);
                             Engine.instance.DroppedItemsCD.RemoveAt(i);
                             i--;
-                            Destroy(tk);
+                            Destroy(dropped);
                             SFX.instance.PlaySound2("coin"+UnityEngine.Random.Range(1,3), false, Vector3.zero, UnityEngine.Random.Range(0.5f, 1f));
                         }
                     }
@@ -1620,10 +1620,10 @@ public class Simulation : MonoBehaviour
                 {
                     if (!Engine.instance.OurShipDATA.PiratesNear(pos + new Vector3(0f, (float)(-rnd), 0f), 6f, 1f))
                     {
-                        var emp = Engine.instance.GetPostionOfWall(pos + new Vector3(0f, (float)(-rnd), 0f));
-                        if (emp != Vector3.zero)
+                        var wallPoint = Engine.instance.GetPostionOfWall(pos + new Vector3(0f, (float)(-rnd), 0f));
+                        if (wallPoint != Vector3.zero)
                         {
-                            var web = Engine.instance.ConstructTile(emp + new Vector3(0f, 0f, -0.2f), 56, false, false);
+                            var web = Engine.instance.ConstructTile(wallPoint + new Vector3(0f, 0f, -0.2f), 56, false, false);
                             if (web != null)
                             {
                                 StartCoroutine(web.GetComponent<ShipItemData>().CREATE());
@@ -1668,176 +1668,176 @@ public class Simulation : MonoBehaviour
             var wait = 8f;
             if (STATE.instance.tutorial_stage == 0 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "The Pirate that has the [FFFF55]C[-] over their head is your captain!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "The Pirate that has the [FFFF55]C[-] over their head is your captain!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 1 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "If your captain dies the game will be over!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "If your captain dies the game will be over!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 2 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "You can move your captain by clicking the [FF6666]LEFT[-] mouse button!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "You can move your captain by clicking the [FF6666]LEFT[-] mouse button!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 3 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "You can also move your camera with [FF6666]A/D/Left Arrow/Right Arrow[-] keyboard buttons!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "You can also move your camera with [FF6666]A/D/Left Arrow/Right Arrow[-] keyboard buttons!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 4 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "You can access the game menu by pressing the [FF6666]SPACE[-] keyboard button!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "You can access the game menu by pressing the [FF6666]SPACE[-] keyboard button!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 5 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "From the in game menu you can build your pirate ship or do other things!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "From the in game menu you can build your pirate ship or do other things!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 6 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "You can also stock up on supplies, hire new pirates, and even buy new ship parts or weapons in a town!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "You can also stock up on supplies, hire new pirates, and even buy new ship parts or weapons in a town!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 7 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "Try hiring a cook for example!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "Try hiring a cook for example!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 8 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "Without a cook and food your crew will starve to death!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "Without a cook and food your crew will starve to death!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 9 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "You can control your other pirates by pressing the [FF6666]RIGHT[-] mouse button!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "You can control your other pirates by pressing the [FF6666]RIGHT[-] mouse button!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 10 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "It wil bring up a menu that has different commands that you can give to your crew!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "It wil bring up a menu that has different commands that you can give to your crew!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 11 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "Try grappling your pirates back to your ship once you have one constructed", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "Try grappling your pirates back to your ship once you have one constructed", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 12 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "Then press [FF6666]GENERAL ACTIONS[-] and the [FF6666]GRAPPLE[-] key", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "Then press [FF6666]GENERAL ACTIONS[-] and the [FF6666]GRAPPLE[-] key", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 13 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "Then press [FF6666]GENERAL ACTIONS[-] and the [FF6666]GRAPPLE[-] key", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "Then press [FF6666]GENERAL ACTIONS[-] and the [FF6666]GRAPPLE[-] key", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 14 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "Pirates with [FF6666]HIGH MORALE[-] will do as you say", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "Pirates with [FF6666]HIGH MORALE[-] will do as you say", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 15 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "Pirates with [FF6666]LOW MORALE[-] will not obey and might even rebel against you!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "Pirates with [FF6666]LOW MORALE[-] will not obey and might even rebel against you!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 16 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "When building a ship try to create realistic looking ships with walls and a hull", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "When building a ship try to create realistic looking ships with walls and a hull", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 17 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "When you are a more experienced player you will have much more freedom.", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "When you are a more experienced player you will have much more freedom.", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 18 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "I think this is enough for now...", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "I think this is enough for now...", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 19 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "I bet you wont survive a single day out on the open sea", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "I bet you wont survive a single day out on the open sea", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 20 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "But hey... its not my problem anymore!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "But hey... its not my problem anymore!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
             }
             else if (STATE.instance.tutorial_stage == 21 && this.tutdelay < Time.time)
             {
-                var a = Engine.instance.DisplayText(Color.white, "Good luck!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
-                a.transform.localScale /= 9f;
+                var label = Engine.instance.DisplayText(Color.white, "Good luck!", duration, new Vector3(point.x, point.y, 0f), new Vector3(0f, (float)yy, 0f));
+                label.transform.localScale /= 9f;
 
                 this.tutdelay = Time.time + wait;
                 STATE.instance.tutorial_stage++;
@@ -1955,8 +1955,7 @@ public class Simulation : MonoBehaviour
             Engine.instance.CAMERA_HOLDER.enabled = true;
             Engine.instance.CAMERA_HOLDER.Play(true);
             Engine.instance.ClearAllowedAreas();
-            TweenPosition component = GameObject.Find("MAP.SAIL").GetComponent<TweenPosition>();
-            component.Play(false);
+            GameObject.Find("MAP.SAIL").GetComponent<TweenPosition>().Play(false);
             UICommands.instance.HideInfo(null);
             PauseMenu.instance.SHIPBUILD_INFOLABEL.transform.parent.transform.position = new Vector3(1000f, 1000f, 1000f);
             Engine.instance.HITZONE.transform.position = new Vector3(Engine.instance.HITZONE.transform.position.x, Engine.instance.HITZONE.transform.position.y, 29f);

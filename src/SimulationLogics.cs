@@ -48,18 +48,18 @@ public class SimulationLogics
 	{
 		if (amount > 0)
 		{
-			bool flag = false;
+			bool found = false;
 			for (int i = 0; i < Engine.instance.OurShipDATA.ITEMS.size; i++)
 			{
 				if (Engine.instance.OurShipDATA.ITEMS[i].category == "passive" && Engine.instance.OurShipDATA.ITEMS[i].index == index)
 				{
 					Engine.instance.OurShipDATA.ITEMS[i].amount += amount;
-					flag = true;
+					found = true;
 					// Stop at the first match so only one entry changes.
 					break;
 				}
 			}
-			if (!flag)
+			if (!found)
 			{
 				Item item = new Item();
 				item.index = index;
@@ -178,20 +178,20 @@ public class SimulationLogics
 	internal int OurAvgLevels()
 	{
 		int result = 0;
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < Engine.instance.OurShipDATA.Crew.size; i++)
 		{
 			if (Engine.instance.OurShipDATA.Crew[i].STATS.TEAM == 0)
 			{
 				result += (int)Engine.instance.OurShipDATA.Crew[i].STATS.AGE;
-				num++;
+				count++;
 			}
 		}
-		if (num == 0)
+		if (count == 0)
 		{
 			return 0;
 		}
-		result /= num;
+		result /= count;
 		return result;
 	}
 
