@@ -134,13 +134,13 @@ public class Engine : MonoBehaviour
 
         if (shop_del < Time.time)
         {
-           GameObject[] ar =  GameObject.FindGameObjectsWithTag("shop_action");
+           GameObject[] shopActionObjects =  GameObject.FindGameObjectsWithTag("shop_action");
            shop_activators.Clear();
 
    
-           for (int i = 0; i < ar.Length; i++)
+           for (int i = 0; i < shopActionObjects.Length; i++)
            {
-               shop_activators.Add(ar[i].GetComponent<ShopActivator>());
+               shop_activators.Add(shopActionObjects[i].GetComponent<ShopActivator>());
            }
            
 
@@ -162,21 +162,20 @@ public class Engine : MonoBehaviour
             worldPos2.y = Mathf.Round(worldPos2.y / 1f) * 1f;
             worldPos2.z = Mathf.Round(worldPos2.z / 1f) * 1f + i;
 
-            string position = (worldPos2.x).ToString() + "_" + (worldPos2.y).ToString() + "_" + (worldPos2.z).ToString();
 
-            for (int lol = 0; lol < OurShipDATA.ShipItems.Length; lol++)
+            for (int j = 0; j < OurShipDATA.ShipItems.Length; j++)
             {
-                if (OurShipDATA.ShipItems[lol] != null)
+                if (OurShipDATA.ShipItems[j] != null)
                 {
-                    if (OurShipDATA.ShipItems[lol].gameObject == collidedobject)
+                    if (OurShipDATA.ShipItems[j].gameObject == collidedobject)
                     {
 
 
 
-                        if (OurShipDATA.ShipItems[lol].collider != null && !OurShipDATA.ShipItems[lol].collider.isTrigger && OurShipDATA.ShipItems[lol].HP > 0)
+                        if (OurShipDATA.ShipItems[j].collider != null && !OurShipDATA.ShipItems[j].collider.isTrigger && OurShipDATA.ShipItems[j].HP > 0)
                         {
                             Overlay over = HullOverlay.GetComponent<Overlay>();
-                            float scale = OurShipDATA.ShipItems[lol].HP / OurShipDATA.ShipItems[lol].MAXHP * 2.5f + 0.0001f;
+                            float scale = OurShipDATA.ShipItems[j].HP / OurShipDATA.ShipItems[j].MAXHP * 2.5f + 0.0001f;
                             over.Life.transform.localScale = new Vector3(scale, over.Life.transform.localScale.y, over.Life.transform.localScale.z);
 
                             if (!CharOverlay.enabled)
@@ -190,10 +189,10 @@ public class Engine : MonoBehaviour
                             overlay = true;
                         }
 
-                        if (OurShipDATA.ShipItems[lol].CANNONS_MAX > 0 && !Tiles[OurShipDATA.ShipItems[lol].TILE_INDEX].CANNON)
+                        if (OurShipDATA.ShipItems[j].CANNONS_MAX > 0 && !Tiles[OurShipDATA.ShipItems[j].TILE_INDEX].CANNON)
                         {
                             Overlay over = CannonOverlay.GetComponent<Overlay>();
-                            float scale = (float)OurShipDATA.ShipItems[lol].CANNONS / OurShipDATA.ShipItems[lol].CANNONS_MAX * 2.5f + 0.01f;
+                            float scale = (float)OurShipDATA.ShipItems[j].CANNONS / OurShipDATA.ShipItems[j].CANNONS_MAX * 2.5f + 0.01f;
                             over.Life.transform.localScale = new Vector3(scale, over.Life.transform.localScale.y, over.Life.transform.localScale.z);
 
                             if (!CharOverlay.enabled)
@@ -209,10 +208,10 @@ public class Engine : MonoBehaviour
 
 
 
-                        if (OurShipDATA.ShipItems[lol].CANNONS_MAX > 0 && Tiles[OurShipDATA.ShipItems[lol].TILE_INDEX].CANNON)
+                        if (OurShipDATA.ShipItems[j].CANNONS_MAX > 0 && Tiles[OurShipDATA.ShipItems[j].TILE_INDEX].CANNON)
                         {
                             Overlay over = CannonGunOverlay.GetComponent<Overlay>();
-                            if (OurShipDATA.ShipItems[lol].CANNONS > 0)
+                            if (OurShipDATA.ShipItems[j].CANNONS > 0)
                             {
                                 over.Nimi.text = "YES";
 
@@ -233,13 +232,13 @@ public class Engine : MonoBehaviour
                             overlaycannonblock = true;
                         }
 
-                        if(OurShipDATA.ShipItems[lol].FOODMAX > 0)
+                        if(OurShipDATA.ShipItems[j].FOODMAX > 0)
                         {
                             Overlay over = FoodOverlay.GetComponent<Overlay>();
-                            float scale = OurShipDATA.ShipItems[lol].FOOD / OurShipDATA.ShipItems[lol].FOODMAX * 2.5f +0.0001f ;
+                            float scale = OurShipDATA.ShipItems[j].FOOD / OurShipDATA.ShipItems[j].FOODMAX * 2.5f +0.0001f ;
                             over.Life.transform.localScale = new Vector3(scale, over.Life.transform.localScale.y, over.Life.transform.localScale.z);
 
-                            scale = OurShipDATA.ShipItems[lol].FOODSTOCK / OurShipDATA.ShipItems[lol].FOODMAX * 2.5f + 0.0001f;
+                            scale = OurShipDATA.ShipItems[j].FOODSTOCK / OurShipDATA.ShipItems[j].FOODMAX * 2.5f + 0.0001f;
                             over.Hunger.transform.localScale = new Vector3(scale, over.Hunger.transform.localScale.y, over.Hunger.transform.localScale.z);
                             if (!CharOverlay.enabled)
                             {
@@ -318,9 +317,9 @@ public class Engine : MonoBehaviour
     }
     public void ClearAllowedAreas()
     {
-        for (int lol = 0; lol < AllowedAreas.Count;lol++ )
+        for (int i = 0; i < AllowedAreas.Count;i++ )
         {
-            Destroy(AllowedAreas[lol]);
+            Destroy(AllowedAreas[i]);
         }
         AllowedAreas.Clear();
     }
@@ -329,14 +328,14 @@ public class Engine : MonoBehaviour
         PauseMenu.instance.SHIPBUILD_INFOLABEL.transform.parent.transform.position = new Vector3(1000, 1000, 1000);
         instance.OurShipDATA.ShipItems = instance.OurShipDATA.GetComponentsInChildren<ShipItemData>();
 
-        GameObject gg=null;
+        GameObject area=null;
         if (instance.OurShipDATA.ShipItems.Length == 0)
         {
-            gg = Instantiate(AllowArea) as GameObject;
+            area = Instantiate(AllowArea) as GameObject;
 
-            gg.transform.localPosition = new Vector3(-17, -7, 11);
-            AllowedAreas.Add(gg);
-            PauseMenu.instance.SHIPBUILD_INFOLABEL.transform.parent.transform.position = new Vector3(gg.transform.localPosition.x, gg.transform.localPosition.y, -60);
+            area.transform.localPosition = new Vector3(-17, -7, 11);
+            AllowedAreas.Add(area);
+            PauseMenu.instance.SHIPBUILD_INFOLABEL.transform.parent.transform.position = new Vector3(area.transform.localPosition.x, area.transform.localPosition.y, -60);
         }
 
         for (int _i = 0; _i < instance.OurShipDATA.ShipItems.Length;_i++)
@@ -348,27 +347,27 @@ public class Engine : MonoBehaviour
 
                 if (instance.Tiles[index].EDITOR_TOPS)
                 {
-                    gg = Instantiate(AllowArea) as GameObject;
+                    area = Instantiate(AllowArea) as GameObject;
 
-                    gg.transform.localPosition = new Vector3(ogpos.x, ogpos.y - 1, 11);
-                    AllowedAreas.Add(gg);
+                    area.transform.localPosition = new Vector3(ogpos.x, ogpos.y - 1, 11);
+                    AllowedAreas.Add(area);
 
-                    gg = Instantiate(AllowArea) as GameObject;
+                    area = Instantiate(AllowArea) as GameObject;
 
-                    gg.transform.localPosition = new Vector3(ogpos.x, ogpos.y + 1, 11);
-                    AllowedAreas.Add(gg);
+                    area.transform.localPosition = new Vector3(ogpos.x, ogpos.y + 1, 11);
+                    AllowedAreas.Add(area);
                 }
                 if (instance.Tiles[index].EDITOR_SIDES)
                 {
-                    gg = Instantiate(AllowArea) as GameObject;
+                    area = Instantiate(AllowArea) as GameObject;
 
-                    gg.transform.localPosition = new Vector3(ogpos.x - 1, ogpos.y, 11);
-                    AllowedAreas.Add(gg);
+                    area.transform.localPosition = new Vector3(ogpos.x - 1, ogpos.y, 11);
+                    AllowedAreas.Add(area);
 
-                    gg = Instantiate(AllowArea) as GameObject;
+                    area = Instantiate(AllowArea) as GameObject;
 
-                    gg.transform.localPosition = new Vector3(ogpos.x + 1, ogpos.y, 11);
-                    AllowedAreas.Add(gg);
+                    area.transform.localPosition = new Vector3(ogpos.x + 1, ogpos.y, 11);
+                    AllowedAreas.Add(area);
                 }
             }
         }
@@ -394,7 +393,7 @@ public class Engine : MonoBehaviour
         }
         return false;
     }
-    int last = 0;
+    int lastShipItemCount = 0;
     void ShipBuilder()
     {
         if (PauseMenu.instance.menu != "SHIP SYSTEM" || !Simulation.instance.pause)
@@ -410,15 +409,15 @@ public class Engine : MonoBehaviour
         }
         if (UICAMERA.selectedObject2() != null) { return; }
         
-        if (last != instance.OurShipDATA.GetComponentsInChildren<ShipItemData>().Length)
+        if (lastShipItemCount != instance.OurShipDATA.GetComponentsInChildren<ShipItemData>().Length)
         {
-            last = instance.OurShipDATA.GetComponentsInChildren<ShipItemData>().Length;
+            lastShipItemCount = instance.OurShipDATA.GetComponentsInChildren<ShipItemData>().Length;
             ClearAllowedAreas();
             SetAllowedAreas();
         }
 
 
-        bool needremove = false;
+        bool removedTile = false;
         Ray ray = MainCamera.ScreenPointToRay(Input.mousePosition);
         RaycastHit hit;
         hit = new RaycastHit();
@@ -441,7 +440,6 @@ public class Engine : MonoBehaviour
 
                 if (Input.GetMouseButtonDown(0) && tile_index == 0 && !Simulation.instance.menu)
                 {
-                    float juu = -2f + (instance.OurShipDATA.Crew.size / 1000f);
                     instance.OurShipDATA.ourmaxhp = 0.1f;
                 }
                 if (Input.GetMouseButtonDown(0) && tile_index > 0)
@@ -491,14 +489,14 @@ public class Engine : MonoBehaviour
                             twn.enabled = true;
                         }
                         STATE.instance.ShipItemsList[0].GetComponentInChildren<UIButtonSound>().OnClick();
-                        bool isE = DeleteCurrentTileFromInventory(tile_index,1);
+                        bool stackUsedUp = DeleteCurrentTileFromInventory(tile_index,1);
                         PauseMenu.instance.DisplayCategory();
 
                         if (tile_index == 5 && HasBlockTileOnSpot((worldPos + new Vector3(1, 0, 0))))
                         {
                             newTile.transform.Rotate(new Vector3(0, 1, 0), 180, Space.World);
                         }
-                        if (isE)
+                        if (stackUsedUp)
                         {
                             tile_index = 0;
                             PaintTile.GetComponent<AnimateTiledTexture>()._sprite = Tiles[tile_index].INDEX;
@@ -540,8 +538,8 @@ public class Engine : MonoBehaviour
 
                 if (Input.GetMouseButtonDown(1))
                 {
-                    needremove = DeleteAllTiles(worldPos);
-                    if (!needremove)
+                    removedTile = DeleteAllTiles(worldPos);
+                    if (!removedTile)
                     {
                         tile_index = 0;
                         PaintTile.GetComponent<AnimateTiledTexture>()._sprite = Tiles[tile_index].INDEX;
@@ -556,15 +554,15 @@ public class Engine : MonoBehaviour
     {
 
 
-        for (int lol = 0; lol < OurShipDATA.ITEMS.size; lol++)
+        for (int i = 0; i < OurShipDATA.ITEMS.size; i++)
         {
-            if (OurShipDATA.ITEMS[lol].index == index && OurShipDATA.ITEMS[lol].category == "tiles")
+            if (OurShipDATA.ITEMS[i].index == index && OurShipDATA.ITEMS[i].category == "tiles")
             {
-                OurShipDATA.ITEMS[lol].amount-=amount;
-                if (OurShipDATA.ITEMS[lol].amount <= 0)
+                OurShipDATA.ITEMS[i].amount-=amount;
+                if (OurShipDATA.ITEMS[i].amount <= 0)
                 {
 
-                    OurShipDATA.ITEMS.RemoveAt(lol);
+                    OurShipDATA.ITEMS.RemoveAt(i);
 
                     return true;
                 }
@@ -578,11 +576,11 @@ public class Engine : MonoBehaviour
     {
 
 
-        for (int lol = 0; lol < OurShipDATA.ITEMS.size; lol++)
+        for (int i = 0; i < OurShipDATA.ITEMS.size; i++)
         {
-            if (OurShipDATA.ITEMS[lol].index == index && OurShipDATA.ITEMS[lol].category == "tiles")
+            if (OurShipDATA.ITEMS[i].index == index && OurShipDATA.ITEMS[i].category == "tiles")
             {
-                OurShipDATA.ITEMS[lol].amount+=amount;
+                OurShipDATA.ITEMS[i].amount+=amount;
                 return true;
             }
         }
@@ -676,18 +674,18 @@ public class Engine : MonoBehaviour
         considered.GetComponent<AnimateTiledTexture>().enabled = true;
         if (tile_index == 16)
         {
-            GameObject ggg = Instantiate(instance.SAILPREFAB,newPosition,Quaternion.identity) as GameObject;
+            GameObject sail = Instantiate(instance.SAILPREFAB,newPosition,Quaternion.identity) as GameObject;
             considered.renderer.enabled = false;
-            ggg.transform.position = newPosition;
-            ggg.transform.parent = considered.transform;
+            sail.transform.position = newPosition;
+            sail.transform.parent = considered.transform;
             considered.transform.position = new Vector3(newPosition.x, newPosition.y, -15);
         }
 
         if (Tiles[tile_index].LightEmit != null)
         {
-            GameObject ggg = Instantiate(Tiles[tile_index].LightEmit) as GameObject;
-            ggg.transform.parent = considered.transform;
-            ggg.transform.localPosition = Vector3.zero;
+            GameObject lightEmitter = Instantiate(Tiles[tile_index].LightEmit) as GameObject;
+            lightEmitter.transform.parent = considered.transform;
+            lightEmitter.transform.localPosition = Vector3.zero;
         }
 
 
@@ -708,9 +706,9 @@ public class Engine : MonoBehaviour
             considered.collider.isTrigger = false;
 
             considered.AddComponent<IfAboveThenSlow>();
-            GameObject ggg = Instantiate(instance.RandomPrefabs[1]) as GameObject;
-            ggg.transform.parent = considered.transform;
-            ggg.transform.localPosition = Vector3.zero;
+            GameObject crapProp = Instantiate(instance.RandomPrefabs[1]) as GameObject;
+            crapProp.transform.parent = considered.transform;
+            crapProp.transform.localPosition = Vector3.zero;
 
 
 
@@ -738,9 +736,9 @@ public class Engine : MonoBehaviour
         return considered;
     }
 
-    public void GetMaterial(GameObject ob, int _tile_index)
+    public void GetMaterial(GameObject tileObject, int _tile_index)
     {
-        ShipItemData item = ob.GetComponent<ShipItemData>();
+        ShipItemData item = tileObject.GetComponent<ShipItemData>();
         item.SLEEP_RECOVER = Tiles[_tile_index].SLEEP_RECOVER;
 
 
@@ -748,22 +746,22 @@ public class Engine : MonoBehaviour
         {
             if (instancedMaterials[i].name == _tile_index.ToString())
             {
-                ob.renderer.material = instancedMaterials[i];
+                tileObject.renderer.material = instancedMaterials[i];
                 return;
             }
         }
 
         if (!Tiles[_tile_index].BLOCK)
         {
-            ob.renderer.material = new Material(TileMaterialNonBlock);
+            tileObject.renderer.material = new Material(TileMaterialNonBlock);
         }
         else
         {
-            ob.renderer.material = new Material(TileMaterial);
+            tileObject.renderer.material = new Material(TileMaterial);
         }
 
-        ob.renderer.material.name = _tile_index.ToString();
-        instancedMaterials.Add(ob.renderer.material);
+        tileObject.renderer.material.name = _tile_index.ToString();
+        instancedMaterials.Add(tileObject.renderer.material);
     }
     private List<Material> instancedMaterials = new List<Material>();
     private bool DeleteAllTiles(Vector3 newPosition)
@@ -939,86 +937,86 @@ public class Engine : MonoBehaviour
     {
         if (instance.HitEffects.Count > 0)
         {
-            GameObject ggg = Instantiate(instance.HitEffects[UnityEngine.Random.Range(0, instance.HitEffects.Count)].Effect, pos, new Quaternion(0, 0, 0, 0)) as GameObject;
+            Instantiate(instance.HitEffects[UnityEngine.Random.Range(0, instance.HitEffects.Count)].Effect, pos, new Quaternion(0, 0, 0, 0));
         }
     }
     internal void DeathEffect(Vector3 pos)
     {
         if (instance.DeathEffects.Count > 0)
         {
-            GameObject ggg = Instantiate(instance.DeathEffects[UnityEngine.Random.Range(0, instance.DeathEffects.Count)].Effect, pos, new Quaternion(0, 0, 0, 0)) as GameObject;
+            Instantiate(instance.DeathEffects[UnityEngine.Random.Range(0, instance.DeathEffects.Count)].Effect, pos, new Quaternion(0, 0, 0, 0));
         }
     }
     internal void OtherEffect(Vector3 pos,int index)
     {
         if (instance.OtherEffects.Count > 0)
         {
-            GameObject ggg = Instantiate(instance.OtherEffects[index].Effect, pos, new Quaternion(0, 0, 0, 0)) as GameObject;
+            Instantiate(instance.OtherEffects[index].Effect, pos, new Quaternion(0, 0, 0, 0));
         }
     }
     internal void BloodEffect(Vector3 pos)
     {
         if (instance.BloodEffects.Count > 0)
         {
-            GameObject ggg = Instantiate(instance.BloodEffects[UnityEngine.Random.Range(0, instance.BloodEffects.Count)].Effect, pos, new Quaternion(0, 0, 0, 0)) as GameObject;
+            Instantiate(instance.BloodEffects[UnityEngine.Random.Range(0, instance.BloodEffects.Count)].Effect, pos, new Quaternion(0, 0, 0, 0));
         }
     }
     internal void GutsEffect(Vector3 pos, Vector3 expldirection,ShipData ship)
     {
         if (instance.Guts.Count > 0)
         {
-            GameObject ggg = Instantiate(instance.Guts[UnityEngine.Random.Range(0, instance.Guts.Count)].Effect) as GameObject;
-            ggg.transform.position = pos;
-            ggg.transform.parent = ship.transform;
-            ggg.rigidbody.AddForce(expldirection, ForceMode.Force);
+            GameObject gut = Instantiate(instance.Guts[UnityEngine.Random.Range(0, instance.Guts.Count)].Effect) as GameObject;
+            gut.transform.position = pos;
+            gut.transform.parent = ship.transform;
+            gut.rigidbody.AddForce(expldirection, ForceMode.Force);
         }
     } 
     internal void SpawnBloodCube(Vector3 pos, Vector3 expldirection, ShipData ship)
     {
-        GameObject ggg = Instantiate(instance.BloodCube, pos, new Quaternion(0, 0, 0, 0)) as GameObject;
-        ggg.transform.parent = ship.transform;
-        ggg.rigidbody.AddForce(expldirection, ForceMode.Force);
+        GameObject bloodCube = Instantiate(instance.BloodCube, pos, new Quaternion(0, 0, 0, 0)) as GameObject;
+        bloodCube.transform.parent = ship.transform;
+        bloodCube.rigidbody.AddForce(expldirection, ForceMode.Force);
     }    
     internal void DisplayDamage(Color vari,int damage, Vector3 pos, Vector3 expldirection)
     {
         if (Simulation.instance.menu) { return; }
-        GameObject ggg = Instantiate(instance.DamageText, pos, new Quaternion(0, 0, 0, 0)) as GameObject;
-        ggg.GetComponentInChildren<UILabel>().color = vari;
-        ggg.transform.parent = instance.NGUICamera.transform;
-        ggg.transform.localScale = new Vector3(2000, 2000, 2000);
-        ggg.GetComponentInChildren<UILabel>().text = damage.ToString();
-        ggg.rigidbody.AddForce(expldirection, ForceMode.Force);
+        GameObject floatingText = Instantiate(instance.DamageText, pos, new Quaternion(0, 0, 0, 0)) as GameObject;
+        floatingText.GetComponentInChildren<UILabel>().color = vari;
+        floatingText.transform.parent = instance.NGUICamera.transform;
+        floatingText.transform.localScale = new Vector3(2000, 2000, 2000);
+        floatingText.GetComponentInChildren<UILabel>().text = damage.ToString();
+        floatingText.rigidbody.AddForce(expldirection, ForceMode.Force);
     }
-    internal void DisplayCombatMessage(Color vari, string damage, Vector3 pos, Vector3 expldirection)
+    internal void DisplayCombatMessage(Color vari, string message, Vector3 pos, Vector3 expldirection)
     {
         if (Simulation.instance.menu) { return; }
-        GameObject ggg = Instantiate(instance.DamageText, pos, new Quaternion(0, 0, 0, 0)) as GameObject;
-        ggg.GetComponentInChildren<UILabel>().color = vari;
-        ggg.transform.parent = instance.NGUICamera.transform;
-        ggg.GetComponent<TweenScale>().from = new Vector3(1500, 1500, 1500);
-        ggg.GetComponentInChildren<UILabel>().text = damage.ToString();
-        ggg.rigidbody.AddForce(expldirection, ForceMode.Force);
+        GameObject floatingText = Instantiate(instance.DamageText, pos, new Quaternion(0, 0, 0, 0)) as GameObject;
+        floatingText.GetComponentInChildren<UILabel>().color = vari;
+        floatingText.transform.parent = instance.NGUICamera.transform;
+        floatingText.GetComponent<TweenScale>().from = new Vector3(1500, 1500, 1500);
+        floatingText.GetComponentInChildren<UILabel>().text = message.ToString();
+        floatingText.rigidbody.AddForce(expldirection, ForceMode.Force);
     }
     internal GameObject DisplayText(Color vari, string _text, float time, Vector3 pos, Vector3 expldirection)
     {
-        GameObject ggg = Instantiate(instance.MessageText, pos, new Quaternion(0, 0, 0, 0)) as GameObject;
+        GameObject floatingText = Instantiate(instance.MessageText, pos, new Quaternion(0, 0, 0, 0)) as GameObject;
 
-        ggg.transform.parent = instance.NGUICamera.transform;
-        ggg.transform.localScale = new Vector3(2000, 2000, 2000);
-        ggg.GetComponentInChildren<UILabel>().text = _text.ToString();
-        ggg.GetComponentInChildren<UILabel>().color = vari;
+        floatingText.transform.parent = instance.NGUICamera.transform;
+        floatingText.transform.localScale = new Vector3(2000, 2000, 2000);
+        floatingText.GetComponentInChildren<UILabel>().text = _text.ToString();
+        floatingText.GetComponentInChildren<UILabel>().color = vari;
 
-        ggg.GetComponent<DestroyAfterSomeTime>().manual = true;
-        ggg.GetComponent<DestroyAfterSomeTime>().del2 = Time.time + time;
+        floatingText.GetComponent<DestroyAfterSomeTime>().manual = true;
+        floatingText.GetComponent<DestroyAfterSomeTime>().manualKillTime = Time.time + time;
 
         if (time < 99)
         {
-            TweenScale twsc = ggg.GetComponentInChildren<TweenScale>();
+            TweenScale twsc = floatingText.GetComponentInChildren<TweenScale>();
             twsc.duration = time;
             twsc.Reset();
             twsc.Play(true);
 
-            TweenPosition twpos = ggg.GetComponentInChildren<TweenPosition>();
+            TweenPosition twpos = floatingText.GetComponentInChildren<TweenPosition>();
             twpos.duration = time;
             twpos.Reset();
             twpos.to += expldirection;
@@ -1027,9 +1025,9 @@ public class Engine : MonoBehaviour
         }
         else
         {
-            Destroy(ggg.GetComponent<DestroyAfterSomeTime>());
+            Destroy(floatingText.GetComponent<DestroyAfterSomeTime>());
         }
-        return ggg;
+        return floatingText;
     }
     internal void ShakeMainCamera(Vector3 pos)
     {

@@ -58,9 +58,9 @@ public class PauseMenu : MonoBehaviour {
 
     Vector3 jumpto = Vector3.zero;
 
-    Vector3 first = new Vector3();
-    bool firsted = false;
-    bool seconded = false;
+    Vector3 lastHitPoint = new Vector3();
+    bool dragStarted = false;
+    bool offMap = false;
 
     int selected_pi = -1;
 
@@ -73,8 +73,8 @@ public class PauseMenu : MonoBehaviour {
 	void  Start () {
 		// Both timers are compared later as counts of 100 ns ticks, so they start at "now" to keep
 		// the first trail dot and waypoint step from firing on the first frame.
-		delayer2 = DateTime.Now.ToBinary();
-		delayer_ins = DateTime.Now.ToBinary();
+		lastWaypointStepTime = DateTime.Now.ToBinary();
+		lastTrailDotTime = DateTime.Now.ToBinary();
         instance = this;
         // Parking the radial overlay at a far-off position is how this class marks it as hidden.
         // UpdateSelectPirate tests for that by measuring the distance to (10000,10000,10000).
@@ -82,10 +82,10 @@ public class PauseMenu : MonoBehaviour {
     }
 
     internal List<GameObject> objs = new List<GameObject>();
-    float del2 = 0;
+    float hoverCheckCounter = 0;
     float pathdelay;
-    long delayer2;
-    long delayer_ins;
+    long lastWaypointStepTime;
+    long lastTrailDotTime;
     int enc_x;
     int enc_y;
     int map_id;
@@ -97,17 +97,17 @@ public class PauseMenu : MonoBehaviour {
     /// </summary>
     public void ShowCrew() {
         ClearPoint();
-        int ij = 0;
+        int shownCount = 0;
         for (int i = 0; i < Engine.instance.OurShipDATA.Crew.size; i++) {
             if (Engine.instance.OurShipDATA.Crew[i].STATS.TEAM == 0) {
                 Pirate PI = Engine.instance.OurShipDATA.Crew[i];
                 GameObject go = Instantiate(PirateCardPrefab) as GameObject;
                 go.transform.parent = POINT.transform;
                 go.transform.name = i.ToString();
-                // ij counts only the cards actually shown, so members of other teams leave no
+                // shownCount counts only the cards actually shown, so members of other teams leave no
                 // gaps. The third card sits at y = -2*0.22 + 0.059 = -0.381.
-                go.transform.localPosition = new Vector3(-0.1f, -ij * 0.22f + 0.059f, 0);
-                ij++;
+                go.transform.localPosition = new Vector3(-0.1f, -shownCount * 0.22f + 0.059f, 0);
+                shownCount++;
 
                 go.transform.FindChild("name").GetComponent<UILabel>().text = Engine.instance.OurShipDATA.Crew[i].name;
                 go.transform.FindChild("level").GetComponent<UILabel>().text = Engine.instance.OurShipDATA.Crew[i].STATS.AGE.ToString();
@@ -119,7 +119,7 @@ public class PauseMenu : MonoBehaviour {
 
                 go.transform.FindChild("SPRITE").renderer.material = Engine.instance.OurShipDATA.Crew[i].prefab.transform.FindChild("Sprite").transform.renderer.material;
                 // Bar width is stat / max_skillpoints * 4, so a stat at the maximum fills 4 units.
-                // For example, STR 25 with a maximum of 100 gives a width of 1.
+                // For example, STR 125 with the maximum of 500 gives a width of 1.
                 go.transform.FindChild("stat_STR").FindChild("value").transform.localScale = new Vector3(PI.STATS.STR / Engine.instance.max_skillpoints * 4, 0.25f, 1f);
                 go.transform.FindChild("stat_STR").FindChild("txt_value").GetComponent<UILabel>().text = PI.STATS.STR.ToString();
 
@@ -187,26 +187,26 @@ public class PauseMenu : MonoBehaviour {
                     // shown pirate is expected to hold a valid EQUIP1.
                     int skin = Engine.instance.Equips.ITEMS[Engine.instance.OurShipDATA.Crew[i].STATS.EQUIP1].SKIN;
                     go.transform.FindChild("eq1").FindChild("weapon1").renderer.material.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[skin]);            
-                    Transform tar = go.transform.FindChild("eq2");
+                    Transform eq2 = go.transform.FindChild("eq2");
 
                     // All six ammo and armed markers are hidden first. The loop below then
                     // re-enables ammo_max of them and marks the first "ammo" as loaded, so the
                     // card caps at six shots.
                     for (int sh = 0; sh < 6; sh++) {
-                        tar.transform.FindChild("ammo" + sh).gameObject.SetActive(false);
-                        tar.transform.FindChild("armed" + sh).gameObject.SetActive(false);
+                        eq2.transform.FindChild("ammo" + sh).gameObject.SetActive(false);
+                        eq2.transform.FindChild("armed" + sh).gameObject.SetActive(false);
                     }
 
                     if (Engine.instance.OurShipDATA.Crew[i].STATS.EQUIP2 != -1) {
                         skin = Engine.instance.Equips.ITEMS[Engine.instance.OurShipDATA.Crew[i].STATS.EQUIP2].SKIN;
-                        tar.FindChild("weapon2").renderer.material.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[skin]);
+                        eq2.FindChild("weapon2").renderer.material.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[skin]);
 
                         // With ammo_max 4 and ammo 2, markers 0-3 become visible and only 0 and 1
                         // show as armed.
                         for (int sh = 0; sh < Engine.instance.Equips.ITEMS[Engine.instance.OurShipDATA.Crew[i].STATS.EQUIP2].ammo_max; sh++) {
-                            tar.transform.FindChild("ammo" + sh).gameObject.SetActive(true);
+                            eq2.transform.FindChild("ammo" + sh).gameObject.SetActive(true);
                             if (Engine.instance.Equips.ITEMS[Engine.instance.OurShipDATA.Crew[i].STATS.EQUIP2].ammo > sh) {
-                                tar.transform.FindChild("armed" + sh).gameObject.SetActive(true);
+                                eq2.transform.FindChild("armed" + sh).gameObject.SetActive(true);
                             }
                         }
                     }
@@ -269,9 +269,9 @@ public class PauseMenu : MonoBehaviour {
 		// corepo is the backdrop's resting local position. Later path maths subtract
 		// (mapbackinstance.localPosition - corepo) to take out how far the map has been dragged.
 		corepo = new Vector3 (1.899214f,-1.897987f,-0.9f);
-		Texture2D T = Noise.GetHeightMapTex(Engine.instance.MAP.renderer.material);
-		T.filterMode = FilterMode.Point;
-		go.renderer.material.SetTexture("_MainTex",T);
+		Texture2D heightMap = Noise.GetHeightMapTex(Engine.instance.MAP.renderer.material);
+		heightMap.filterMode = FilterMode.Point;
+		go.renderer.material.SetTexture("_MainTex",heightMap);
 		go.transform.parent = POINT.transform;
 		go.transform.localPosition = corepo;
 		corepo2 = go.transform.position;
@@ -285,12 +285,12 @@ public class PauseMenu : MonoBehaviour {
 
 		// The copy sits 0.44 units behind the map, takes backmat and loses its first child, so it
 		// serves as a plain backing layer.
-		GameObject go2 = Instantiate(go) as GameObject;
-		go2.transform.parent = POINT.transform;
-		go2.transform.position = go.transform.position + new Vector3(0,0,-0.4408677f);	
+		GameObject backing = Instantiate(go) as GameObject;
+		backing.transform.parent = POINT.transform;
+		backing.transform.position = go.transform.position + new Vector3(0,0,-0.4408677f);	
 
-		go2.renderer.material = backmat;
-		Destroy(go2.transform.GetChild(0).gameObject);
+		backing.renderer.material = backmat;
+		Destroy(backing.transform.GetChild(0).gameObject);
         MapLocations.Clear();
         MapLocationsPoints.Clear();
 
@@ -384,14 +384,14 @@ public class PauseMenu : MonoBehaviour {
 
         // The scan radius ring is cloned from the scene object "RADIUS" and scaled to scanrange/5.
         // It pulses between scanrange/5.1 and scanrange/4.9, so 55 gives about 10.8 to 11.2.
-        GameObject trem = Instantiate(GameObject.Find("RADIUS")) as GameObject;
-        trem.transform.parent = go.transform;
-        trem.transform.localPosition = Vector3.zero + new Vector3(0, 0, 11);
-        trem.transform.localScale = new Vector3(scanrange/5, scanrange/5, 1);
-        trem.GetComponent<TweenScale>().from = new Vector3(scanrange/5.1f, scanrange/5.1f, 1);
-        trem.GetComponent<TweenScale>().to = new Vector3(scanrange/4.9f, scanrange/4.9f, 1);
-        trem.transform.GetChild(0).renderer.material.SetFloat("_Loc", locc);
-        trem.renderer.materials[0].SetFloat("_Loc", locc);
+        GameObject radiusRing = Instantiate(GameObject.Find("RADIUS")) as GameObject;
+        radiusRing.transform.parent = go.transform;
+        radiusRing.transform.localPosition = Vector3.zero + new Vector3(0, 0, 11);
+        radiusRing.transform.localScale = new Vector3(scanrange/5, scanrange/5, 1);
+        radiusRing.GetComponent<TweenScale>().from = new Vector3(scanrange/5.1f, scanrange/5.1f, 1);
+        radiusRing.GetComponent<TweenScale>().to = new Vector3(scanrange/4.9f, scanrange/4.9f, 1);
+        radiusRing.transform.GetChild(0).renderer.material.SetFloat("_Loc", locc);
+        radiusRing.renderer.materials[0].SetFloat("_Loc", locc);
 
         // Only ships inside the scan square get a tile, so ships out of range are not hoverable at
         // all.
@@ -543,18 +543,18 @@ public class PauseMenu : MonoBehaviour {
     /// </summary>
     public void UpdateSelectPirate() {
 
-        bool blocksomething = false;
+        bool crewHovered = false;
         for (int i = 0; i < Engine.instance.OurShipDATA.Crew.size; i++ ) {
-            // blocksomething records a hover over any crew member, of any team, within 0.6 units.
+            // crewHovered records a hover over any crew member, of any team, within 0.6 units.
             // That is what keeps the small overlay from being parked off-screen.
             if (Mathf.Abs(Engine.instance.OurShipDATA.Crew[i].prefab.transform.position.x - Engine.instance.mouseposition.x) < 0.6f) {
                 if (Mathf.Abs(Engine.instance.OurShipDATA.Crew[i].prefab.transform.position.y - Engine.instance.mouseposition.y) < 0.6f) {
-                    blocksomething = true;
+                    crewHovered = true;
                 }
             }
             
             if (Engine.instance.OurShipDATA.Crew[i].STATS.TEAM == 0) {
-                Color myc = Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE.renderer.material.GetColor("_Hit");
+                Color hitTint = Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE.renderer.material.GetColor("_Hit");
 
                 // Only team-0 members in GROUP 10 that are not already selected react to hover.
                 // The overlay is drawn only while paused, but the right-click select works either
@@ -567,9 +567,9 @@ public class PauseMenu : MonoBehaviour {
                         Engine.instance.CharOverlay2.enabled = true;
                         Engine.instance.CharOverlay2.transform.position = new Vector3(Engine.instance.mouseposition.x, 
                                                                                       Engine.instance.mouseposition.y, -190) + new Vector3(4, -0.5f, 0);
-                        Overlay ol = Engine.instance.CharOverlay2.GetComponent<Overlay>();
-                        ol.Life.transform.localScale = new Vector3(Engine.instance.OurShipDATA.Crew[i].STATS.LIFE / Engine.instance.OurShipDATA.Crew[i].STATS.LIFE_MAX * 2.5f, ol.Life.transform.localScale.y, ol.Life.transform.localScale.z);
-                        ol.Nimi.text = Engine.instance.OurShipDATA.Crew[i].name;
+                        Overlay overlay = Engine.instance.CharOverlay2.GetComponent<Overlay>();
+                        overlay.Life.transform.localScale = new Vector3(Engine.instance.OurShipDATA.Crew[i].STATS.LIFE / Engine.instance.OurShipDATA.Crew[i].STATS.LIFE_MAX * 2.5f, overlay.Life.transform.localScale.y, overlay.Life.transform.localScale.z);
+                        overlay.Nimi.text = Engine.instance.OurShipDATA.Crew[i].name;
 
                         Engine.instance.CharOverlay2.DrawUpdate();
                     }
@@ -585,21 +585,21 @@ public class PauseMenu : MonoBehaviour {
                             // The hit tint fades in by 0.05 per frame up to 0.4 while hovered and
                             // back out to 0 otherwise. At 60 fps that is about 8 frames to full
                             // tint.
-                            myc.a += 0.05f;
-                        if (myc.a > 0.4f) { myc.a = 0.4f; }
-                        Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE.renderer.material.SetColor("_Hit", myc);
+                            hitTint.a += 0.05f;
+                        if (hitTint.a > 0.4f) { hitTint.a = 0.4f; }
+                        Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE.renderer.material.SetColor("_Hit", hitTint);
                         // continue skips the fade-out below, which would otherwise cancel the
                         // fade-in in the same frame.
                         continue;
                     }
                 }
 
-                myc.a -= 0.05f;
-                if (myc.a < 0) { myc.a = 0; }
-                Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE.renderer.material.SetColor("_Hit", myc);
+                hitTint.a -= 0.05f;
+                if (hitTint.a < 0) { hitTint.a = 0; }
+                Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE.renderer.material.SetColor("_Hit", hitTint);
             }
         }
-        if (!blocksomething) {
+        if (!crewHovered) {
             Engine.instance.CharOverlay2.transform.position = new Vector3(1000, 1000, 1000);
             Engine.instance.CharOverlay2.DrawUpdate();
         }
@@ -767,9 +767,8 @@ public class PauseMenu : MonoBehaviour {
 
                 Vector3 end = Engine.instance.OurShipDATA.ShipEnd();
                 if (end != Vector3.zero) {
-                    Vector3 end2 = Engine.instance.OurShipDATA.IslandCenter(0.01f);
-                    Vector3 end3 = Engine.instance.OurShipDATA.IslandCenter();
-                    if (end3 != Vector3.zero) {
+                    Vector3 islandCenter = Engine.instance.OurShipDATA.IslandCenter();
+                    if (islandCenter != Vector3.zero) {
 
                         // Tries 15 points from IslandCenter(0) to IslandCenter(0.28) in steps of
                         // 0.02, and uses the first one CanTravelTo accepts. If none passes, no
@@ -811,22 +810,22 @@ public class PauseMenu : MonoBehaviour {
             if (Physics.Raycast(origpos + new Vector3(0, 100, 0),
              -Vector3.up, out hit2, Mathf.Infinity, (int)Engine.instance.villagelayermask)) {
 
-                Vector3 end3 = Engine.instance.OurShipDATA.IslandCenter();
-                if (end3 != Vector3.zero) {
+                Vector3 islandCenter = Engine.instance.OurShipDATA.IslandCenter();
+                if (islandCenter != Vector3.zero) {
 
                             for (int i = 0; i < 15; i++) {
 
                                 // Candidates run from ShipCenter(1) down to ShipCenter(0.72),
                                 // stepping 0.02. The guard above uses IslandCenter, while the
                                 // destinations come from ShipCenter.
-                                Vector3 end4 = Engine.instance.OurShipDATA.ShipCenter(1- i / 50f);
+                                Vector3 shipPoint = Engine.instance.OurShipDATA.ShipCenter(1- i / 50f);
 
                                 if (Engine.instance.OurShipDATA.CanTravelTo(
-                                        Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].prefab.transform.position, end4)) {
-                                    Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].GOTO(end4);
-                                    Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].goingto = end4;
+                                        Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].prefab.transform.position, shipPoint)) {
+                                    Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].GOTO(shipPoint);
+                                    Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].goingto = shipPoint;
 
-                                    Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].GRAPPLESHOOTLOCATION = end4;
+                                    Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].GRAPPLESHOOTLOCATION = shipPoint;
                                     Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].GrappleToIsland = (Time.time + 60);
                                     Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate].pathdelay = (Time.time + 6);
 
@@ -857,9 +856,9 @@ public class PauseMenu : MonoBehaviour {
                     pi.STATS.TARGET = null;
                     pi.GOTO(pos + new Vector3(0, i / 4.0f, 0));
 
-                    GameObject tar = Instantiate(ActionTrailEnd) as GameObject;
-                    tar.transform.position = Engine.instance.mouseposition - new Vector3(0, 0, 30);
-                    TrailEnd TE = tar.GetComponent<TrailEnd>();
+                    GameObject trailEnd = Instantiate(ActionTrailEnd) as GameObject;
+                    trailEnd.transform.position = Engine.instance.mouseposition - new Vector3(0, 0, 30);
+                    TrailEnd TE = trailEnd.GetComponent<TrailEnd>();
                     // Only the colour channels change to blue. Each trail keeps its own alpha.
                     TE.Trail1.material.SetColor("_TintColor", new Color(0, 0, 1.0f, TE.Trail1.material.GetColor("_TintColor").a));
                     TE.Trail2.material.SetColor("_TintColor", new Color(0, 0, 1.0f, TE.Trail2.material.GetColor("_TintColor").a));
@@ -927,19 +926,19 @@ public class PauseMenu : MonoBehaviour {
                 Vector3 point = path_destionation.vectorPath[i]
                                             + (mapbackinstance.transform.localPosition - corepo)
                                             + new Vector3(0, 0, 0);
-                for(int ijj =0;ijj < MapLocationsPoints.Count;ijj++){
+                for(int j =0;j < MapLocationsPoints.Count;j++){
                     // Only x and y are compared. Each tile's own z is substituted so the map depth
                     // layers do not affect the match.
-                    if (Vector3.Distance(MapLocationsPoints[ijj].transform.position, new Vector3(point.x, point.y, MapLocationsPoints[ijj].transform.position.z)) <= 0.1f) {
+                    if (Vector3.Distance(MapLocationsPoints[j].transform.position, new Vector3(point.x, point.y, MapLocationsPoints[j].transform.position.z)) <= 0.1f) {
                     found = true;
-                    Simulation.instance.SAIL_PATH.Add(MapLocationsPoints[ijj].name);
+                    Simulation.instance.SAIL_PATH.Add(MapLocationsPoints[j].name);
                     break;
                     }
                 }
                 if (!found) {
-                for(int ijj =0;ijj < MapLocations.Count;ijj++){
-                    if (Vector3.Distance(MapLocations[ijj].transform.position, new Vector3(point.x, point.y, MapLocations[ijj].transform.position.z)) <= 0.1f) {
-                    Simulation.instance.SAIL_PATH.Add(MapLocations[ijj].name);
+                for(int j =0;j < MapLocations.Count;j++){
+                    if (Vector3.Distance(MapLocations[j].transform.position, new Vector3(point.x, point.y, MapLocations[j].transform.position.z)) <= 0.1f) {
+                    Simulation.instance.SAIL_PATH.Add(MapLocations[j].name);
                     break;
                     }
                 }
@@ -978,17 +977,17 @@ public class PauseMenu : MonoBehaviour {
             // A trail dot is dropped every 30 ms (300,000 ticks). Its name holds its creation
             // time, which is read back for expiry after 3 s (30,000,000 ticks) while _Alpa fades
             // toward 0.
-            if (delayer_ins + (long)300000 < DateTime.Now.ToBinary()) {
-                delayer_ins = DateTime.Now.ToBinary();
-                GameObject meta = Instantiate(TravelDot, insTravelPoint.transform.position + new Vector3(0, 0, -0.9f), Quaternion.identity) as GameObject;
-                meta.name = delayer_ins.ToString(); 
-                objs.Add(meta);
+            if (lastTrailDotTime + 300000 < DateTime.Now.ToBinary()) {
+                lastTrailDotTime = DateTime.Now.ToBinary();
+                GameObject dot = Instantiate(TravelDot, insTravelPoint.transform.position + new Vector3(0, 0, -0.9f), Quaternion.identity) as GameObject;
+                dot.name = lastTrailDotTime.ToString(); 
+                objs.Add(dot);
             }
 
             for(int i =0;i < objs.Count;i++){
                 objs[i].renderer.material.SetFloat("_Alpa",Mathf.Lerp(objs[i].renderer.material.GetFloat("_Alpa"),0,0.06f));
 
-                if (long.Parse(objs[i].name) + (long)30000000 < DateTime.Now.ToBinary()) {
+                if (long.Parse(objs[i].name) + 30000000 < DateTime.Now.ToBinary()) {
                     Destroy(objs[i]);
                     objs.RemoveAt(i);
                 }
@@ -1000,8 +999,8 @@ public class PauseMenu : MonoBehaviour {
             // The waypoint steps every 0.12 s (1,200,000 ticks) and bounces between both ends.
             // With 4 points it runs 0,1,2,3,3,2,1,0,0,1, because each end holds for one extra step
             // while the direction flips.
-            if (delayer2 + (long)1200000 < DateTime.Now.ToBinary()) {
-                delayer2 = DateTime.Now.ToBinary();
+            if (lastWaypointStepTime + 1200000 < DateTime.Now.ToBinary()) {
+                lastWaypointStepTime = DateTime.Now.ToBinary();
                     if (currentWaypoint < path_destionation.vectorPath.Count && forward) { 
                         if (currentWaypoint+1 == path_destionation.vectorPath.Count) {
                             forward = false;
@@ -1085,62 +1084,61 @@ public class PauseMenu : MonoBehaviour {
         if (Physics.Raycast(ray, out hit, 1000f)) {
             if (hit.collider.gameObject.tag == "world_map") {
                 if (Input.GetMouseButton(0)) {
-                    if (firsted == false) {
-                        first = hit.point;
-                        firsted= true;
+                    if (dragStarted == false) {
+                        lastHitPoint = hit.point;
+                        dragStarted= true;
                     }
 
-                    if (seconded == false) {
-                        POINT2.transform.localPosition += new Vector3(hit.point.x - first.x, hit.point.y - first.y, 0);
-                        mapbackinstance.transform.localPosition += new Vector3(hit.point.x - first.x, hit.point.y - first.y, 0);
+                    if (offMap == false) {
+                        POINT2.transform.localPosition += new Vector3(hit.point.x - lastHitPoint.x, hit.point.y - lastHitPoint.y, 0);
+                        mapbackinstance.transform.localPosition += new Vector3(hit.point.x - lastHitPoint.x, hit.point.y - lastHitPoint.y, 0);
                         ResetTrail();
                     }
-                    // seconded is set whenever the ray misses the map. It stops the first frame
-                    // back on the map from applying a jump based on a stale first point.
-                    seconded = false;
-                    first = hit.point;
+                    // offMap is set whenever the ray misses the map. It stops the first frame
+                    // back on the map from applying a jump based on a stale lastHitPoint.
+                    offMap = false;
+                    lastHitPoint = hit.point;
                 } else {
-                    firsted = false;
+                    dragStarted = false;
                 }
 
             } else {
                 if (Input.GetMouseButton(0)) {
-                if (!seconded) { 
-                    POINT2.transform.localPosition += new Vector3(hit.point.x - first.x, hit.point.y - first.y, 0);
-                    mapbackinstance.transform.localPosition += new Vector3(hit.point.x - first.x, hit.point.y - first.y, 0);
+                if (!offMap) { 
+                    POINT2.transform.localPosition += new Vector3(hit.point.x - lastHitPoint.x, hit.point.y - lastHitPoint.y, 0);
+                    mapbackinstance.transform.localPosition += new Vector3(hit.point.x - lastHitPoint.x, hit.point.y - lastHitPoint.y, 0);
                     ResetTrail();
                 }
                 }
-                seconded = true;
-                first = hit.point;
+                offMap = true;
+                lastHitPoint = hit.point;
             }
         } else {
-            seconded = true;
+            offMap = true;
         }
 
-        bool blocked = false;
-        // Hover is checked every third call, when del2 passes 2, to reduce the per-frame scan over
+        bool locationHovered = false;
+        // Hover is checked every third call, when hoverCheckCounter passes 2, to reduce the per-frame scan over
         // all map locations.
-        del2 += 1;
-        if (del2 > 2) {
-            del2 = 0;
+        hoverCheckCounter += 1;
+        if (hoverCheckCounter > 2) {
+            hoverCheckCounter = 0;
             for (int i = 0; i < MapLocations.Count; i++) {
                 if (Mathf.Abs(MapLocations[i].transform.position.x - hit.point.x) < 0.03f) {
                     // Locations within 0.03 units of the cursor count as hovered, unless shrunk to
                     // 0.007 because they are out of scan range.
                     if (Mathf.Abs(MapLocations[i].transform.position.y - hit.point.y) < 0.03f && MapLocations[i].transform.localScale !=  new Vector3(0.007f, 0.007f, 0.05f)) {
-                        blocked = true;
-                        float mod = 0.04f;
-                        float mod2 = 0;
+                        locationHovered = true;
+                        float labelOffsetX = 0.04f;
                         // On the right half of the screen the label is moved to the left of the
                         // icon, by -0.46 instead of +0.04, so it stays on screen.
                         if (Screen.width / 2 < Input.mousePosition.x) {
-                            mod = -0.46f;
+                            labelOffsetX = -0.46f;
                         }
                         if (Screen.height / 2 > Input.mousePosition.y) {
                         }
 
-                        Engine.instance.MapOverlay.transform.position = MapLocations[i].transform.position + new Vector3(mod, -0.01f + mod2, -2);
+                        Engine.instance.MapOverlay.transform.position = MapLocations[i].transform.position + new Vector3(labelOffsetX, -0.01f, -2);
 
                         if (MapLocations[i].name.Contains("DANGER")) {
                             string[] pdata = MapLocations[i].name.Split('_');
@@ -1158,7 +1156,7 @@ public class PauseMenu : MonoBehaviour {
                 } 
                 // With no hover, the overlay is parked off-screen and map_id is set to -1, which
                 // blocks the click-to-sail branch.
-                if (!blocked) {
+                if (!locationHovered) {
                     Engine.instance.MapOverlay.transform.position = new Vector3(1000, 1000, 1000);
                     map_id = -1;
                 }
@@ -1173,33 +1171,33 @@ public class PauseMenu : MonoBehaviour {
     /// Records with 9 or fewer fields show question marks on every icon instead.
     /// </summary>
     public void SetMapIcons(int index) {
-        Overlay ow = Engine.instance.MapOverlay.GetComponent<Overlay>();
+        Overlay overlay = Engine.instance.MapOverlay.GetComponent<Overlay>();
         if (IslandGenerator.instance.RawIslandData[index].size > 9) {
-            for (int i = 0; i < ow.Icons.Count; i++) {
-                ow.Icons[i].spriteName = "map_empty";
+            for (int i = 0; i < overlay.Icons.Count; i++) {
+                overlay.Icons[i].spriteName = "map_empty";
             }
-            string[] pdata = IslandGenerator.instance.RawIslandData[index][6].Replace("empty,", string.Empty).Split(',');
-            for (int i = 0; i < pdata.Length; i++) {
+            string[] iconNames = IslandGenerator.instance.RawIslandData[index][6].Replace("empty,", string.Empty).Split(',');
+            for (int i = 0; i < iconNames.Length; i++) {
 
                 // Extra entries beyond the number of icons are dropped.
-                if (ow.Icons.Count > i && pdata[i] != string.Empty) {
-                    ow.Icons[i].spriteName = "map_" + pdata[i];
+                if (overlay.Icons.Count > i && iconNames[i] != string.Empty) {
+                    overlay.Icons[i].spriteName = "map_" + iconNames[i];
                 }
 
             }
         } else {
-            for (int i = 0; i < ow.Icons.Count; i++) {
-                ow.Icons[i].spriteName = "question_mark";
+            for (int i = 0; i < overlay.Icons.Count; i++) {
+                overlay.Icons[i].spriteName = "question_mark";
             }
         }
 
     }
 
     public void ClearTrailsOnly() {
-        TrailRenderer[] gos = POINT.GetComponentsInChildren<TrailRenderer>();
-        for (int i = 0; i < gos.Length; i++) {
+        TrailRenderer[] trails = POINT.GetComponentsInChildren<TrailRenderer>();
+        for (int i = 0; i < trails.Length; i++) {
 
-            Destroy(gos[i].gameObject);
+            Destroy(trails[i].gameObject);
         }
 
 
@@ -1229,9 +1227,9 @@ public class PauseMenu : MonoBehaviour {
         selected_pi = -1;
         for (int i = 0; i < Engine.instance.OurShipDATA.Crew.size; i++) {
             if (Engine.instance.OurShipDATA.Crew[i].STATS.TEAM == 0) {
-                Color myc = Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE.renderer.material.GetColor("_Hit");
-                myc.a = 0;
-                Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE.renderer.material.SetColor("_Hit", myc);
+                Color hitTint = Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE.renderer.material.GetColor("_Hit");
+                hitTint.a = 0;
+                Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE.renderer.material.SetColor("_Hit", hitTint);
             }
         }
     }

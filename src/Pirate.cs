@@ -465,7 +465,7 @@ public class Pirate
 					DragObject.transform.parent = null;
 					Object.Destroy(DragObject.collider);
 					DestroyAfterSomeTime d = DragObject.gameObject.AddComponent<DestroyAfterSomeTime>();
-					d.del2 = Time.time+20f;
+					d.manualKillTime = Time.time+20f;
 					d.manual = true;
 					DragObject = null;
 					
