@@ -23,15 +23,15 @@ public class ShipData : MonoBehaviour
 
 	internal int Pirates (int team)
 	{
-		int amo = 0;
+		int count = 0;
 
 		for (int J = 0; J < Crew.size; J++) {
 			if (Crew [J].STATS.TEAM == team) {
-				++amo;
+				++count;
 			}
 		}
 
-		return amo;
+		return count;
 		
 	}
 
@@ -120,21 +120,19 @@ public class ShipData : MonoBehaviour
 		// Example: _time 4.5 and timeStep 0.02 give 225 steps. With lob 0.55 that is 123.75 steps,
 		// which is a fractional step count.
 		float stepCount = Mathf.Ceil( _time / timeStep);
-		float ssteps = lob * stepCount;
+		float flightSteps = lob * stepCount;
 		
-		Vector3 sstep = timeStep * timeStep * gravity;
-		Vector3 target = targetPosition;
+		Vector3 gravityPerStep = timeStep * timeStep * gravity;
 		
-		Vector3 starting = startingPosition;
 		// Closed-form launch velocity: solves for a start velocity that reaches the target after
-		// ssteps fixed steps under gravity. The (n*n + n)/2 factor is the sum 1..n of per-step
+		// flightSteps fixed steps under gravity. The (n*n + n)/2 factor is the sum 1..n of per-step
 		// gravity increments, so the fall is stepped the same way the physics loop steps it.
-		// ssteps must be non-zero, so lob and _time must both be positive.
-		Vector3 finalvelocity = ((starting + (ssteps*ssteps + ssteps)*sstep/2 - target) * -1) / ssteps;
+		// flightSteps must be non-zero, so lob and _time must both be positive.
+		Vector3 finalvelocity = ((startingPosition + (flightSteps*flightSteps + flightSteps)*gravityPerStep/2 - targetPosition) * -1) / flightSteps;
 		
 		// Up to here the velocity is in units per fixed step. Dividing by timeStep turns it into
 		// units per second. Example: with fixedDeltaTime 0.02, 0.1 per step becomes 5 per second.
-		finalvelocity /= timeStep;//add this line to convert to units/time;
+		finalvelocity /= timeStep;
 		
 		return finalvelocity;
 	}
@@ -207,15 +205,14 @@ public class ShipData : MonoBehaviour
 
 			// The class roll covers 2..8. Only classes 2 to 7 get bonuses in LevelUp, so a roll of
 			// 8 adds nothing beyond the base curve.
-			int rr = Random.Range(2, 9);
+			int classRoll = Random.Range(2, 9);
 			
 			List<int> random_stats = new List<int>();
 			for(int i=0; i<6; i++)
 			{
 
 				// Each stat rolls 4..8. BASE_x = 10 + 10*stat, which gives 50..90.
-				int rand = Random.Range(4,9);
-				random_stats.Add(rand);
+				random_stats.Add(Random.Range(4,9));
 			}
 			
 			pi.STATS.STR = random_stats[0];
@@ -237,13 +234,13 @@ public class ShipData : MonoBehaviour
 
 			// LevelUp increments AGE on every call, so the target level is saved first and
 			// restored after the loop. Without this, AGE would end near twice the target.
-			int agg = (int)pi.STATS.AGE;
+			int targetLevel = (int)pi.STATS.AGE;
 
-			for(int i =0; i<agg; i++)
+			for(int i =0; i<targetLevel; i++)
 			{
-				LevelUp(pi, rr, true);
+				LevelUp(pi, classRoll, true);
 			}
-			pi.STATS.AGE = agg;
+			pi.STATS.AGE = targetLevel;
 
 			// Salary is the experience value plus 400 - BASE_XP. With BASE_XP in 90..299, the
 			// second part adds 101..310, so a lower BASE_XP means a higher salary.
@@ -327,27 +324,27 @@ public class ShipData : MonoBehaviour
 		prev_stat = (int)(1 + Mathf.Ceil(base_stat/50) + ((pi.STATS.AGE-1) * ((2 * base_stat + (pi.STATS.AGE-1))/3f) )/ 99);
 		pi.STATS.LUCK += new_stat - prev_stat;
 		
-		if(_class == 2)
+		if(_class == (int)Groups.Guardian)
 		{
 			pi.STATS.STR += 2f;
 			pi.STATS.VIT += UnityEngine.Random.Range(1, 3);
 			pi.STATS.DEX += UnityEngine.Random.Range(0, 2);
 		}
-		if(_class == 3)
+		if(_class == (int)Groups.Cooker)
 		{
 			pi.STATS.VIT += UnityEngine.Random.Range(0, 2);
 			pi.STATS.INT += UnityEngine.Random.Range(1, 3);
 			pi.STATS.DEX += 1;
 			pi.STATS.AGI += 1;
 		}
-		if(_class == 4)
+		if(_class == (int)Groups.Carpenter)
 		{
 			pi.STATS.STR += 1;
 			pi.STATS.VIT += UnityEngine.Random.Range(2, 4);
 			pi.STATS.DEX += 1;
 			pi.STATS.AGI += 1;
 		}
-		if(_class == 5)
+		if(_class == (int)Groups.Animal_Collector)
 		{
 			pi.STATS.STR += 1;
 			pi.STATS.VIT += 1;
@@ -355,20 +352,20 @@ public class ShipData : MonoBehaviour
 			pi.STATS.INT += UnityEngine.Random.Range(0, 2);
 			pi.STATS.LUCK += UnityEngine.Random.Range(1, 3);
 		}
-		if(_class == 6)
+		if(_class == (int)Groups.Landlubber)
 		{
 			pi.STATS.INT += UnityEngine.Random.Range(0, 3);
 			pi.STATS.DEX += UnityEngine.Random.Range(2, 4);
 			pi.STATS.AGI += UnityEngine.Random.Range(2, 4);
 			pi.STATS.LUCK += UnityEngine.Random.Range(0, 2);
 		}
-		if(_class == 7)
+		if(_class == (int)Groups.Gunner)
 		{
 			pi.STATS.VIT += 1;
 			pi.STATS.DEX += UnityEngine.Random.Range(2, 5);
 			pi.STATS.LUCK += UnityEngine.Random.Range(1, 2);
 		}
-		if(_class == 10)
+		if(_class == (int)Groups.Captain)
 		{
 			pi.STATS.STR += 1;
 			pi.STATS.VIT += 1;
@@ -388,46 +385,46 @@ public class ShipData : MonoBehaviour
 		}
 	}
 	
-	internal void RandomizeLook(Pirate ob, int _index, bool randomize)
+	internal void RandomizeLook(Pirate pirate, int _index, bool randomize)
 	{
 		// With randomize false, each part reuses the indices and colours already stored in STATS,
 		// so a saved look can be rebuilt. With true, it rolls new ones and writes them back to
 		// STATS.
-		Material skii = ob.prefab.GetComponentInChildren<Renderer>().material;
+		Material bodyMaterial = pirate.prefab.GetComponentInChildren<Renderer>().material;
 		
-		Material weii = ob.Weapon.GetComponent<Renderer>().material;
+		Material weaponMaterial = pirate.Weapon.GetComponent<Renderer>().material;
 		
 		float limit_min = 0f;
 		float limit_max = 1f;
 		
-		ob.prefab.transform.localScale = new Vector3(ob.STATS.SIZE, ob.STATS.SIZE, ob.STATS.SIZE);
+		pirate.prefab.transform.localScale = new Vector3(pirate.STATS.SIZE, pirate.STATS.SIZE, pirate.STATS.SIZE);
 		//Skin
-		skii.SetTexture("_MainTex", Engine.instance.Pirates[_index]._TEXTURE);
+		bodyMaterial.SetTexture("_MainTex", Engine.instance.Pirates[_index]._TEXTURE);
 		// Index 5 returns right after the face, so these characters get no hair, shirt, jacket,
 		// accessory or weapon skin. Index 2 does the same.
 		if(_index == 5)
 		{
 			if(Engine.instance.Equips.Boss.Count > 0)
 			{
-				int rf = UnityEngine.Random.Range(0, Engine.instance.Equips.Boss.Count);
+				int faceIndex = UnityEngine.Random.Range(0, Engine.instance.Equips.Boss.Count);
 				if(!randomize)
 				{
-					rf = ob.STATS.FACE;
+					faceIndex = pirate.STATS.FACE;
 				}
-				skii.SetTexture("_Face", Engine.instance.Equips.Boss[rf]);
-				ob.STATS.FACE = rf;
+				bodyMaterial.SetTexture("_Face", Engine.instance.Equips.Boss[faceIndex]);
+				pirate.STATS.FACE = faceIndex;
 				
-				ColorHSV rcccf = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
+				ColorHSV randomFaceHsv = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
 				// For boss, parrot, dog and tribe faces, the random HSV colour is computed but not
 				// used. A new look is always tinted white.
-				Color rccf = Color.white;
+				Color faceColor = Color.white;
 				if(!randomize)
 				{
-					rccf = ob.STATS.COLOR_FACE;
+					faceColor = pirate.STATS.COLOR_FACE;
 				}
-				ob.STATS.COLOR_FACE = rccf;
+				pirate.STATS.COLOR_FACE = faceColor;
 				
-				skii.SetColor("_FaceColor", rccf);
+				bodyMaterial.SetColor("_FaceColor", faceColor);
 			}
 			return;
 		}
@@ -435,23 +432,23 @@ public class ShipData : MonoBehaviour
 		{
 			if(Engine.instance.Equips.Parrots.Count > 0)
 			{
-				int rf = UnityEngine.Random.Range(0, Engine.instance.Equips.Parrots.Count);
+				int faceIndex = UnityEngine.Random.Range(0, Engine.instance.Equips.Parrots.Count);
 				if(!randomize)
 				{
-					rf = ob.STATS.FACE;
+					faceIndex = pirate.STATS.FACE;
 				}
-				skii.SetTexture("_Face", Engine.instance.Equips.Parrots[rf]);
-				ob.STATS.FACE = rf;
+				bodyMaterial.SetTexture("_Face", Engine.instance.Equips.Parrots[faceIndex]);
+				pirate.STATS.FACE = faceIndex;
 				
-				ColorHSV rcccf = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
-				Color rccf = Color.white;
+				ColorHSV randomFaceHsv = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
+				Color faceColor = Color.white;
 				if(!randomize)
 				{
-					rccf = ob.STATS.COLOR_FACE;
+					faceColor = pirate.STATS.COLOR_FACE;
 				}
-				ob.STATS.COLOR_FACE = rccf;
+				pirate.STATS.COLOR_FACE = faceColor;
 				
-				skii.SetColor("_FaceColor", rccf);
+				bodyMaterial.SetColor("_FaceColor", faceColor);
 			}
 			return;
 		}
@@ -459,28 +456,28 @@ public class ShipData : MonoBehaviour
 		{
 			if(Engine.instance.Equips.Dogs.Count > 0)
 			{
-				int rf = UnityEngine.Random.Range(0, Engine.instance.Equips.Dogs.Count);
+				int faceIndex = UnityEngine.Random.Range(0, Engine.instance.Equips.Dogs.Count);
 				if(!randomize)
 				{
-					rf = ob.STATS.FACE;
+					faceIndex = pirate.STATS.FACE;
 				}
-				skii.SetTexture("_Face", Engine.instance.Equips.Dogs[rf]);
-				ob.STATS.FACE = rf;
+				bodyMaterial.SetTexture("_Face", Engine.instance.Equips.Dogs[faceIndex]);
+				pirate.STATS.FACE = faceIndex;
 				
-				ColorHSV rcccf = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
-				Color rccf = Color.white;
+				ColorHSV randomFaceHsv = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
+				Color faceColor = Color.white;
 				if(!randomize)
 				{
-					rccf = ob.STATS.COLOR_FACE;
+					faceColor = pirate.STATS.COLOR_FACE;
 				}
-				ob.STATS.COLOR_FACE = rccf;
+				pirate.STATS.COLOR_FACE = faceColor;
 				
-				skii.SetColor("_FaceColor", rccf);
+				bodyMaterial.SetColor("_FaceColor", faceColor);
 			}
 			
 			//Equipping, again..
-			ob.STATS.EQUIP1 = Engine.instance.Equips.GenerateWeapon(true, 1, _index, 7);
-			Debug.Log(ob.STATS.EQUIP1 + " WEP");
+			pirate.STATS.EQUIP1 = Engine.instance.Equips.GenerateWeapon(true, 1, _index, 7);
+			Debug.Log(pirate.STATS.EQUIP1 + " WEP");
 			return;
 		}
 		else if(_index == 1)
@@ -489,23 +486,23 @@ public class ShipData : MonoBehaviour
 			{
 				// The guard checks Face.Count but indexes Face_Tribe. Face_Tribe must hold at
 				// least one entry whenever Face does.
-				int rf = UnityEngine.Random.Range(0, Engine.instance.Equips.Face_Tribe.Count);
+				int faceIndex = UnityEngine.Random.Range(0, Engine.instance.Equips.Face_Tribe.Count);
 				if(!randomize)
 				{
-					rf = ob.STATS.FACE;
+					faceIndex = pirate.STATS.FACE;
 				}
-				skii.SetTexture("_Face", Engine.instance.Equips.Face_Tribe[rf]);
-				ob.STATS.FACE = rf;
+				bodyMaterial.SetTexture("_Face", Engine.instance.Equips.Face_Tribe[faceIndex]);
+				pirate.STATS.FACE = faceIndex;
 				
-				ColorHSV rcccf = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
-				Color rccf = Color.white;
+				ColorHSV randomFaceHsv = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
+				Color faceColor = Color.white;
 				if(!randomize)
 				{
-					rccf = ob.STATS.COLOR_FACE;
+					faceColor = pirate.STATS.COLOR_FACE;
 				}
-				ob.STATS.COLOR_FACE = rccf;
+				pirate.STATS.COLOR_FACE = faceColor;
 				
-				skii.SetColor("_FaceColor", rccf);
+				bodyMaterial.SetColor("_FaceColor", faceColor);
 				
 			}
 			
@@ -514,23 +511,23 @@ public class ShipData : MonoBehaviour
 		{
 			if(Engine.instance.Equips.Face.Count > 0)
 			{
-				int rf = UnityEngine.Random.Range(0, Engine.instance.Equips.Face.Count);
+				int faceIndex = UnityEngine.Random.Range(0, Engine.instance.Equips.Face.Count);
 				if(!randomize)
 				{
-					rf = ob.STATS.FACE;
+					faceIndex = pirate.STATS.FACE;
 				}
-				skii.SetTexture("_Face", Engine.instance.Equips.Face[rf]);
-				ob.STATS.FACE = rf;
+				bodyMaterial.SetTexture("_Face", Engine.instance.Equips.Face[faceIndex]);
+				pirate.STATS.FACE = faceIndex;
 				
-				ColorHSV rcccf = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
-				Color rccf = rcccf.ToColor();
+				ColorHSV randomFaceHsv = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
+				Color faceColor = randomFaceHsv.ToColor();
 				if(!randomize)
 				{
-					rccf = ob.STATS.COLOR_FACE;
+					faceColor = pirate.STATS.COLOR_FACE;
 				}
-				ob.STATS.COLOR_FACE = rccf;
+				pirate.STATS.COLOR_FACE = faceColor;
 				
-				skii.SetColor("_FaceColor", rccf);
+				bodyMaterial.SetColor("_FaceColor", faceColor);
 				
 			}
 		}
@@ -540,20 +537,20 @@ public class ShipData : MonoBehaviour
 		{
 			if(Engine.instance.Equips.Hair_Skeleton.Count > 0)
 			{
-				int ri = UnityEngine.Random.Range(0, Engine.instance.Equips.Hair_Skeleton.Count);
+				int hairIndex = UnityEngine.Random.Range(0, Engine.instance.Equips.Hair_Skeleton.Count);
 				if(!randomize)
 				{
-					ri = ob.STATS.HAIR;
+					hairIndex = pirate.STATS.HAIR;
 				}
-				skii.SetTexture("_Hair", Engine.instance.Equips.Hair_Skeleton[ri]);
-				ob.STATS.HAIR = ri;
-				Color rcc = Color.white;
+				bodyMaterial.SetTexture("_Hair", Engine.instance.Equips.Hair_Skeleton[hairIndex]);
+				pirate.STATS.HAIR = hairIndex;
+				Color hairColor = Color.white;
 				if(!randomize)
 				{
-					rcc = ob.STATS.COLOR_HAIR;
+					hairColor = pirate.STATS.COLOR_HAIR;
 				}
-				ob.STATS.COLOR_HAIR = rcc;
-				skii.SetColor("_HairColor", rcc );
+				pirate.STATS.COLOR_HAIR = hairColor;
+				bodyMaterial.SetColor("_HairColor", hairColor );
 			}
 			
 		}
@@ -561,147 +558,147 @@ public class ShipData : MonoBehaviour
 		{
 			if(Engine.instance.Equips.Hair.Count > 0)
 			{
-				int ri = UnityEngine.Random.Range(0, Engine.instance.Equips.Hair.Count);
+				int hairIndex = UnityEngine.Random.Range(0, Engine.instance.Equips.Hair.Count);
 				if(!randomize)
 				{
-					ri = ob.STATS.HAIR;
+					hairIndex = pirate.STATS.HAIR;
 				}
-				skii.SetTexture("_Hair", Engine.instance.Equips.Hair[ri]);
-				ob.STATS.HAIR = ri;
-				ColorHSV rcc = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
-				Color rccc = rcc.ToColor();
+				bodyMaterial.SetTexture("_Hair", Engine.instance.Equips.Hair[hairIndex]);
+				pirate.STATS.HAIR = hairIndex;
+				ColorHSV randomHsv = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
+				Color hairColor = randomHsv.ToColor();
 				if(!randomize)
 				{
-					rccc = ob.STATS.COLOR_HAIR;
+					hairColor = pirate.STATS.COLOR_HAIR;
 				}
-				ob.STATS.COLOR_HAIR = rccc;
-				skii.SetColor("_HairColor", rccc );
+				pirate.STATS.COLOR_HAIR = hairColor;
+				bodyMaterial.SetColor("_HairColor", hairColor );
 				
 			}
 		}
 		//Shirt
 		if(Engine.instance.Equips.Shirt.Count > 0)
 		{
-			int ri = UnityEngine.Random.Range(0, Engine.instance.Equips.Shirt.Count);
+			int shirtIndex = UnityEngine.Random.Range(0, Engine.instance.Equips.Shirt.Count);
 			if(!randomize)
 			{
-				ri = ob.STATS.SHIRT;
+				shirtIndex = pirate.STATS.SHIRT;
 			}
-			skii.SetTexture("_Shirt", Engine.instance.Equips.Shirt[ri]);
-			ob.STATS.SHIRT = ri;
-			ColorHSV rcc = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
-			Color rccc = rcc.ToColor();
+			bodyMaterial.SetTexture("_Shirt", Engine.instance.Equips.Shirt[shirtIndex]);
+			pirate.STATS.SHIRT = shirtIndex;
+			ColorHSV randomHsv = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
+			Color shirtColor = randomHsv.ToColor();
 			if(!randomize)
 			{
-				rccc = ob.STATS.COLOR_SHIRT;
+				shirtColor = pirate.STATS.COLOR_SHIRT;
 			}
-			ob.STATS.COLOR_SHIRT = rccc;
-			skii.SetColor("_ShirtColor", rccc );
+			pirate.STATS.COLOR_SHIRT = shirtColor;
+			bodyMaterial.SetColor("_ShirtColor", shirtColor );
 		}
 		
 		//Jacket
 		if(Engine.instance.Equips.Jacket.Count > 0)
 		{
-			int ri = UnityEngine.Random.Range(0, Engine.instance.Equips.Jacket.Count);
+			int jacketIndex = UnityEngine.Random.Range(0, Engine.instance.Equips.Jacket.Count);
 			if(!randomize)
 			{
-				ri = ob.STATS.JACKET;
+				jacketIndex = pirate.STATS.JACKET;
 			}
-			skii.SetTexture("_Jacket", Engine.instance.Equips.Jacket[ri]);
-			ob.STATS.JACKET = ri;
-			ColorHSV rcc = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
-			Color rccc = rcc.ToColor();
+			bodyMaterial.SetTexture("_Jacket", Engine.instance.Equips.Jacket[jacketIndex]);
+			pirate.STATS.JACKET = jacketIndex;
+			ColorHSV randomHsv = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
+			Color jacketColor = randomHsv.ToColor();
 			if(!randomize)
 			{
-				rccc = ob.STATS.COLOR_JACKET;
+				jacketColor = pirate.STATS.COLOR_JACKET;
 			}
-			ob.STATS.COLOR_JACKET = rccc;
-			skii.SetColor("_JacketColor", rccc );
+			pirate.STATS.COLOR_JACKET = jacketColor;
+			bodyMaterial.SetColor("_JacketColor", jacketColor );
 		}
 		
 		//Acc
 		if(Engine.instance.Equips.Acc1.Count > 0)
 		{
-			int ri = UnityEngine.Random.Range(0, Engine.instance.Equips.Acc1.Count);
+			int accIndex = UnityEngine.Random.Range(0, Engine.instance.Equips.Acc1.Count);
 			if(!randomize)
 			{
-				ri = ob.STATS.ACC1;
+				accIndex = pirate.STATS.ACC1;
 			}
-			skii.SetTexture("_Acc", Engine.instance.Equips.Acc1[ri]);
-			ob.STATS.ACC1 = ri;
-			ColorHSV rcc = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
-			Color rccc = rcc.ToColor();
+			bodyMaterial.SetTexture("_Acc", Engine.instance.Equips.Acc1[accIndex]);
+			pirate.STATS.ACC1 = accIndex;
+			ColorHSV randomHsv = new ColorHSV(UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max), UnityEngine.Random.Range(limit_min, limit_max));
+			Color accColor = randomHsv.ToColor();
 			if(!randomize)
 			{
-				rccc = ob.STATS.COLOR_ACC1;
+				accColor = pirate.STATS.COLOR_ACC1;
 			}
-			ob.STATS.COLOR_ACC1 = rccc;
-			skii.SetColor("_AccColor", rccc );
+			pirate.STATS.COLOR_ACC1 = accColor;
+			bodyMaterial.SetColor("_AccColor", accColor );
 		}
 		
 		//Weapon
 		if(Engine.instance.Equips.Weapons.Count > 0)
 		{
-			Debug.Log(ob.name + " " + ob.STATS.EQUIP1 + " " + Engine.instance.Equips.ITEMS.Count);
+			Debug.Log(pirate.name + " " + pirate.STATS.EQUIP1 + " " + Engine.instance.Equips.ITEMS.Count);
 			// The weapon skin is applied only for a valid EQUIP1 index. -1 means unarmed.
-			if(ob.STATS.EQUIP1 < Engine.instance.Equips.ITEMS.Count && ob.STATS.EQUIP1 != -1)
+			if(pirate.STATS.EQUIP1 < Engine.instance.Equips.ITEMS.Count && pirate.STATS.EQUIP1 != -1)
 			{
-				int skin = Engine.instance.Equips.ITEMS[ob.STATS.EQUIP1].SKIN;
+				int skin = Engine.instance.Equips.ITEMS[pirate.STATS.EQUIP1].SKIN;
 				
-				weii.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[skin]);
+				weaponMaterial.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[skin]);
 			}
 		}
 	}
 	
-	private void ApplyBlood(Pirate ob)
+	private void ApplyBlood(Pirate pirate)
 	{
-		Material skii = 
-			ob.prefab.transform.FindChild("Sprite").gameObject.GetComponentInChildren<Renderer>().material;
+		Material bodyMaterial = 
+			pirate.prefab.transform.FindChild("Sprite").gameObject.GetComponentInChildren<Renderer>().material;
 		if (Engine.instance.Equips.Blood.Count > 0) {
-			int ri = UnityEngine.Random.Range (0, Engine.instance.Equips.Blood.Count);
-			skii.SetTexture("_Acc2", Engine.instance.Equips.Blood [ri]);
+			int bloodIndex = UnityEngine.Random.Range (0, Engine.instance.Equips.Blood.Count);
+			bodyMaterial.SetTexture("_Acc2", Engine.instance.Equips.Blood [bloodIndex]);
 			
-			skii.SetColor("_AccColor2", Color.white);
-			ob.STATS.ACC2 = ri;
+			bodyMaterial.SetColor("_AccColor2", Color.white);
+			pirate.STATS.ACC2 = bloodIndex;
 
 		}
 	}
 	
-	internal void SwitchToPistol(Pirate ob)
+	internal void SwitchToPistol(Pirate pirate)
 	{
-		if(ob.STATS.RangedAttackDelay < Time.time && ob.STATS.EQUIP2 != -1 && ob.STATS.EQUIP2 < Engine.instance.Equips.ITEMS.Count && ob.STATS.ANIMAL == 0)
+		if(pirate.STATS.RangedAttackDelay < Time.time && pirate.STATS.EQUIP2 != -1 && pirate.STATS.EQUIP2 < Engine.instance.Equips.ITEMS.Count && pirate.STATS.ANIMAL == 0)
 		{
 			// Switching to the ranged weapon needs the melee swing tween to be idle. The weapon
 			// must also have ammo, or ammo_max must be 0, which marks a weapon with unlimited
 			// ammo.
-			if(!ob.WeaponRotTween.enabled && Engine.instance.Equips.ITEMS[ob.STATS.EQUIP2].ammo > 0
-			   ||  !ob.WeaponRotTween.enabled && Engine.instance.Equips.ITEMS[ob.STATS.EQUIP2].ammo_max == 0)
+			if(!pirate.WeaponRotTween.enabled && Engine.instance.Equips.ITEMS[pirate.STATS.EQUIP2].ammo > 0
+			   ||  !pirate.WeaponRotTween.enabled && Engine.instance.Equips.ITEMS[pirate.STATS.EQUIP2].ammo_max == 0)
 				{	
-						Material weii = ob.Weapon.GetComponent<Renderer>().material;
+						Material weaponMaterial = pirate.Weapon.GetComponent<Renderer>().material;
 						if (Engine.instance.Equips.RangedWeapons.Count > 0)
 						{
-							int skin = Engine.instance.Equips.ITEMS[ob.STATS.EQUIP2].SKIN;
-							weii.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[skin]);
-							ob.STATS.Ranged = true;
+							int skin = Engine.instance.Equips.ITEMS[pirate.STATS.EQUIP2].SKIN;
+							weaponMaterial.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[skin]);
+							pirate.STATS.Ranged = true;
 						}
 				}
 		}
 	}
 	
-	internal void SwitchToMelee(Pirate ob)
+	internal void SwitchToMelee(Pirate pirate)
 	{
 		// This is the inverse of SwitchToPistol's timing test. It goes back to melee only while
 		// the ranged cooldown is still running.
-		if(ob.STATS.RangedAttackDelay > Time.time && ob.STATS.EQUIP1 != -1 && ob.STATS.EQUIP1 < Engine.instance.Equips.ITEMS.Count)
+		if(pirate.STATS.RangedAttackDelay > Time.time && pirate.STATS.EQUIP1 != -1 && pirate.STATS.EQUIP1 < Engine.instance.Equips.ITEMS.Count)
 		{
-			if(!ob.WeaponRotTween.enabled)
+			if(!pirate.WeaponRotTween.enabled)
 			{
-				Material weii = ob.Weapon.GetComponent<Renderer>().material;
+				Material weaponMaterial = pirate.Weapon.GetComponent<Renderer>().material;
 				if (Engine.instance.Equips.Weapons.Count > 0)
 				{
-					int skin = Engine.instance.Equips.ITEMS[ob.STATS.EQUIP1].SKIN;
-					weii.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[skin]);
-					ob.STATS.Ranged = false;
+					int skin = Engine.instance.Equips.ITEMS[pirate.STATS.EQUIP1].SKIN;
+					weaponMaterial.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[skin]);
+					pirate.STATS.Ranged = false;
 				}
 			}
 		}
@@ -710,22 +707,20 @@ public class ShipData : MonoBehaviour
 	{
 		if(loc != Vector3.zero)
 		{
-			// This acts on our ship's crew by index, not on this ship's Crew. The index must be
-			// valid there. One hook at a time, and at most one shot per second. See the delay set
-			// below.
+			// This acts on our ship's crew by index, and also reads this ship's Crew, so the index
+			// must be valid in both. One hook at a time, and at most one shot per second. See the
+			// delay set below.
 			if(Engine.instance.OurShipDATA.Crew[pirate].STATS.GrappleShootDelay < Time.time && Engine.instance.OurShipDATA.Crew[pirate].STATS.OnHook == null)
 			{
 				Vector3 final_loc;
-				Vector3 use_loc;
 				
 				
 				
-				use_loc = Engine.instance.OurShipDATA.Crew[pirate].prefab.transform.position + new Vector3(0,0.05f,0);
+				final_loc = Engine.instance.OurShipDATA.Crew[pirate].prefab.transform.position + new Vector3(0,0.05f,0);
 				
 				
 				
 				
-				final_loc = use_loc;
 					
 				// GRAPPLE
 				GameObject bullet = Instantiate(Engine.instance.Graple) as GameObject;
@@ -926,7 +921,7 @@ public class ShipData : MonoBehaviour
 			}
 		}
 		// If nothing was selected this step, the card closes only when the selected index points
-		// at a non-ally. Overlays are always parked off-screen.
+		// at a pirate outside our crew (TEAM != 0). Overlays are always parked off-screen.
 		if(selected == false)
 		{
 			if(Engine.instance.selected_pirate != -1)
@@ -968,29 +963,29 @@ public class ShipData : MonoBehaviour
 		{
 			if(Crew[i].GrappleToIsland > Time.time)
 			{
-				RaycastHit hit2;
+				RaycastHit hit;
 				// The downward ray from 100 above tells whether the pirate stands on island
 				// ground. If so, they hook back toward the ship's end. If not, they hook to the
 				// island once they reach the chosen shoot location.
-				if(Physics.Raycast(Engine.instance.OurShipDATA.Crew[i].prefab.transform.position + new Vector3(0, 100f, 0), -Vector3.up, out hit2, 200f, Engine.instance.villagelayermask)) 
+				if(Physics.Raycast(Engine.instance.OurShipDATA.Crew[i].prefab.transform.position + new Vector3(0, 100f, 0), -Vector3.up, out hit, 200f, Engine.instance.villagelayermask)) 
 				{ 
-					Vector3 loc1 = IslandCenter(0.01f);
-					if(Vector3.Distance(loc1, Engine.instance.OurShipDATA.Crew[i].prefab.transform.position) < 1.6f)
+					Vector3 islandEdge = IslandCenter(0.01f);
+					if(Vector3.Distance(islandEdge, Engine.instance.OurShipDATA.Crew[i].prefab.transform.position) < 1.6f)
 					{
-						Crew[i].prefab.transform.position = loc1;
+						Crew[i].prefab.transform.position = islandEdge;
 						Engine.instance.OurShipDATA.ShootHookAndGo(i, Engine.instance.OurShipDATA.ShipEnd());
 						Crew[i].GrappleToIsland = 0f;
 					}
 				}
 				else
 				{
-					Vector3 loc2 = Engine.instance.OurShipDATA.IslandCenter(0.01f);
-					if(loc2 != Vector3.zero)
+					Vector3 islandEdge = Engine.instance.OurShipDATA.IslandCenter(0.01f);
+					if(islandEdge != Vector3.zero)
 					{
 						if(Vector3.Distance(Engine.instance.OurShipDATA.Crew[i].GRAPPLESHOOTLOCATION, Crew[i].prefab.transform.position) < 1.6f)
 						{
 							Crew[i].GrappleToIsland = 0f;
-							Engine.instance.OurShipDATA.ShootHookAndGo(i, loc2);
+							Engine.instance.OurShipDATA.ShootHookAndGo(i, islandEdge);
 						}
 					}
 				}
@@ -1001,81 +996,81 @@ public class ShipData : MonoBehaviour
 	internal void ShowFullCharCard(int ind)
 	{
 		CharSheet sheet = Engine.instance.CharSheet.GetComponent<CharSheet>();
-		Pirate ob = Crew[ind];
+		Pirate pirate = Crew[ind];
 		
 		// Morale can overshoot from kill rewards, so it is clamped before the bars are drawn.
-		if(ob.STATS.MORALE_MAX < ob.STATS.MORALE)
+		if(pirate.STATS.MORALE_MAX < pirate.STATS.MORALE)
 		{
-			ob.STATS.MORALE = ob.STATS.MORALE_MAX;
+			pirate.STATS.MORALE = pirate.STATS.MORALE_MAX;
 		}
-		sheet.Hunger.transform.localScale = new Vector3 (((ob.STATS.HUNGER)/ (ob.STATS.HUNGER_MAX))*4, sheet.Hunger.transform.localScale.y, 
+		sheet.Hunger.transform.localScale = new Vector3 (((pirate.STATS.HUNGER)/ (pirate.STATS.HUNGER_MAX))*4, sheet.Hunger.transform.localScale.y, 
 		                                                 sheet.Hunger.transform.localScale.z);
-		sheet.Morale.transform.localScale = new Vector3 (((ob.STATS.MORALE)/ (ob.STATS.MORALE_MAX))*4, sheet.Morale.transform.localScale.y, 
+		sheet.Morale.transform.localScale = new Vector3 (((pirate.STATS.MORALE)/ (pirate.STATS.MORALE_MAX))*4, sheet.Morale.transform.localScale.y, 
 		                                                 sheet.Morale.transform.localScale.z);
 		
 		// XP needed for the next level: AGE * (BASE_XP + 10*AGE). Example: AGE 5, BASE_XP 200
 		// gives 5*250 = 1250. Bars use scale 4 as full.
-		float mff = ob.STATS.AGE * (ob.STATS.BASE_XP + ob.STATS.AGE*10);
+		float xpForNextLevel = pirate.STATS.AGE * (pirate.STATS.BASE_XP + pirate.STATS.AGE*10);
 
-		sheet.STAT_SPRITE_LEVEL.transform.localScale = new Vector3 (((ob.STATS.XP)/ (mff))*4, sheet.Morale.transform.localScale.y, 
+		sheet.STAT_SPRITE_LEVEL.transform.localScale = new Vector3 (((pirate.STATS.XP)/ (xpForNextLevel))*4, sheet.Morale.transform.localScale.y, 
 		                                                            sheet.Morale.transform.localScale.z);
-		sheet.STAT_TEXT_LEVEL.text = ob.STATS.AGE.ToString();
+		sheet.STAT_TEXT_LEVEL.text = pirate.STATS.AGE.ToString();
 		
-		sheet.STAT_SPRITE_SALARY.transform.localScale = new Vector3 (((ob.STATS.SALARY)/ (1000f))*4, sheet.Morale.transform.localScale.y, 
+		sheet.STAT_SPRITE_SALARY.transform.localScale = new Vector3 (((pirate.STATS.SALARY)/ (1000f))*4, sheet.Morale.transform.localScale.y, 
 		                                                             sheet.Morale.transform.localScale.z);
-		sheet.STAT_TEXT_SALARY.text = ob.STATS.SALARY.ToString();
+		sheet.STAT_TEXT_SALARY.text = pirate.STATS.SALARY.ToString();
 		
 		
-		sheet.STAT_SPRITE_STR.transform.localScale = new Vector3 (((ob.STATS.STR)/ (Engine.instance.max_skillpoints))*4, sheet.Morale.transform.localScale.y, 
+		sheet.STAT_SPRITE_STR.transform.localScale = new Vector3 (((pirate.STATS.STR)/ (Engine.instance.max_skillpoints))*4, sheet.Morale.transform.localScale.y, 
 		                                                          sheet.Morale.transform.localScale.z);
-		sheet.STAT_TEXT_STR.text = ob.STATS.STR.ToString();
+		sheet.STAT_TEXT_STR.text = pirate.STATS.STR.ToString();
 		
-		sheet.STAT_SPRITE_VIT.transform.localScale = new Vector3 (((ob.STATS.VIT)/ (Engine.instance.max_skillpoints))*4, sheet.Morale.transform.localScale.y, 
+		sheet.STAT_SPRITE_VIT.transform.localScale = new Vector3 (((pirate.STATS.VIT)/ (Engine.instance.max_skillpoints))*4, sheet.Morale.transform.localScale.y, 
 		                                                          sheet.Morale.transform.localScale.z);
-		sheet.STAT_TEXT_VIT.text = ob.STATS.VIT.ToString();
+		sheet.STAT_TEXT_VIT.text = pirate.STATS.VIT.ToString();
 		
-		sheet.STAT_SPRITE_INT.transform.localScale = new Vector3 (((ob.STATS.INT)/ (Engine.instance.max_skillpoints))*4, sheet.Morale.transform.localScale.y, 
+		sheet.STAT_SPRITE_INT.transform.localScale = new Vector3 (((pirate.STATS.INT)/ (Engine.instance.max_skillpoints))*4, sheet.Morale.transform.localScale.y, 
 		                                                          sheet.Morale.transform.localScale.z);
-		sheet.STAT_TEXT_INT.text = ob.STATS.INT.ToString();
+		sheet.STAT_TEXT_INT.text = pirate.STATS.INT.ToString();
 		
-		sheet.STAT_SPRITE_AGI.transform.localScale = new Vector3 (((ob.STATS.AGI)/ (Engine.instance.max_skillpoints))*4, sheet.Morale.transform.localScale.y, 
+		sheet.STAT_SPRITE_AGI.transform.localScale = new Vector3 (((pirate.STATS.AGI)/ (Engine.instance.max_skillpoints))*4, sheet.Morale.transform.localScale.y, 
 		                                                          sheet.Morale.transform.localScale.z);
-		sheet.STAT_TEXT_AGI.text = ob.STATS.AGI.ToString();
+		sheet.STAT_TEXT_AGI.text = pirate.STATS.AGI.ToString();
 		
-		sheet.STAT_SPRITE_DEX.transform.localScale = new Vector3 (((ob.STATS.DEX)/ (Engine.instance.max_skillpoints))*4, sheet.Morale.transform.localScale.y, 
+		sheet.STAT_SPRITE_DEX.transform.localScale = new Vector3 (((pirate.STATS.DEX)/ (Engine.instance.max_skillpoints))*4, sheet.Morale.transform.localScale.y, 
 		                                                          sheet.Morale.transform.localScale.z);
-		sheet.STAT_TEXT_DEX.text = ob.STATS.DEX.ToString();
+		sheet.STAT_TEXT_DEX.text = pirate.STATS.DEX.ToString();
 		
-		sheet.STAT_SPRITE_LUCK.transform.localScale = new Vector3 (((ob.STATS.LUCK)/ (Engine.instance.max_skillpoints))*4, sheet.Morale.transform.localScale.y, 
+		sheet.STAT_SPRITE_LUCK.transform.localScale = new Vector3 (((pirate.STATS.LUCK)/ (Engine.instance.max_skillpoints))*4, sheet.Morale.transform.localScale.y, 
 		                                                           sheet.Morale.transform.localScale.z);
-		sheet.STAT_TEXT_LUCK.text = ob.STATS.LUCK.ToString();
+		sheet.STAT_TEXT_LUCK.text = pirate.STATS.LUCK.ToString();
 		
 		
-		sheet.STAT_SPRITE_LIFE.transform.localScale = new Vector3 (((ob.STATS.LIFE)/ (ob.STATS.LIFE_MAX))*4, sheet.Morale.transform.localScale.y, 
+		sheet.STAT_SPRITE_LIFE.transform.localScale = new Vector3 (((pirate.STATS.LIFE)/ (pirate.STATS.LIFE_MAX))*4, sheet.Morale.transform.localScale.y, 
 		                                                           sheet.Morale.transform.localScale.z);
-		sheet.STAT_TEXT_LIFE.text = ((int)ob.STATS.LIFE).ToString() + " / " + ((int)ob.STATS.LIFE_MAX).ToString();
-		sheet.STAT_TEXT_MORALE.text = ((int)((ob.STATS.MORALE)/ (ob.STATS.MORALE_MAX)*100)).ToString() + "%";
-		sheet.STAT_TEXT_HUNGER.text = ((int)((ob.STATS.HUNGER)/ (ob.STATS.HUNGER_MAX)*100)).ToString() + "%";
+		sheet.STAT_TEXT_LIFE.text = ((int)pirate.STATS.LIFE).ToString() + " / " + ((int)pirate.STATS.LIFE_MAX).ToString();
+		sheet.STAT_TEXT_MORALE.text = ((int)((pirate.STATS.MORALE)/ (pirate.STATS.MORALE_MAX)*100)).ToString() + "%";
+		sheet.STAT_TEXT_HUNGER.text = ((int)((pirate.STATS.HUNGER)/ (pirate.STATS.HUNGER_MAX)*100)).ToString() + "%";
 		
 		
 		// This assumes EQUIP1 is a valid index. An index of -1 would fail here, unlike EQUIP2
 		// below.
-		sheet.Equip1.text = Engine.instance.Equips.ITEMS[ob.STATS.EQUIP1].WEAPON_NAME;
-		if(ob.STATS.EQUIP2 == -1)
+		sheet.Equip1.text = Engine.instance.Equips.ITEMS[pirate.STATS.EQUIP1].WEAPON_NAME;
+		if(pirate.STATS.EQUIP2 == -1)
 		{
 			sheet.Equip2.text = "-";
 		}
 		else
 		{
-			sheet.Equip2.text = Engine.instance.Equips.ITEMS[ob.STATS.EQUIP2].WEAPON_NAME;
+			sheet.Equip2.text = Engine.instance.Equips.ITEMS[pirate.STATS.EQUIP2].WEAPON_NAME;
 		}
 		
-		sheet.Equip3.text = ob.STATS.ABILITY1;
-		sheet.Equip4.text = ob.STATS.ABILITY2;
-		sheet.Nimi.text = ob.name;
+		sheet.Equip3.text = pirate.STATS.ABILITY1;
+		sheet.Equip4.text = pirate.STATS.ABILITY2;
+		sheet.Nimi.text = pirate.name;
 		
 		
-		sheet.AgeSalary.text = "[FFffff]" + ob.STATS.KILLS + "[-] KILLS";
+		sheet.AgeSalary.text = "[FFffff]" + pirate.STATS.KILLS + "[-] KILLS";
 		
 		
 		// The commands are reset first. The parent object's name is the key the command handler
@@ -1089,7 +1084,7 @@ public class ShipData : MonoBehaviour
 		UICommands.instance.Commands[0].text = "Grapple";
 		UICommands.instance.Commands[0].transform.parent.name = "grapple";
 		
-		if(ob.STATS.GROUP == (int)Groups.Leader)
+		if(pirate.STATS.GROUP == (int)Groups.Leader)
 		{	
 			UICommands.instance.Commands[1].text = "Sail";
 			UICommands.instance.Commands[1].transform.parent.name = "sail";
@@ -1099,7 +1094,7 @@ public class ShipData : MonoBehaviour
 			
 		}
 		
-		if(ob.STATS.GROUP == (int)Groups.Gunner)
+		if(pirate.STATS.GROUP == (int)Groups.Gunner)
 		{
 			UICommands.instance.Commands[1].text = "Cannon Handling";
 			UICommands.instance.Commands[1].transform.parent.name = "cannons";
@@ -1109,7 +1104,7 @@ public class ShipData : MonoBehaviour
 			
 		}
 		
-		if(ob.STATS.GROUP == (int)Groups.Guardian)
+		if(pirate.STATS.GROUP == (int)Groups.Guardian)
 		{
 			UICommands.instance.Commands[1].text = "Protect";
 			UICommands.instance.Commands[1].transform.parent.name = "protect";
@@ -1118,7 +1113,7 @@ public class ShipData : MonoBehaviour
 			UICommands.instance.Commands[2].transform.parent.name = "chest";
 		}
 		
-		if(ob.STATS.GROUP == (int)Groups.Cooker)
+		if(pirate.STATS.GROUP == (int)Groups.Cooker)
 		{
 			UICommands.instance.Commands[1].text = "Cook";
 			UICommands.instance.Commands[1].transform.parent.name = "cook";
@@ -1127,7 +1122,7 @@ public class ShipData : MonoBehaviour
 			UICommands.instance.Commands[2].transform.parent.name = "first_aid";
 		}
 		
-		if(ob.STATS.GROUP == (int)Groups.Animal_Collector)
+		if(pirate.STATS.GROUP == (int)Groups.Animal_Collector)
 		{
 			UICommands.instance.Commands[1].text = "Fish";
 			UICommands.instance.Commands[1].transform.parent.name = "fish";
@@ -1136,7 +1131,7 @@ public class ShipData : MonoBehaviour
 			UICommands.instance.Commands[2].transform.parent.name = "tame";
 		}
 		
-		if(ob.STATS.GROUP == (int)Groups.Carpenter)
+		if(pirate.STATS.GROUP == (int)Groups.Carpenter)
 		{
 			UICommands.instance.Commands[1].text = "Repair";
 			UICommands.instance.Commands[1].transform.parent.name = "repair";
@@ -1145,7 +1140,7 @@ public class ShipData : MonoBehaviour
 			UICommands.instance.Commands[2].transform.parent.name = "first_aid";
 		}
 		
-		if(ob.STATS.GROUP == (int)Groups.Animal_Collector)
+		if(pirate.STATS.GROUP == (int)Groups.Animal_Collector)
 		{
 			UICommands.instance.Commands[1].text = "Fish";
 			UICommands.instance.Commands[1].transform.parent.name = "fish";
@@ -1154,7 +1149,7 @@ public class ShipData : MonoBehaviour
 			UICommands.instance.Commands[2].transform.parent.name = "tame";
 		}
 		
-		if(ob.STATS.GROUP == (int)Groups.Landlubber)
+		if(pirate.STATS.GROUP == (int)Groups.Landlubber)
 		{
 			UICommands.instance.Commands[1].text = "Mop";
 			UICommands.instance.Commands[1].transform.parent.name = "mop";
@@ -1170,8 +1165,8 @@ public class ShipData : MonoBehaviour
 			Engine.instance.OtherEffect(fire_location + new Vector3(0f,0f,1f), 9);
 		}
 		
-		GameObject ob = Instantiate(Engine.instance.Cannons[index]) as GameObject;
-		ob.transform.position = fire_location;
+		GameObject cannonball = Instantiate(Engine.instance.Cannons[index]) as GameObject;
+		cannonball.transform.position = fire_location;
 		
 		// A zero target means "explode in place". The shot does hull damage within range 3 and is
 		// destroyed without flying.
@@ -1179,23 +1174,23 @@ public class ShipData : MonoBehaviour
 		{
 			// The value is passed to AddForce in the default Force mode, so it acts as a force for
 			// one step, not as a set velocity. The result depends on the cannonball's mass.
-			ob.rigidbody.AddForce( GetTrajectoryVelocity(fire_location, target_location, 0.55f, Physics.gravity, 4.5f));
+			cannonball.rigidbody.AddForce( GetTrajectoryVelocity(fire_location, target_location, 0.55f, Physics.gravity, 4.5f));
 		}
 		else
 		{
-			Engine.instance.OtherEffect(ob.transform.position, 27);
-			Engine.instance.OtherEffect(ob.transform.position, 2);
+			Engine.instance.OtherEffect(cannonball.transform.position, 27);
+			Engine.instance.OtherEffect(cannonball.transform.position, 2);
 			
 			Engine.instance.ShakeMainCamera(new Vector3(1f, 0f, 0f));
 			SFX.instance.PlaySound2("explosion", false, Vector3.zero, UnityEngine.Random.Range(0.8f, 1.4f));
 			
-			DamageHull(ob, 3f, UnityEngine.Random.Range(10, 14));
-			UnityEngine.Object.Destroy(ob);
+			DamageHull(cannonball, 3f, UnityEngine.Random.Range(10, 14));
+			UnityEngine.Object.Destroy(cannonball);
 		}
 	}
 	
 	
-	private void Spawn(GameObject ob, int piratesalreadyonboard)
+	private void Spawn(GameObject pirateObject, int piratesalreadyonboard)
 	{
 		RaycastHit hit;
 		Vector3 start = Vector3.zero;
@@ -1222,7 +1217,6 @@ public class ShipData : MonoBehaviour
 		
 		
 		
-		float _z_ofs = Mathf.Lerp(start.x, end.x, 0.5f);
 		
 		//IN WORLD SPACE
 		
@@ -1230,7 +1224,7 @@ public class ShipData : MonoBehaviour
 		{
 			// Each crew member gets z -2 plus count/1000, so overlapping sprites sort in a stable
 			// order.
-			ob.transform.position = new Vector3(xpos, hit.point.y + 0.5f, -2f + (float)(piratesalreadyonboard)/1000f);
+			pirateObject.transform.position = new Vector3(xpos, hit.point.y + 0.5f, -2f + (float)(piratesalreadyonboard)/1000f);
 		}
 	}
 	
@@ -1261,7 +1255,6 @@ public class ShipData : MonoBehaviour
 		
 		
 		
-		float _z_ofs = Mathf.Lerp(start.x, end.x, 0.5f);
 		
 		//IN WORLD SPACE
 		
@@ -1273,7 +1266,7 @@ public class ShipData : MonoBehaviour
 		return Vector3.zero;
 	}
 	
-	internal Vector3 ShipCenter(float rr)
+	internal Vector3 ShipCenter(float fraction)
 	{
 		RaycastHit hit;
 		Vector3 start = Vector3.zero;
@@ -1294,9 +1287,9 @@ public class ShipData : MonoBehaviour
 			}
 		}
 		
-		// rr is the fraction across the deck: 0 is the left edge, 1 the right. Zero is returned
-		// when no deck is found, and callers treat that as failure.
-		float xpos = Mathf.Lerp(start.x, end.x, rr);
+		// fraction is the position across the deck: 0 is the left edge, 1 the right. Zero is
+		// returned when no deck is found, and callers treat that as failure.
+		float xpos = Mathf.Lerp(start.x, end.x, fraction);
 		
 
 		if(Physics.Raycast(new Vector3(xpos,this.transform.position.y + 70f,this.transform.position.z),-Vector3.up, out hit, 100f, Engine.instance.blocklayermask))
@@ -1372,15 +1365,15 @@ public class ShipData : MonoBehaviour
 		return Vector3.zero;
 	}
 	
-	public bool CanTravelTo(Vector3 pos, Vector3 po2)
+	public bool CanTravelTo(Vector3 pos, Vector3 destination)
 	{
-		Pathfinding.NNInfo node = AstarPath.active.GetNearest(po2, Pathfinding.NNConstraint.Default);
+		Pathfinding.NNInfo destinationInfo = AstarPath.active.GetNearest(destination, Pathfinding.NNConstraint.Default);
 		
-		Pathfinding.NNInfo select = AstarPath.active.GetNearest(pos, Pathfinding.NNConstraint.Default);
+		Pathfinding.NNInfo startInfo = AstarPath.active.GetNearest(pos, Pathfinding.NNConstraint.Default);
 		
-		if(select.node != null && node.node != null)
+		if(startInfo.node != null && destinationInfo.node != null)
 		{
-			if(!Pathfinding.PathUtilities.IsPathPossible(node.node, select.node))
+			if(!Pathfinding.PathUtilities.IsPathPossible(destinationInfo.node, startInfo.node))
 			{
 				return false;
 			}
@@ -1391,7 +1384,7 @@ public class ShipData : MonoBehaviour
 		}
 		
 		// A known disconnection or an unwalkable destination rules the trip out.
-		if(!AstarPath.active.GetNearest(po2).node.walkable)
+		if(!AstarPath.active.GetNearest(destination).node.walkable)
 		{
 			return false;
 		}
@@ -1443,7 +1436,7 @@ public class ShipData : MonoBehaviour
 		return Vector3.zero;
 	}
 	
-	internal Vector3 IslandCenter(float r)
+	internal Vector3 IslandCenter(float fraction)
 	{
 		RaycastHit hit;
 		Vector3 start = Vector3.zero;
@@ -1464,7 +1457,7 @@ public class ShipData : MonoBehaviour
 			}
 		}
 		
-		float xpos = Mathf.Lerp(start.x, end.x, r);
+		float xpos = Mathf.Lerp(start.x, end.x, fraction);
 		
 		//IN WORLD SPACE
 		
@@ -1516,29 +1509,28 @@ public class ShipData : MonoBehaviour
 				 new Vector3(UnityEngine.Random.Range(-1,1), UnityEngine.Random.Range(2,5),0)) * UnityEngine.Random.Range(50, 70));
 		}
 		
-		int hea = 1;
+		int splitParts = 1;
 		
 		int damage = 0;
 		int knok = 0;
 
 		if(attacker.STATS.Ranged)
 		{
-			float sound_range = 1f;
-			GameObject obb = null;
+			GameObject projectile = null;
 
-			int rrt = 0;
+			int bulletIndex = 0;
 			float speed = 0;
 			
 			if(Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME.Contains("Dagger"))
 			{
-				rrt = 1;
+				bulletIndex = 1;
 				SFX.instance.PlaySound2("knife_range" + 
 				                        UnityEngine.Random.Range(1,3).ToString(), false, Vector3.zero, UnityEngine.Random.Range(0.7f, 1.7f));
 				speed = 1000f;
 			}
 			else if(Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME.Contains("Dart"))
 			{
-				rrt = 2;
+				bulletIndex = 2;
 				SFX.instance.PlaySound2("knife_range" + 
 				                        UnityEngine.Random.Range(1,3).ToString(), false, Vector3.zero, UnityEngine.Random.Range(0.7f, 1.7f));
 				speed = 700f;
@@ -1551,17 +1543,16 @@ public class ShipData : MonoBehaviour
 				SFX.instance.PlaySound2("pistol", false, Vector3.zero, UnityEngine.Random.Range(0.7f, 1.7f));
 			}
 
-			obb = Instantiate(Engine.instance.RangedBullets[rrt], 
+			projectile = Instantiate(Engine.instance.RangedBullets[bulletIndex], 
 			                  attacker.Weapon.transform.position, new Quaternion(0,0,0,0)) as GameObject;
-			obb.transform.LookAt(victim.prefab.transform.position);
-			obb.transform.rigidbody.AddForce(obb.transform.forward * 
+			projectile.transform.LookAt(victim.prefab.transform.position);
+			projectile.transform.rigidbody.AddForce(projectile.transform.forward * 
 			                                 speed, ForceMode.Force);
 			
 			
 			// Attack cooldown in seconds is (35 - AGI/12 - 3*DELAY)/10. Example: AGI 24, DELAY 5
 			// gives (35-2-15)/10 = 1.8 s. A high DELAY can push it to 0 or below.
-			float rangedf = Time.time + ((35 - attacker.STATS.AGI/12 - ((float)Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].DELAY * 3 ))/ 10f);
-			attacker.STATS.RangedAttackDelay = rangedf;
+			attacker.STATS.RangedAttackDelay = Time.time + ((35 - attacker.STATS.AGI/12 - (Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].DELAY * 3 ))/ 10f);
 			
 			// ammo_max 0 means unlimited, so only magazine weapons spend ammo.
 			if(Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].ammo_max > 0 && Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].ammo > 0)
@@ -1572,21 +1563,18 @@ public class ShipData : MonoBehaviour
 			damage = (int)(Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].DAMAGE + (attacker.STATS.DEX/2f));
 			// Knockback is a random value from KNOK/1.2 to KNOK, divided by 1.5. Example: KNOK 30
 			// gives 16..20.
-			knok = (int)(UnityEngine.Random.Range((float)Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].KNOK /1.2f, 
-			                                     (float)Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].KNOK) / 1.5f);
+			knok = (int)(UnityEngine.Random.Range(Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].KNOK /1.2f, 
+			                                     Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].KNOK) / 1.5f);
 			
 			if(!succesful_hit)
 			{
 				return;
 			}
 			
-			float timee = UnityEngine.Random.Range(0f, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].DELAY_DAMAGE);
-			
-			victim.STATS.AttackDelay += timee;
+			victim.STATS.AttackDelay += UnityEngine.Random.Range(0f, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].DELAY_DAMAGE);
 		}
 		else
 		{
-			float sound_range = 1f;
 			
 			if(succesful_hit)
 			{
@@ -1603,29 +1591,26 @@ public class ShipData : MonoBehaviour
 				{
 					// Plain blades add 0 or 1 to the split count, which can cut the corpse in two
 					// on death.
-					hea += UnityEngine.Random.Range(0,2);
+					splitParts += UnityEngine.Random.Range(0,2);
 
 					SFX.instance.PlaySound2("slash" + UnityEngine.Random.Range(1,7).ToString(), false, Vector3.zero, UnityEngine.Random.Range(0.7f, 1.7f));
 
 				}
 			}
 			
-			float meleef = Time.time + ((35 - attacker.STATS.AGI/12 - ((float)Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP1].DELAY * 3 ))/ 10f);
-			attacker.STATS.AttackDelay = meleef;
+			attacker.STATS.AttackDelay = Time.time + ((35 - attacker.STATS.AGI/12 - (Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP1].DELAY * 3 ))/ 10f);
 			
 			damage = (int)(Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP1].DAMAGE + 
 			               (attacker.STATS.STR/15f) + (attacker.STATS.DEX/10f));
-			knok = (int)(UnityEngine.Random.Range((float)Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP1].KNOK /1.2f, 
-			                                     (float)Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP1].KNOK) / 1.5f);
+			knok = (int)(UnityEngine.Random.Range(Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP1].KNOK /1.2f, 
+			                                     Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP1].KNOK) / 1.5f);
 			
 			if(!succesful_hit)
 			{
 				return;
 			}
 			
-			float timee = UnityEngine.Random.Range(0f, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP1].DELAY_DAMAGE);
-			
-			victim.STATS.AttackDelay += timee;
+			victim.STATS.AttackDelay += UnityEngine.Random.Range(0f, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP1].DELAY_DAMAGE);
 		}
 		victim.STATS.LIFE -= damage;
 		// This must run after the damage and before the death check, so revive passives can lift
@@ -1640,8 +1625,7 @@ public class ShipData : MonoBehaviour
 		
 		if(victim.STATS.TEAM == 2)
 		{
-			Color cc = new Color(1f, 0.5f, 0.5f, 1f);
-			Engine.instance.DisplayDamage(cc, 
+			Engine.instance.DisplayDamage(new Color(1f, 0.5f, 0.5f, 1f), 
 			                              damage, 
 			                              victim.prefab.transform.position, 
 			                              (attacker.prefab.transform.right + 
@@ -1649,8 +1633,7 @@ public class ShipData : MonoBehaviour
 		}
 		else
 		{
-			Color cc = new Color(0.5f, 0.5f, 1f, 1f);
-			Engine.instance.DisplayDamage(cc, 
+			Engine.instance.DisplayDamage(new Color(0.5f, 0.5f, 1f, 1f), 
 			                              damage, 
 			                              victim.prefab.transform.position, 
 			                              (attacker.prefab.transform.right + 
@@ -1673,7 +1656,7 @@ public class ShipData : MonoBehaviour
 				attacker.STATS.XP += UnityEngine.Random.Range(100, 200);
 			}
 			
-			KillPirate(victim, attacker, hea);
+			KillPirate(victim, attacker, splitParts);
 			
 			return;
 		}
@@ -1719,11 +1702,11 @@ public class ShipData : MonoBehaviour
 			
 			// Passive 12 explodes on death, hurting everything else within range 3 (the victim's
 			// own death is its caller's). This may recurse into TakeDamage for nearby crew.
-			GameObject ob = Instantiate(Engine.instance.Cannons[1]) as GameObject;
-			ob.transform.position = victim.prefab.transform.position;
+			GameObject blast = Instantiate(Engine.instance.Cannons[1]) as GameObject;
+			blast.transform.position = victim.prefab.transform.position;
 			
-			DamageHull(ob, 3f, UnityEngine.Random.Range(6, 10), victim);
-			UnityEngine.Object.Destroy(ob);
+			DamageHull(blast, 3f, UnityEngine.Random.Range(6, 10), victim);
+			UnityEngine.Object.Destroy(blast);
 		}
 	}
 	
@@ -1768,9 +1751,7 @@ public class ShipData : MonoBehaviour
 		}
 		else
 		{
-			float timee = UnityEngine.Random.Range(0.25f, 1f);
-			
-			victim.STATS.AttackDelay += timee;
+			victim.STATS.AttackDelay += UnityEngine.Random.Range(0.25f, 1f);
 			if(!victim.STATS.TakingDamage)
 			{
 				victim.prefab.rigidbody.AddForce((victim.prefab.transform.right + 
@@ -1845,14 +1826,14 @@ public class ShipData : MonoBehaviour
 			
 
 			
-			GameObject ff = Engine.instance.DisplayText(Color.white, "[0080FF]" + Engine.instance.Equips.ITEMS[victim.STATS.EQUIP1].WEAPON_NAME + "[-]", 99999f, 
+			GameObject label = Engine.instance.DisplayText(Color.white, "[0080FF]" + Engine.instance.Equips.ITEMS[victim.STATS.EQUIP1].WEAPON_NAME + "[-]", 99999f, 
 			                          victim.Weapon.transform.position + new Vector3(0.15f,0,0), new Vector3(0,0,0));
 
 			victim.Weapon.name = "weapon_" + victim.STATS.EQUIP1;
-			ff.GetComponentInChildren<UILabel>().pivot = UIWidget.Pivot.Left;
+			label.GetComponentInChildren<UILabel>().pivot = UIWidget.Pivot.Left;
 			
-			ff.transform.parent = victim.Weapon.transform;
-			ff.transform.localScale = ff.transform.localScale / 1.4f;
+			label.transform.parent = victim.Weapon.transform;
+			label.transform.localScale = label.transform.localScale / 1.4f;
 			
 			Engine.instance.DroppedItems.Add(victim.Weapon);
 			// Dropped items have a 2 s cooldown, paired by index with DroppedItems. Both lists
@@ -1886,8 +1867,8 @@ public class ShipData : MonoBehaviour
 		if(parts <= 1)
 		{
 			
-		GameObject cm = Instantiate(Engine.instance.RandomPrefabs[0], victim.prefab.transform.position, Quaternion.identity) as GameObject;
-		cm.transform.parent = victim.prefab.transform;
+		GameObject corpse = Instantiate(Engine.instance.RandomPrefabs[0], victim.prefab.transform.position, Quaternion.identity) as GameObject;
+		corpse.transform.parent = victim.prefab.transform;
 		
 		}
 		else
@@ -1917,21 +1898,21 @@ public class ShipData : MonoBehaviour
 				{
 					int amount = UnityEngine.Random.Range(10, 40);
 					
-					GameObject giff = Instantiate(Engine.instance.Coin) as GameObject;
-					giff.name = "Coin_" + amount.ToString();
-					giff.transform.position = victim.prefab.transform.position + new Vector3(0,0,-1);
-					giff.rigidbody.AddForce(new Vector3(UnityEngine.Random.Range(-2f,2f),
+					GameObject coin = Instantiate(Engine.instance.Coin) as GameObject;
+					coin.name = "Coin_" + amount.ToString();
+					coin.transform.position = victim.prefab.transform.position + new Vector3(0,0,-1);
+					coin.rigidbody.AddForce(new Vector3(UnityEngine.Random.Range(-2f,2f),
 																						UnityEngine.Random.Range(1f,3f),
 																						0) * UnityEngine.Random.Range(2f,3f), ForceMode.Impulse);	
-					giff.AddComponent<RaycastParent>();
-					Engine.instance.DroppedItems.Add(giff);
+					coin.AddComponent<RaycastParent>();
+					Engine.instance.DroppedItems.Add(coin);
 					Engine.instance.DroppedItemsCD.Add(Time.time + 2);
-		GameObject ff = Engine.instance.DisplayText(Color.white, "[FFFFFF]" + amount + "[-] [FFFF00]G[-]", 99999f, 
-		                          giff.transform.position + new Vector3(0.15f,0,0), new Vector3(0,0,0));
-				ff.GetComponentInChildren<UILabel>().pivot = UIWidget.Pivot.Left;
+		GameObject label = Engine.instance.DisplayText(Color.white, "[FFFFFF]" + amount + "[-] [FFFF00]G[-]", 99999f, 
+		                          coin.transform.position + new Vector3(0.15f,0,0), new Vector3(0,0,0));
+				label.GetComponentInChildren<UILabel>().pivot = UIWidget.Pivot.Left;
 					
-					ff.transform.parent = giff.transform;
-					ff.transform.localScale = ff.transform.localScale / 1.25f;
+					label.transform.parent = coin.transform;
+					label.transform.localScale = label.transform.localScale / 1.25f;
 				}
 				SFX.instance.PlaySound2("coin" + 
 				                        UnityEngine.Random.Range(1,3).ToString(), false, Vector3.zero, UnityEngine.Random.Range(0.7f, 1.3f));
@@ -2050,12 +2031,12 @@ public class ShipData : MonoBehaviour
 			victim.Weapon.transform.parent = null;
 			
 			
-			GameObject ff = Engine.instance.DisplayText(Color.white, "[0080FF]" + Engine.instance.Equips.ITEMS[victim.STATS.EQUIP1].WEAPON_NAME + "[-]", 99999f, 
+			GameObject label = Engine.instance.DisplayText(Color.white, "[0080FF]" + Engine.instance.Equips.ITEMS[victim.STATS.EQUIP1].WEAPON_NAME + "[-]", 99999f, 
 			                          victim.Weapon.transform.position + new Vector3(0.15f,0,0), new Vector3(0,0,0));
 
-			ff.GetComponentInChildren<UILabel>().pivot = UIWidget.Pivot.Left;
-			ff.transform.parent = victim.Weapon.transform;
-			ff.transform.localScale = ff.transform.localScale / 1.4f;
+			label.GetComponentInChildren<UILabel>().pivot = UIWidget.Pivot.Left;
+			label.transform.parent = victim.Weapon.transform;
+			label.transform.localScale = label.transform.localScale / 1.4f;
 			
 			Engine.instance.DroppedItems.Add(victim.Weapon);
 			Engine.instance.DroppedItemsCD.Add(Time.time + 2);
@@ -2085,55 +2066,55 @@ public class ShipData : MonoBehaviour
 	{
 		// The slice line is set in screen space around the sprite, so the position is converted
 		// from world space first.
-		Vector3 at = Camera.main.WorldToScreenPoint(victim.SPRITE_SLICE.gameObject.transform.position + new Vector3(0,0,0));
+		Vector3 screenPoint = Camera.main.WorldToScreenPoint(victim.SPRITE_SLICE.gameObject.transform.position + new Vector3(0,0,0));
 		
-		GameObject[] object12 = null;
+		GameObject[] pieces = null;
 		if(parts <= 2)
 		{
-		object12 = TurboSlice.instance.splitByLine(victim.SPRITE_SLICE.gameObject, Engine.instance.MainCamera, 
-		                    at - new Vector3(1f, UnityEngine.Random.Range(-2f, 0f), 0),
-		                    at + new Vector3(1f, UnityEngine.Random.Range(-2f, 0f), 0));
+		pieces = TurboSlice.instance.splitByLine(victim.SPRITE_SLICE.gameObject, Engine.instance.MainCamera, 
+		                    screenPoint - new Vector3(1f, UnityEngine.Random.Range(-2f, 0f), 0),
+		                    screenPoint + new Vector3(1f, UnityEngine.Random.Range(-2f, 0f), 0));
 		}
 		else
 		{
-			object12 = TurboSlice.instance.shatter(victim.SPRITE_SLICE.gameObject, parts);
+			pieces = TurboSlice.instance.shatter(victim.SPRITE_SLICE.gameObject, parts);
 		}
 		
 		
 		victim.prefab.rigidbody.collisionDetectionMode = CollisionDetectionMode.Continuous;
 		victim.prefab.GetComponent<TweenRotation>().enabled = false;
 		
-		for(int i = 0; i < object12.Length; i++)
+		for(int i = 0; i < pieces.Length; i++)
 		{
-			CapsuleCollider coll = object12[i].AddComponent<CapsuleCollider>();
+			CapsuleCollider coll = pieces[i].AddComponent<CapsuleCollider>();
 			coll.radius = 0.4f;
 			coll.height = 0.7f;
-			object12[i].AddComponent<IfAboveThenSlow>();
+			pieces[i].AddComponent<IfAboveThenSlow>();
 			
-			Rigidbody r = object12[i].AddComponent<Rigidbody>();
-			r.collisionDetectionMode = CollisionDetectionMode.Continuous;
+			Rigidbody body = pieces[i].AddComponent<Rigidbody>();
+			body.collisionDetectionMode = CollisionDetectionMode.Continuous;
 			
-			object12[i].transform.parent = null;
+			pieces[i].transform.parent = null;
 			if(parts > 3)
 			{
-				r.AddForce(new Vector3(UnityEngine.Random.Range(-20, 20), 
+				body.AddForce(new Vector3(UnityEngine.Random.Range(-20, 20), 
 				                       UnityEngine.Random.Range(2, 20), 
 				                       0), ForceMode.Impulse);
 			}
 			else
 			{
-				r.AddForce((attacker.prefab.transform.right + 
+				body.AddForce((attacker.prefab.transform.right + 
 				            new Vector3(0f,1f,0f))	* 
 				           (float)UnityEngine.Random.Range(2, 8), ForceMode.Impulse);
 			}
-			r.useGravity = true;
+			body.useGravity = true;
 			
 			if(victim.prefab_index != 4)
 			{
-				GameObject cm = Instantiate(Engine.instance.RandomPrefabs[0], 
-				                            object12[i].transform.position, Quaternion.identity) as GameObject;
-				cm.transform.parent = object12[i].transform;
-				cm.transform.localPosition = new Vector3(0,0,0);
+				GameObject corpse = Instantiate(Engine.instance.RandomPrefabs[0], 
+				                            pieces[i].transform.position, Quaternion.identity) as GameObject;
+				corpse.transform.parent = pieces[i].transform;
+				corpse.transform.localPosition = new Vector3(0,0,0);
 				
 			}
 		}
@@ -2158,12 +2139,12 @@ public class ShipData : MonoBehaviour
 					{
 						// Distance is measured in x and y only. The cannon's z is replaced with
 						// the item's.
-						float ff = Vector3.Distance(items[i].gameObject.transform.position 
+						float distance = Vector3.Distance(items[i].gameObject.transform.position 
 						                            , new Vector3(_cannon.transform.position.x,
 						              _cannon.transform.position.y,
 						              items[i].gameObject.transform.position.z));
 						
-						if(ff < range)
+						if(distance < range)
 						{
 							Vector3 loc = items[i].gameObject.transform.position;
 							// The part is moved far away before Destroy, because Destroy completes
@@ -2178,16 +2159,16 @@ public class ShipData : MonoBehaviour
 					else
 					if(items[i].collider.isTrigger == false && Engine.instance.Tiles[items[i].TILE_INDEX].BLOCK)
 					{
-						float ff = Vector3.Distance(items[i].gameObject.transform.position 
+						float distance = Vector3.Distance(items[i].gameObject.transform.position 
 						                            , new Vector3(_cannon.transform.position.x,
 						              _cannon.transform.position.y,
 						              items[i].gameObject.transform.position.z));
 						
-						if(ff < range)
+						if(distance < range)
 						{
 							// Block damage falls off linearly to 0 at the edge. The damage
 							// argument is not used for blocks.
-							items[i].HP -= 30 * ((range - ff)/range);
+							items[i].HP -= 30 * ((range - distance)/range);
 							if(items[i].HP <= 0)
 							{
 								Engine.instance.OtherEffect(items[i].transform.position, 3);
@@ -2212,20 +2193,20 @@ public class ShipData : MonoBehaviour
 	
 	internal void DamageHull(GameObject _cannon, float range, int damage, Pirate spared = null)
 	{
-		bool anyy = false;
+		bool rescanGraph = false;
 		DamageHullInternal(ShipItems, _cannon, range, damage);
 		DamageHullInternal(ShipLibrary.instance.ITEMS.ToArray(), _cannon, range, damage);
 		
 		for(int i =0; i<Crew.size; i++)
 		{
-			float ff = Vector3.Distance(Crew[i].prefab.transform.position 
+			float distance = Vector3.Distance(Crew[i].prefab.transform.position 
 			                            , new Vector3(_cannon.transform.position.x,
 			              _cannon.transform.position.y,
 			              Crew[i].prefab.transform.position.z));
 			
 			int dmg = damage;
 			
-			if(ff < range && Crew[i] != spared)
+			if(distance < range && Crew[i] != spared)
 			{
 				bool kill = false;
 				// A hit this large may kill, and KillPirate removes the member from Crew. The
@@ -2247,8 +2228,8 @@ public class ShipData : MonoBehaviour
 						{
 							if(Crew[i].STATS.ANIMAL == 0)
 							{
-								// Enemies that survive may be sent after the player's ship when
-								// our land party is small, under 2, and our ship crew is over 1.
+								// Non-crew pirates (TEAM != 0) that survive may be sent after the player's
+								// ship when our land party is small, under 2, and our ship crew is over 1.
 								// Only enemies not already on our ship are sent.
 								if(Engine.instance.OurShipDATA.allies_land < 2
 								   && Engine.instance.OurShipDATA.allies_ship > 1
@@ -2270,7 +2251,7 @@ public class ShipData : MonoBehaviour
 			}
 		}
 		
-		if(anyy)
+		if(rescanGraph)
 		{
 		AstarPath.active.Scan();
 		}
@@ -2281,9 +2262,9 @@ public class ShipData : MonoBehaviour
 		Vector3 target = Engine.instance.OurShipDATA.ShipEnd();
 		if(target != Vector3.zero)
 		{
-			Vector3 playership;
-			playership = Engine.instance.OurShipDATA.IslandCenter(0f);
-			if(playership != Vector3.zero)
+			Vector3 islandStart;
+			islandStart = Engine.instance.OurShipDATA.IslandCenter(0f);
+			if(islandStart != Vector3.zero)
 			{
 				// The loop tries up to 15 points from 0% to 28% across the island and takes the
 				// first one reachable from the pirate's position.
