@@ -122,16 +122,15 @@ public class STATE : MonoBehaviour
         Debug.Log("Save Game 0%"); 
         string _core = string.Empty;
         string _data_segment = string.Empty;
-        string _data_segment_2 = string.Empty;
 
         // SHIP ITEMS
         _data_segment = string.Empty;
         for (int i = 0; i < Engine.instance.OurShipDATA.ITEMS.size; i++)
         {
-            Item dat = Engine.instance.OurShipDATA.ITEMS[i];
-            _data_segment += string.Empty + dat.index;
-            _data_segment += "/" + dat.category;
-            _data_segment += "/" + dat.amount;
+            Item item = Engine.instance.OurShipDATA.ITEMS[i];
+            _data_segment += string.Empty + item.index;
+            _data_segment += "/" + item.category;
+            _data_segment += "/" + item.amount;
             _data_segment += "=";
         }
         _core += _data_segment + "@";
@@ -140,19 +139,19 @@ public class STATE : MonoBehaviour
         _data_segment = string.Empty;
         for (int i = 0; i < Engine.instance.Equips.ITEMS.Count; i++)
         {
-            PirateEquip dat = Engine.instance.Equips.ITEMS[i];
-            _data_segment += string.Empty + dat.DAMAGE;
-            _data_segment += "/" + dat.DELAY;
-            _data_segment += "/" + dat.DELAY_DAMAGE;
-            _data_segment += "/" + dat.KNOK;
-            _data_segment += "/" + dat.SKIN;
-            _data_segment += "/" + dat.WEAPON_NAME;
-            _data_segment += "/" + dat.RANGE;
-            _data_segment += "/" + dat.PRICE;
-            _data_segment += "/" + dat.passive;
-            _data_segment += "/" + dat.upgradelevel;
-            _data_segment += "/" + dat.ammo_max;
-            _data_segment += "/" + dat.ammo;
+            PirateEquip equip = Engine.instance.Equips.ITEMS[i];
+            _data_segment += string.Empty + equip.DAMAGE;
+            _data_segment += "/" + equip.DELAY;
+            _data_segment += "/" + equip.DELAY_DAMAGE;
+            _data_segment += "/" + equip.KNOK;
+            _data_segment += "/" + equip.SKIN;
+            _data_segment += "/" + equip.WEAPON_NAME;
+            _data_segment += "/" + equip.RANGE;
+            _data_segment += "/" + equip.PRICE;
+            _data_segment += "/" + equip.passive;
+            _data_segment += "/" + equip.upgradelevel;
+            _data_segment += "/" + equip.ammo_max;
+            _data_segment += "/" + equip.ammo;
 
             _data_segment += "=";
         }
@@ -160,7 +159,6 @@ public class STATE : MonoBehaviour
 
         // PIRATE ITEMS
         _data_segment = string.Empty;
-        _data_segment_2 = string.Empty;
         for (int i = 0; i < Engine.instance.OurShipDATA.Crew.size; i++)
         {
             Pirate pi = Engine.instance.OurShipDATA.Crew[i];
@@ -192,7 +190,6 @@ public class STATE : MonoBehaviour
 
         // SHIP PARTS
         _data_segment = string.Empty;
-        _data_segment_2 = string.Empty;
         for (int i = 0; i < Engine.instance.OurShipDATA.ShipItems.Length; i++)
         {
             // Each ship part record is "TILE_INDEX/ORIGINAL_POS/euler/position/…".
@@ -257,10 +254,10 @@ public class STATE : MonoBehaviour
         // The per-slot counter key is the slot number followed by "S/continues", for example
         // "2S/continues" for slot 2. It counts how often that slot was continued and is sent with
         // the analytics event.
-        float var = PlayerPrefs.GetFloat(SLOT + "S/" + "continues")+1;
-        PlayerPrefs.SetFloat(SLOT + "S/" + "continues", var);
+        float continues = PlayerPrefs.GetFloat(SLOT + "S/" + "continues")+1;
+        PlayerPrefs.SetFloat(SLOT + "S/" + "continues", continues);
 
-        GA.API.Design.NewEvent("GAME:CORE:CONTINUE:"+var);
+        GA.API.Design.NewEvent("GAME:CORE:CONTINUE:"+continues);
 
         StartCoroutine(Loading());
     }
@@ -311,8 +308,8 @@ public class STATE : MonoBehaviour
 
         yield return new WaitForSeconds(1f);
 
-        // The old world is cleared before parsing, because every section below only adds to the
-        // existing lists.
+        // The old island data and tiles are cleared before parsing, because the island section
+        // below only adds to the existing lists.
         IslandGenerator.instance.CleanGameStateForNewGame();
 
         Debug.Log("Load Game 0%"); 
@@ -388,17 +385,17 @@ public class STATE : MonoBehaviour
                 string[] gamedata = _categories[0].Split(new char[] { '=' }, System.StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < gamedata.Length; i++)
                 {
-                    gamedata[i] = gamedata[i].ToString().Trim();
+                    gamedata[i] = gamedata[i].Trim();
                     // An item record needs at least one character after trimming. Weapon and crew
                     // records below need more than one.
                     if (gamedata[i].Length > 0)
                     {
                         string[] parsed = gamedata[i].Split(new char[] { '/' }, System.StringSplitOptions.RemoveEmptyEntries);
-                        Item pi = new Item();
-                        pi.index = int.Parse(parsed[0]);
-                        pi.category = parsed[1];
-                        pi.amount = int.Parse(parsed[2]);
-                        Engine.instance.OurShipDATA.ITEMS.Add(pi);
+                        Item item = new Item();
+                        item.index = int.Parse(parsed[0]);
+                        item.category = parsed[1];
+                        item.amount = int.Parse(parsed[2]);
+                        Engine.instance.OurShipDATA.ITEMS.Add(item);
                     }
                 }
             }
@@ -408,28 +405,28 @@ public class STATE : MonoBehaviour
                 string[] gamedata = _categories[1].Split(new char[] { '=' }, System.StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < gamedata.Length; i++)
                 {
-                    gamedata[i] = gamedata[i].ToString().Trim();
+                    gamedata[i] = gamedata[i].Trim();
                     if (gamedata[i].Length > 1)
                     {
                         // Each weapon record is logged as it is parsed.
                         Debug.Log(gamedata[i]);
                         string[] parsed = gamedata[i].Split(new char[] { '/' }, System.StringSplitOptions.RemoveEmptyEntries);
-                        PirateEquip pi = new PirateEquip();
+                        PirateEquip equip = new PirateEquip();
                         // The 12 weapon fields follow the write order in SaveGame, from DAMAGE
                         // through ammo.
-                        pi.DAMAGE = float.Parse(parsed[0]);
-                        pi.DELAY = float.Parse(parsed[1]);
-                        pi.DELAY_DAMAGE = float.Parse(parsed[2]);
-                        pi.KNOK = float.Parse(parsed[3]);
-                        pi.SKIN = int.Parse(parsed[4]);
-                        pi.WEAPON_NAME = parsed[5];
-                        pi.RANGE = float.Parse(parsed[6]);
-                        pi.PRICE = float.Parse(parsed[7]);
-                        pi.passive = int.Parse(parsed[8]);
-                        pi.upgradelevel = int.Parse(parsed[9]);
-                        pi.ammo_max = int.Parse(parsed[10]);
-                        pi.ammo = int.Parse(parsed[11]);
-                        Engine.instance.Equips.ITEMS.Add(pi);
+                        equip.DAMAGE = float.Parse(parsed[0]);
+                        equip.DELAY = float.Parse(parsed[1]);
+                        equip.DELAY_DAMAGE = float.Parse(parsed[2]);
+                        equip.KNOK = float.Parse(parsed[3]);
+                        equip.SKIN = int.Parse(parsed[4]);
+                        equip.WEAPON_NAME = parsed[5];
+                        equip.RANGE = float.Parse(parsed[6]);
+                        equip.PRICE = float.Parse(parsed[7]);
+                        equip.passive = int.Parse(parsed[8]);
+                        equip.upgradelevel = int.Parse(parsed[9]);
+                        equip.ammo_max = int.Parse(parsed[10]);
+                        equip.ammo = int.Parse(parsed[11]);
+                        Engine.instance.Equips.ITEMS.Add(equip);
                     }
                 }
             }
@@ -439,7 +436,7 @@ public class STATE : MonoBehaviour
                 string[] gamedata = _categories[2].Split(new char[] { '=' }, System.StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < gamedata.Length; i++)
                 {
-                    gamedata[i] = gamedata[i].ToString().Trim();
+                    gamedata[i] = gamedata[i].Trim();
                     if (gamedata[i].Length > 1)
                     {
                         // Each record becomes a live pirate through LoadPirate.
@@ -454,14 +451,14 @@ public class STATE : MonoBehaviour
 
                 for (int i = 0; i < gamedata.Length; i++)
                 {
-                    // One BetterList is added per island record before its entries are filled. The
-                    // index count is the list just added.
+                    // One BetterList is added per island record before its entries are filled.
+                    // last_island is the index of the list just added.
                     IslandGenerator.instance.RawIslandData.Add(new BetterList<string>());
                     string[] parsed = gamedata[i].Split('/');
-                    int count = IslandGenerator.instance.RawIslandData.size - 1;
+                    int last_island = IslandGenerator.instance.RawIslandData.size - 1;
                     for (int index = 0; index < parsed.Length - 1; index++)
                     {
-                        IslandGenerator.instance.RawIslandData[count].Add(parsed[index]);
+                        IslandGenerator.instance.RawIslandData[last_island].Add(parsed[index]);
                     }
                 }
                 // Island memory is built only after all raw data is in, and it is built around the
@@ -578,84 +575,75 @@ public class STATE : MonoBehaviour
     }
 
     /// <summary>
-    /// Serialises one pirate with '/' as the field separator and '_' inside vectors and colours.
+    /// Serialises one pirate with the given separator between fields ('/' from SaveGame, '&' from
+    /// IslandGenerator) and '_' inside vectors and colours.
     /// The field positions are fixed and LoadPirate reads them by index. Most stats are cast to
     /// int, so their fractions are lost.
     /// </summary>
-    internal string GeneratePirateBlueprint(Pirate pi, string parser)
+    internal string GeneratePirateBlueprint(Pirate pi, string separator)
     {
         string dat = string.Empty;
-        string temp = dat;
-        temp = dat;
-        dat = temp + pi.name + parser + pi.prefab_index + parser + pi.prefab.transform.position.x.ToString() + "_" + pi.prefab.transform.position.y.ToString() + "_" + pi.prefab.transform.position.z.ToString();
-        dat += parser + pi.STATS.TEAM; 
-        dat += parser + (int)pi.STATS.LIFE; 
-        dat += parser + (int)pi.STATS.LIFE_MAX; 
-        dat += parser + (int)pi.STATS.HUNGER; 
-        dat += parser + (int)pi.STATS.HUNGER_MAX; 
-        dat += parser + (int)pi.STATS.MORALE; 
-        dat += parser + (int)pi.STATS.MORALE_MAX; 
-        dat += parser + (int)pi.STATS.AGE; 
-        dat += parser + (int)pi.STATS.SALARY; 
-        dat += parser + (int)pi.STATS.STR; 
-        dat += parser + (int)pi.STATS.VIT; 
-        dat += parser + (int)pi.STATS.INT; 
-        dat += parser + (int)pi.STATS.AGI; 
-        dat += parser + (int)pi.STATS.DEX; 
-        dat += parser + (int)pi.STATS.LUCK; 
+        dat += pi.name + separator + pi.prefab_index + separator + pi.prefab.transform.position.x.ToString() + "_" + pi.prefab.transform.position.y.ToString() + "_" + pi.prefab.transform.position.z.ToString();
+        dat += separator + pi.STATS.TEAM; 
+        dat += separator + (int)pi.STATS.LIFE; 
+        dat += separator + (int)pi.STATS.LIFE_MAX; 
+        dat += separator + (int)pi.STATS.HUNGER; 
+        dat += separator + (int)pi.STATS.HUNGER_MAX; 
+        dat += separator + (int)pi.STATS.MORALE; 
+        dat += separator + (int)pi.STATS.MORALE_MAX; 
+        dat += separator + (int)pi.STATS.AGE; 
+        dat += separator + (int)pi.STATS.SALARY; 
+        dat += separator + (int)pi.STATS.STR; 
+        dat += separator + (int)pi.STATS.VIT; 
+        dat += separator + (int)pi.STATS.INT; 
+        dat += separator + (int)pi.STATS.AGI; 
+        dat += separator + (int)pi.STATS.DEX; 
+        dat += separator + (int)pi.STATS.LUCK; 
         // Fields 18 and 19 are always written as 0. LoadPirate skips them, but they must stay so
         // the later indices still line up.
-        dat += parser + 0; 
-        dat += parser + 0; 
-        dat += parser + pi.STATS.EQUIP1; 
-        dat += parser + pi.STATS.EQUIP2; 
-        dat += parser + pi.STATS.ABILITY1; 
-        dat += parser + pi.STATS.ABILITY2; 
-        dat += parser + pi.STATS.FACE; 
-        dat += parser + pi.STATS.HAIR; 
-        dat += parser + pi.STATS.JACKET; 
-        dat += parser + pi.STATS.SHIRT; 
-        dat += parser + pi.STATS.ACC1; 
-        dat += parser + pi.STATS.ACC2; 
-        dat += parser + pi.STATS.GROUP;
-        temp = dat;
+        dat += separator + 0; 
+        dat += separator + 0; 
+        dat += separator + pi.STATS.EQUIP1; 
+        dat += separator + pi.STATS.EQUIP2; 
+        dat += separator + pi.STATS.ABILITY1; 
+        dat += separator + pi.STATS.ABILITY2; 
+        dat += separator + pi.STATS.FACE; 
+        dat += separator + pi.STATS.HAIR; 
+        dat += separator + pi.STATS.JACKET; 
+        dat += separator + pi.STATS.SHIRT; 
+        dat += separator + pi.STATS.ACC1; 
+        dat += separator + pi.STATS.ACC2; 
+        dat += separator + pi.STATS.GROUP;
         // Colours are saved as "r_g_b" with no alpha. ConvertStringToColor restores alpha as 1.
-        dat = temp + parser + pi.STATS.COLOR_FACE.r + "_" + pi.STATS.COLOR_FACE.g + "_" + pi.STATS.COLOR_FACE.b;
-        temp = dat;
-        dat = temp + parser + pi.STATS.COLOR_HAIR.r + "_" + pi.STATS.COLOR_HAIR.g + "_" + pi.STATS.COLOR_HAIR.b;
-        temp = dat;
-        dat = temp + parser + pi.STATS.COLOR_JACKET.r + "_" + pi.STATS.COLOR_JACKET.g + "_" + pi.STATS.COLOR_JACKET.b;
-        temp = dat;
-        dat = temp + parser + pi.STATS.COLOR_SHIRT.r + "_" + pi.STATS.COLOR_SHIRT.g + "_" + pi.STATS.COLOR_SHIRT.b;
-        temp = dat;
-        dat = temp + parser + pi.STATS.COLOR_ACC1.r + "_" + pi.STATS.COLOR_ACC1.g + "_" + pi.STATS.COLOR_ACC1.b;
-        temp = dat;
-        dat = temp + parser + pi.STATS.COLOR_ACC2.r + "_" + pi.STATS.COLOR_ACC2.g + "_" + pi.STATS.COLOR_ACC2.b;
-        dat += parser + pi.STATS.SIZE;
-        temp = dat;
-        dat = temp + parser + pi.STATS.BOUNDTO.x + "_" + pi.STATS.BOUNDTO.y + "_" + pi.STATS.BOUNDTO.z;
-        dat += parser + pi.STATS.BOUNDTO_RANGE; 
-        dat += parser + pi.STATS.ANIMAL;
-        dat += parser + (int)pi.STATS.BASE_STR; 
-        dat += parser + (int)pi.STATS.BASE_VIT; 
-        dat += parser + (int)pi.STATS.BASE_INT; 
-        dat += parser + (int)pi.STATS.BASE_AGI; 
-        dat += parser + (int)pi.STATS.BASE_DEX; 
-        dat += parser + (int)pi.STATS.BASE_LUCK; 
-        dat += parser + (int)pi.STATS.BASE_HP; 
-        dat += parser + (int)pi.STATS.BASE_XP; 
-        dat += parser + pi.STATS.KILLS; 
-        dat += parser + (int)pi.STATS.XP; 
-        dat += parser + pi.STATS.voice; 
-        dat += parser + pi.STATS.voice_pitch; 
-        dat += parser + pi.STATS.BASE_GROUP; 
-        dat += parser + pi.STATS.crap; 
-        dat += parser + pi.STATS.base_crap;
-        temp = dat;
-        dat = temp + parser + pi.STATS.shacklepos.x.ToString() + "_" + pi.STATS.shacklepos.y.ToString() + "_" + pi.STATS.shacklepos.z;
-        dat += parser + pi.STATS.AI; 
-        dat += parser + pi.STATS.EQUIP3; 
-        dat += parser + pi.STATS.AI_GRAPPLE;
+        dat += separator + pi.STATS.COLOR_FACE.r + "_" + pi.STATS.COLOR_FACE.g + "_" + pi.STATS.COLOR_FACE.b;
+        dat += separator + pi.STATS.COLOR_HAIR.r + "_" + pi.STATS.COLOR_HAIR.g + "_" + pi.STATS.COLOR_HAIR.b;
+        dat += separator + pi.STATS.COLOR_JACKET.r + "_" + pi.STATS.COLOR_JACKET.g + "_" + pi.STATS.COLOR_JACKET.b;
+        dat += separator + pi.STATS.COLOR_SHIRT.r + "_" + pi.STATS.COLOR_SHIRT.g + "_" + pi.STATS.COLOR_SHIRT.b;
+        dat += separator + pi.STATS.COLOR_ACC1.r + "_" + pi.STATS.COLOR_ACC1.g + "_" + pi.STATS.COLOR_ACC1.b;
+        dat += separator + pi.STATS.COLOR_ACC2.r + "_" + pi.STATS.COLOR_ACC2.g + "_" + pi.STATS.COLOR_ACC2.b;
+        dat += separator + pi.STATS.SIZE;
+        dat += separator + pi.STATS.BOUNDTO.x + "_" + pi.STATS.BOUNDTO.y + "_" + pi.STATS.BOUNDTO.z;
+        dat += separator + pi.STATS.BOUNDTO_RANGE; 
+        dat += separator + pi.STATS.ANIMAL;
+        dat += separator + (int)pi.STATS.BASE_STR; 
+        dat += separator + (int)pi.STATS.BASE_VIT; 
+        dat += separator + (int)pi.STATS.BASE_INT; 
+        dat += separator + (int)pi.STATS.BASE_AGI; 
+        dat += separator + (int)pi.STATS.BASE_DEX; 
+        dat += separator + (int)pi.STATS.BASE_LUCK; 
+        dat += separator + (int)pi.STATS.BASE_HP; 
+        dat += separator + (int)pi.STATS.BASE_XP; 
+        dat += separator + pi.STATS.KILLS; 
+        dat += separator + (int)pi.STATS.XP; 
+        dat += separator + pi.STATS.voice; 
+        dat += separator + pi.STATS.voice_pitch; 
+        dat += separator + pi.STATS.BASE_GROUP; 
+        dat += separator + pi.STATS.crap; 
+        dat += separator + pi.STATS.base_crap;
+        dat += separator + pi.STATS.shacklepos.x.ToString() + "_" + pi.STATS.shacklepos.y.ToString() + "_" + pi.STATS.shacklepos.z;
+        dat += separator + pi.STATS.AI; 
+        dat += separator + pi.STATS.EQUIP3; 
+        dat += separator + pi.STATS.AI_GRAPPLE;
 
         return dat;
 
@@ -665,28 +653,24 @@ public class STATE : MonoBehaviour
     /// Serialises one ship tile. The fields are: 0 tile index, 1 ORIGINAL_POS, 2 euler angles, 3
     /// world position, then 4–14 stats ending in SHACKLED.
     /// </summary>
-    internal string GeneratePirateShipBlueprintPart(ShipItemData ship_item, string parser)
+    internal string GeneratePirateShipBlueprintPart(ShipItemData ship_item, string separator)
     {
         string dat = string.Empty;
         dat += ship_item.TILE_INDEX;
-        string temp;
-        temp = dat;
-        dat = temp + parser + ship_item.ORIGINAL_POS.x.ToString() + "_" + ship_item.ORIGINAL_POS.y.ToString() + "_" + ship_item.ORIGINAL_POS.z.ToString();
-        temp = dat;
-        dat = temp + parser + ship_item.transform.eulerAngles.x.ToString() + "_" + ship_item.transform.eulerAngles.y.ToString() + "_" + ship_item.transform.eulerAngles.z.ToString();
-        temp = dat;
-        dat = temp + parser + ship_item.transform.position.x.ToString() + "_" + ship_item.transform.position.y.ToString() + "_" + ship_item.transform.position.z.ToString();
-        dat += parser + ship_item.SLEEP_RECOVER;
-        dat += parser + ship_item.HP;
-        dat += parser + ship_item.MAXHP;
-        dat += parser + ship_item.FOOD;
-        dat += parser + ship_item.FOODMAX;
-        dat += parser + ship_item.FOODSTOCK;
-        dat += parser + ship_item.MAINTANANCED;
-        dat += parser + ship_item.CANNONS;
-        dat += parser + ship_item.CANNONS_MAX;
-        dat += parser + ship_item.team;
-        dat += parser + ship_item.SHACKLED;
+        dat += separator + ship_item.ORIGINAL_POS.x.ToString() + "_" + ship_item.ORIGINAL_POS.y.ToString() + "_" + ship_item.ORIGINAL_POS.z.ToString();
+        dat += separator + ship_item.transform.eulerAngles.x.ToString() + "_" + ship_item.transform.eulerAngles.y.ToString() + "_" + ship_item.transform.eulerAngles.z.ToString();
+        dat += separator + ship_item.transform.position.x.ToString() + "_" + ship_item.transform.position.y.ToString() + "_" + ship_item.transform.position.z.ToString();
+        dat += separator + ship_item.SLEEP_RECOVER;
+        dat += separator + ship_item.HP;
+        dat += separator + ship_item.MAXHP;
+        dat += separator + ship_item.FOOD;
+        dat += separator + ship_item.FOODMAX;
+        dat += separator + ship_item.FOODSTOCK;
+        dat += separator + ship_item.MAINTANANCED;
+        dat += separator + ship_item.CANNONS;
+        dat += separator + ship_item.CANNONS_MAX;
+        dat += separator + ship_item.team;
+        dat += separator + ship_item.SHACKLED;
         return dat;
     }
 
@@ -694,9 +678,9 @@ public class STATE : MonoBehaviour
     /// Rebuilds one ship tile from a record made by GeneratePirateShipBlueprintPart. A record with
     /// fewer than two fields is logged and skipped.
     /// </summary>
-    internal void LoadPirateShipPart(string data, string parser)
+    internal void LoadPirateShipPart(string data, string separator)
     {
-        string[] spliced_string = data.Split(new char[] { parser[0] }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] spliced_string = data.Split(new char[] { separator[0] }, System.StringSplitOptions.RemoveEmptyEntries);
         string Name = spliced_string[0];
         if (spliced_string.Length < 2)
         {
@@ -746,9 +730,9 @@ public class STATE : MonoBehaviour
     /// Rebuilds a crew member from a GeneratePirateBlueprint record. A record with fewer than two
     /// fields is logged and skipped.
     /// </summary>
-    internal void LoadPirate(string data, string parser)
+    internal void LoadPirate(string data, string separator)
     {
-        string[] spliced_string = data.Split(new char[] { parser[0] }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] spliced_string = data.Split(new char[] { separator[0] }, System.StringSplitOptions.RemoveEmptyEntries);
         string Name = spliced_string[0];
         if (spliced_string.Length < 2)
         {
@@ -1176,9 +1160,9 @@ public class STATE : MonoBehaviour
         for (int r = 0; r < 1; r++)
         {
             // Starts 3 cells in from each edge, so most neighbour reads stay inside the texture.
-            for (int i = 3; i < (int)(heightmap.width) / cell_size - 3; i++)
+            for (int i = 3; i < heightmap.width / cell_size - 3; i++)
             {
-                for (int k = 3; k < (int)(heightmap.height) / cell_size - 3; k++)
+                for (int k = 3; k < heightmap.height / cell_size - 3; k++)
                 {
                     
                     int parsed_x = i * cell_size;
@@ -1425,7 +1409,7 @@ public class STATE : MonoBehaviour
 
         for (int i = 0; i < SeaPoints.size; i++)
         {
-            bool och4 = true;
+            bool can_place = true;
             // Enemy difficulty grows with distance from the main island: 1 + distance/35. For
             // example, a distance of 80 gives 1 + 2 = 3.
             float distance = Mathf.Abs(Vector2.Distance(SeaPoints[i], new Vector2((float)main_x, (float)main_y)));           
@@ -1434,7 +1418,7 @@ public class STATE : MonoBehaviour
             {
                 if (Mathf.Abs(main_y - SeaPoints[i].y) < 7)
                 {
-                    och4 = false;
+                    can_place = false;
                 }
             }
             for (int o = 0; o < SHIPS.size; o++)
@@ -1442,11 +1426,11 @@ public class STATE : MonoBehaviour
                 // Ships keep at least 24 pixels apart. The first ship placed wins the spot.
                 if (Vector2.Distance(SeaPoints[i], SHIPS[o].location) < 24)
                 {
-                    och4 = false;
+                    can_place = false;
                     break;
                 }
             }
-            if (och4)
+            if (can_place)
             {
                 MapShip new_swarm = new MapShip();
                 new_swarm.location = SeaPoints[i];               

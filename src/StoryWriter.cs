@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Drives the story panel. Coroutines here poll the shared flags `writing`, `stage` and `story`,
+/// Drives the story panel. Coroutines here poll the shared flags `writing`, `stage` and `pirate_answer`,
 /// which the typing coroutines and Answer() change. Only one sequence should run at a time, because
 /// a second one would reset those flags under the first.
 /// </summary>
@@ -67,7 +67,7 @@ public class StoryWriter : MonoBehaviour
 	/// Called by the answer buttons. Their transform names must be exactly "1", "2" or "3", because
 	/// the name is parsed to index the word tables.
 	/// </summary>
-	public void Answer(Transform tra)
+	public void Answer(Transform button)
 	{
 		// Clicks are ignored while the choices are still being typed, so a half-written answer
 		// can't be picked.
@@ -76,15 +76,15 @@ public class StoryWriter : MonoBehaviour
 		}
 		
 		// An empty slot is an unused choice, so clicking it does nothing.
-		if(tra.name == "1" && answer1.text == string.Empty){
+		if(button.name == "1" && answer1.text == string.Empty){
 			return;
 		}
 		
-		if(tra.name == "2" && answer2.text == string.Empty){
+		if(button.name == "2" && answer2.text == string.Empty){
 			return;
 		}
 		
-		if(tra.name == "3" && answer3.text == string.Empty){
+		if(button.name == "3" && answer3.text == string.Empty){
 			return;
 		}
 
@@ -93,13 +93,13 @@ public class StoryWriter : MonoBehaviour
 		if(storymode == "story")
 		{
 			
-			if(tra.name == "1"){
+			if(button.name == "1"){
 				do_action = AnswerData(answer1.text);
 			}
-			if(tra.name == "2"){
+			if(button.name == "2"){
 				do_action = AnswerData(answer2.text);
 			}
-			if(tra.name == "3"){
+			if(button.name == "3"){
 				do_action = AnswerData(answer3.text);
 			}
 			
@@ -107,34 +107,34 @@ public class StoryWriter : MonoBehaviour
 			// button. For example, button "2" at stage 1 adds "peace".
 			if(stage == 0){
 				string[] words = new string[]{"sick","amazing","trouble"};
-				STATE.instance.WorldDescription.Add(words[int.Parse(tra.name)-1]);
+				STATE.instance.WorldDescription.Add(words[int.Parse(button.name)-1]);
 			}
 			else if(stage == 1){
 				string[] words = new string[]{"war","peace","magic"};
-				STATE.instance.WorldDescription.Add(words[int.Parse(tra.name)-1]);
+				STATE.instance.WorldDescription.Add(words[int.Parse(button.name)-1]);
 			}
 			else if(stage == 2){
 				string[] words = new string[]{"brave","lazy","coward"};
-				STATE.instance.WorldDescription.Add(words[int.Parse(tra.name)-1]);
+				STATE.instance.WorldDescription.Add(words[int.Parse(button.name)-1]);
 			}
 		}
 		else if(storymode == "pirate")
 		{
-			// In pirate mode the button number is stored in `story`, which PirateStory polls. A
+			// In pirate mode the button number is stored in `pirate_answer`, which PirateStory polls. A
 			// nonzero value ends its wait for an answer.
-			if(tra.name == "1"){
-				story = 1;
+			if(button.name == "1"){
+				pirate_answer = 1;
 			}
-			if(tra.name == "2"){
-				story = 2;
-				// The "Close" button sits in slot 2, and resetting `story` to 0 here is what lets
+			if(button.name == "2"){
+				pirate_answer = 2;
+				// The "Close" button sits in slot 2, and resetting `pirate_answer` to 0 here is what lets
 				// PirateStory leave its final wait loop.
 				if(answer2.text == "Close"){
-					story = 0;
+					pirate_answer = 0;
 				}
 			}
-			if(tra.name == "3"){
-				story = 3;
+			if(button.name == "3"){
+				pirate_answer = 3;
 			}
 			ClearQuestions();
 			return ;
@@ -254,10 +254,10 @@ public class StoryWriter : MonoBehaviour
 			while(stage == 3){
 				yield return new WaitForSeconds(0.5f);
 			}
-			GameObject ob = (GameObject)GameObject.Find ("ASK").gameObject;
+			GameObject look_preview = GameObject.Find ("ASK").gameObject;
 			// Once the look is confirmed, the character preview is moved 50 units higher than
 			// where SetLook placed it.
-			ob.transform.position = answer1.transform.position+new Vector3(0.54f,50.25f,-2.672597f);
+			look_preview.transform.position = answer1.transform.position+new Vector3(0.54f,50.25f,-2.672597f);
 			
 			
 			yield return new WaitForSeconds (0.5f);
@@ -294,54 +294,54 @@ public class StoryWriter : MonoBehaviour
 	/// </summary>
 	void SetLook(bool initial)
 	{
-		GameObject ob = (GameObject)GameObject.Find ("ASK").gameObject;
-		ob.transform.position = answer1.transform.position+new Vector3(0.54f,0.25f,-2.672597f);
-		Material mat = ob.renderer.material;
+		GameObject look_preview = GameObject.Find ("ASK").gameObject;
+		look_preview.transform.position = answer1.transform.position+new Vector3(0.54f,0.25f,-2.672597f);
+		Material mat = look_preview.renderer.material;
 		float min = 0.0f;
 		float max = 1f;
 		// The integer Random.Range excludes its upper bound, so the index is always valid for a
 		// non-empty list.
-		int _i = UnityEngine.Random.Range(0,Engine.instance.Equips.Face.Count);
-		mat.SetTexture("_Face",Engine.instance.Equips.Face[_i]);
+		int index = UnityEngine.Random.Range(0,Engine.instance.Equips.Face.Count);
+		mat.SetTexture("_Face",Engine.instance.Equips.Face[index]);
 		// The float Random.Range includes both ends, so hue, saturation and value each fall in 0
 		// to 1.
 		ColorHSV c = new ColorHSV(UnityEngine.Random.Range(min,max),UnityEngine.Random.Range(min,max),UnityEngine.Random.Range(min,max));
 		Color new_color = c.ToColor();
 		mat.SetColor("_FaceColor",new_color);
 		
-		face = _i;
+		face = index;
 		face2 = new_color;
 		
-		_i = UnityEngine.Random.Range(0,Engine.instance.Equips.Hair.Count);
-		mat.SetTexture("_Hair",Engine.instance.Equips.Hair[_i]);
+		index = UnityEngine.Random.Range(0,Engine.instance.Equips.Hair.Count);
+		mat.SetTexture("_Hair",Engine.instance.Equips.Hair[index]);
 		c = new ColorHSV(UnityEngine.Random.Range(min,max),UnityEngine.Random.Range(min,max),UnityEngine.Random.Range(min,max));
 		new_color = c.ToColor();
 		mat.SetColor("_HairColor",new_color);
-		hair = _i;
+		hair = index;
 		hair2 = new_color;
 		
-		_i = UnityEngine.Random.Range(0,Engine.instance.Equips.Shirt.Count);
-		mat.SetTexture("_Shirt",Engine.instance.Equips.Shirt[_i]);
+		index = UnityEngine.Random.Range(0,Engine.instance.Equips.Shirt.Count);
+		mat.SetTexture("_Shirt",Engine.instance.Equips.Shirt[index]);
 		c = new ColorHSV(UnityEngine.Random.Range(min,max),UnityEngine.Random.Range(min,max),UnityEngine.Random.Range(min,max));
 		new_color = c.ToColor();
 		mat.SetColor("_ShirtColor",new_color);
-		shirt = _i;
+		shirt = index;
 		shirt2 = new_color;
 		
-		_i = UnityEngine.Random.Range(0,Engine.instance.Equips.Jacket.Count);
-		mat.SetTexture("_Jacket",Engine.instance.Equips.Jacket[_i]);
+		index = UnityEngine.Random.Range(0,Engine.instance.Equips.Jacket.Count);
+		mat.SetTexture("_Jacket",Engine.instance.Equips.Jacket[index]);
 		c = new ColorHSV(UnityEngine.Random.Range(min,max),UnityEngine.Random.Range(min,max),UnityEngine.Random.Range(min,max));
 		new_color = c.ToColor();
 		mat.SetColor("_JacketColor",new_color);
-		jacket = _i;
+		jacket = index;
 		jacket2 = new_color;
 		
-		_i = UnityEngine.Random.Range(0,Engine.instance.Equips.Acc1.Count);
-		mat.SetTexture("_Acc",Engine.instance.Equips.Acc1[_i]);
+		index = UnityEngine.Random.Range(0,Engine.instance.Equips.Acc1.Count);
+		mat.SetTexture("_Acc",Engine.instance.Equips.Acc1[index]);
 		c = new ColorHSV(UnityEngine.Random.Range(min,max),UnityEngine.Random.Range(min,max),UnityEngine.Random.Range(min,max));
 		new_color = c.ToColor();
 		mat.SetColor("_AccColor",new_color);
-		acc = _i;
+		acc = index;
 		acc2 = new_color;
 		
 		// Picks voice1 to voice9, since the upper bound 10 is excluded. The pitch falls between
@@ -352,8 +352,8 @@ public class StoryWriter : MonoBehaviour
 		SFX.instance.PlaySound2(voice, false, Vector3.zero,pitch);
 		
 		// Resetting the tween before playing it makes the scale animation restart on every reroll.
-		ob.GetComponent<TweenScale>().Reset();
-		ob.GetComponent<TweenScale>().Play(true);
+		look_preview.GetComponent<TweenScale>().Reset();
+		look_preview.GetComponent<TweenScale>().Play(true);
 	}
 	
 	/// <summary>
@@ -518,51 +518,50 @@ public class StoryWriter : MonoBehaviour
 	public void PirateStoryLogic(bool questions, int answer){
 		
 		List<int> indexes = Engine.instance.OurShipDATA.SIM_LOGIC.GetCrewIndexes(0);
-		List<int> _indexes3 = Engine.instance.OurShipDATA.SIM_LOGIC.GetCrewIndexes(2);
 		
 		// EVENT_ID -1 means a random event is picked. The loop retries until it finds an event
 		// that differs from the previous one and whose conditions the picked pirate meets.
 		if(EVENT_ID == -1){
-			int _evenID = -1;
+			int picked_event = -1;
 			
-			while(old_event == _evenID || _evenID == -1){
+			while(old_event == picked_event || picked_event == -1){
 				//Pick a random event
-				_evenID = EVENTS[UnityEngine.Random.Range(0,EVENTS.Length)];
+				picked_event = EVENTS[UnityEngine.Random.Range(0,EVENTS.Length)];
 				//Pick a random pirate
 				EVENT_PIRATE_A = indexes[UnityEngine.Random.Range(0,indexes.Count)];
 				EVENT_PIRATE_NAME_A = Engine.instance.OurShipDATA.Crew[EVENT_PIRATE_A].name;
 				
 				// Each event is checked against the pirate's ability named in EVENTS_TRAITS for
 				// that event index.
-				if(Engine.instance.OurShipDATA.Crew[EVENT_PIRATE_A].STATS.HasAbility(EVENTS_TRAITS[_evenID])){
-					if(_evenID == 4){
+				if(Engine.instance.OurShipDATA.Crew[EVENT_PIRATE_A].STATS.HasAbility(EVENTS_TRAITS[picked_event])){
+					if(picked_event == 4){
 						// For event 4, EVENT_DATA first holds the amount of passive item 14. An
 						// amount of 0 rules the event out.
 						EVENT_DATA = Engine.instance.OurShipDATA.SIM_LOGIC.GetPassiveItemAmount(14);
 						if(EVENT_DATA == 0){
-							_evenID = -1;
+							picked_event = -1;
 						}
 					}
-					else if(_evenID == 5){
+					else if(picked_event == 5){
 						// For event 5, the theft is taken from the gold as soon as the event is
 						// picked, and only if the ship can afford it and it is not the last event.
 						EVENT_DATA = UnityEngine.Random.Range(200,800);
-						if(Engine.instance.OurShipDATA.GOLD >= EVENT_DATA && old_event != _evenID){
+						if(Engine.instance.OurShipDATA.GOLD >= EVENT_DATA && old_event != picked_event){
 							Engine.instance.OurShipDATA.GOLD -= EVENT_DATA;
 						}else{
-							_evenID = -1;
+							picked_event = -1;
 						}
 					}
-					else if(_evenID == 6 && Simulation.instance.CRAP_COUNT < 2){
-						_evenID = -1;
+					else if(picked_event == 6 && Simulation.instance.CRAP_COUNT < 2){
+						picked_event = -1;
 					}
 				}else{
-					_evenID = -1;
+					picked_event = -1;
 				}
 			}
 			
-			EVENT_ID = _evenID;
-			old_event = _evenID;
+			EVENT_ID = picked_event;
+			old_event = picked_event;
 		}
 		
 		Debug.Log("PirateStory:"+EVENT_ID+" "+questions+" "+answer);
@@ -672,7 +671,7 @@ public class StoryWriter : MonoBehaviour
 			{
 				// Paying needs gold at least equal to the salary. Otherwise, choosing 1 falls
 				// through to the lie branch below, which lowers the pirate's morale and the morale
-				// of everyone in group 0.
+				// of every team-0 crew member except the captain.
 				if(answer == 1 && Engine.instance.OurShipDATA.GOLD >= Engine.instance.OurShipDATA.Crew[EVENT_PIRATE_A].STATS.SALARY)
 				{
 					StartCoroutine(Write(Engine.instance.LIBRARY.AgreeMessages[UnityEngine.Random.Range(0,Engine.instance.LIBRARY.AgreeMessages.Count)], 0.01f ));
@@ -837,15 +836,15 @@ public class StoryWriter : MonoBehaviour
 	}
 	
 	
-	int story = 0;
+	int pirate_answer = 0;
 	internal string voice = string.Empty;
 	
 	int old_event = -1;
 	
 	/// <summary>
 	/// Runs one crew event. An enc of -1 picks a random event, and any other value forces that
-	/// event ID. The sequence is: prompt, choices, wait for `story`, outcome, "Close", then wait
-	/// for `story` to go back to 0.
+	/// event ID. The sequence is: prompt, choices, wait for `pirate_answer`, outcome, "Close", then wait
+	/// for `pirate_answer` to go back to 0.
 	/// </summary>
 	public IEnumerator PirateStory(int enc) {
 		storymode = "pirate";
@@ -867,7 +866,7 @@ public class StoryWriter : MonoBehaviour
 		writingquestions = false;
 		
 		bool writestory = true;
-		story = 0;
+		pirate_answer = 0;
 		
 		if(writestory)
 		{
@@ -888,13 +887,13 @@ public class StoryWriter : MonoBehaviour
 				yield return new WaitForSeconds(0.2f);
 			}
 			
-			PirateStoryLogic(false,story);
+			PirateStoryLogic(false,pirate_answer);
 			// The prompt must finish typing before the choices are written, because both share the
 			// panel and the choice text depends on EVENT_DATA set by the prompt.
 			while(writing){ yield return new WaitForSeconds(1f); }
-			PirateStoryLogic(true,story);
+			PirateStoryLogic(true,pirate_answer);
 			
-			while(story == 0){
+			while(pirate_answer == 0){
 				yield return new WaitForSeconds(0.5f);
 			}
 			
@@ -904,9 +903,9 @@ public class StoryWriter : MonoBehaviour
 				yield return new WaitForSeconds(0.2f);
 			}
 			
-			// `story` now holds the pressed button, so this call applies the outcome instead of
+			// `pirate_answer` now holds the pressed button, so this call applies the outcome instead of
 			// writing a prompt.
-			PirateStoryLogic(false,story);
+			PirateStoryLogic(false,pirate_answer);
 			
 			while(writing){
 				yield return new WaitForSeconds(0.2f);
@@ -914,7 +913,7 @@ public class StoryWriter : MonoBehaviour
 			
 			StartCoroutine(WriteQuestions(string.Empty, "Close", string.Empty, 0.01f ));
 			
-			while(story != 0){
+			while(pirate_answer != 0){
 				yield return new WaitForSeconds(0.5f);
 			}
 			
