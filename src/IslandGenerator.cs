@@ -25,7 +25,7 @@ public class IslandGenerator : MonoBehaviour
 	/// Time at which Update reloads the scene to show a fresh showcase map. Zero means no reload is
 	/// scheduled.
 	/// </summary>
-	float showcase = 0.0F;
+	float showcaseReloadTime = 0.0F;
 
 	/// <summary>
 	/// Clip names for tavern, village or burrow islands (types 1 and 999). GenerateIslandTrunk
@@ -65,10 +65,10 @@ public class IslandGenerator : MonoBehaviour
 	int decor		=	7;
 	int actions		= 	8;
 	/// <summary>
-	/// Ground depth. Sand sits at -he+0.5 and the shore strip at -he-0.3, so with 7 these are -6.5
-	/// and -7.3.
+	/// Ground depth. Sand sits at -groundDepth+0.5 and the shore strip at -groundDepth-0.3, so
+	/// with 7 these are -6.5 and -7.3.
 	/// </summary>
-	float he = 7.0F;
+	float groundDepth = 7.0F;
 
 	/// <summary>
 	/// Local positions of the first and last shore tiles of the latest island. The showcase allies
@@ -92,8 +92,7 @@ public class IslandGenerator : MonoBehaviour
 		Time.timeScale = 1;
 		instance = this; // make static
 
-		// AUTOMATICALLY GENERATES A NEW MAP AFTER 25 SEC - FOR CINEMATIC MAIN MENU
-		showcase = 0.0F;
+		showcaseReloadTime = 0.0F;
 		
 
 		if(showcaseStatus)
@@ -101,8 +100,8 @@ public class IslandGenerator : MonoBehaviour
 
 			// The menu delay is so long that the menu backdrop is in practice never regenerated.
 			// Other showcases rebuild after 25 seconds.
-			if(menu) showcase = Time.time+11125f;
-			else showcase = Time.time+25f;
+			if(menu) showcaseReloadTime = Time.time+11125f;
+			else showcaseReloadTime = Time.time+25f;
 			GenerateShowcase();
 		}
 	}
@@ -160,7 +159,7 @@ public class IslandGenerator : MonoBehaviour
 	{
 
 		// SETS SHOWCASE
-		if(showcase < Time.time && showcase != 0.0F)
+		if(showcaseReloadTime < Time.time && showcaseReloadTime != 0.0F)
 		{
 			// Reloading the scene rebuilds everything from Start, which schedules the next
 			// showcase.
@@ -175,18 +174,18 @@ public class IslandGenerator : MonoBehaviour
 	// Opens chest and retrieves items list
 	public void OpenChest(Vector3 pos)
 	{
-		// Only tile records of the current area are searched. The header slots hold no "chest"
+		// Only the current area's record is searched. Its header slots hold no "chest"
 		// text under normal naming.
 		for(int a = 0; a < RawIslandData[index].size; a++)
 		{
 			if(RawIslandData[index][a].Contains("chest"))
 			{
 				// Field 2 of a tile record is the position, written as "x_y_z".
-				string[] tmpdata = RawIslandData[index][a].Split(',');
-				Vector3 conv = STATE.instance.ConvertStringToV3(tmpdata[2]);
-				if(Mathf.Abs(pos.x - conv.x) < 1.5f)
+				string[] fields = RawIslandData[index][a].Split(',');
+				Vector3 chest_pos = STATE.instance.ConvertStringToV3(fields[2]);
+				if(Mathf.Abs(pos.x - chest_pos.x) < 1.5f)
 				{
-					if(Mathf.Abs(pos.y - conv.y) < 1.5f)
+					if(Mathf.Abs(pos.y - chest_pos.y) < 1.5f)
 					{
 						SFX.instance.PlaySound2("chest",false,Vector3.zero,UnityEngine.Random.Range(0.7f,1.2f));
 						// Turns the marker field into "empty", which GenerateIslandMemory reads as
@@ -194,9 +193,9 @@ public class IslandGenerator : MonoBehaviour
 						RawIslandData[index][a] = RawIslandData[index][a].Replace("chest","empty");
 						// Effect is placed one unit toward the camera so it draws in front of the
 						// chest.
-						Engine.instance.OtherEffect(conv+ (new Vector3(0,0,-1)), 13);
+						Engine.instance.OtherEffect(chest_pos+ (new Vector3(0,0,-1)), 13);
 						GA.API.Design.NewEvent("GAME:STATS:CHESTS");
-						ChestReward(conv);
+						ChestReward(chest_pos);
 
 						// Removes the matching live chest object. It is matched by name and the
 						// same 1.5 unit window, because the record holds no reference to the
@@ -240,7 +239,7 @@ public class IslandGenerator : MonoBehaviour
 	}
 
 	// Gives chest reward depending on spot on the map
-	private void ChestReward(Vector3 conv)
+	private void ChestReward(Vector3 chest_pos)
 	{
 		// CHESTS GIVES REWARD
 		int randomreward = UnityEngine.Random.Range(0,1);;
@@ -253,11 +252,11 @@ public class IslandGenerator : MonoBehaviour
 			{
 				// Each coin is worth 10 to 39 gold. The value travels in the object name
 				// "Coin_<value>".
-				int RandomCoins = UnityEngine.Random.Range(10,40);
+				int coin_value = UnityEngine.Random.Range(10,40);
 				GameObject Coin = Instantiate(Engine.instance.Coin) as GameObject;
-				Coin.name = "Coin_" + RandomCoins.ToString();
+				Coin.name = "Coin_" + coin_value.ToString();
 				// One unit toward the camera, so coins render in front of the chest.
-				Coin.transform.position = conv + (new Vector3(0,0,-1));
+				Coin.transform.position = chest_pos + (new Vector3(0,0,-1));
 				// Impulse up and sideways scatters the coins. x is -2..2 and y is 1..3, scaled by
 				// 2..3.
 				Coin.rigidbody.AddForce(new Vector3(UnityEngine.Random.Range(-2f,2f),UnityEngine.Random.Range(1f,3f),0) * UnityEngine.Random.Range(2f,3f),ForceMode.Impulse);
@@ -271,7 +270,7 @@ public class IslandGenerator : MonoBehaviour
 
 				// Floating value label, parented to the coin so it follows it. The duration of
 				// 99999 makes it last as long as the coin.
-				GameObject Description = Engine.instance.DisplayText(Color.white, "[FFFFFF]" + RandomCoins +"[-] [FFFF00]G[-]" , 99999 , Coin.transform.position+ new Vector3(0.15f,0,0) , new Vector3(0,0,0)); // Display gold text stats
+				GameObject Description = Engine.instance.DisplayText(Color.white, "[FFFFFF]" + coin_value +"[-] [FFFF00]G[-]" , 99999 , Coin.transform.position+ new Vector3(0.15f,0,0) , new Vector3(0,0,0)); // Display gold text stats
 				Description.GetComponentInChildren<UILabel>().pivot = UIWidget.Pivot.Left;
 				Description.transform.parent = Coin.transform;
 				Description.transform.localScale /= 1.6F;
@@ -287,7 +286,7 @@ public class IslandGenerator : MonoBehaviour
 			for(int a = 0; a < (UnityEngine.Random.Range(1,3)); a++) // spawns a few items
 			{
 				int ID = 2; // Small Heal
-				SpawnItem(ID, conv, true);
+				SpawnItem(ID, chest_pos, true);
 			}
 		}
 
@@ -300,7 +299,7 @@ public class IslandGenerator : MonoBehaviour
 			{
 				// Spawn random items
 				int ID = UnityEngine.Random.Range(1,Engine.instance.Equips.PassiveItems.Count);
-				SpawnItem(ID, conv,true);
+				SpawnItem(ID, chest_pos,true);
 			}
 		}
 	}
@@ -338,23 +337,23 @@ public class IslandGenerator : MonoBehaviour
 
 	// Adds all created objects from an origin to our memory buffer
 	// So they can be regenerated when we enter the main island later
-	public void AddToRawData(int tile_index , int _index, Vector3 pos ,Vector3 _scale, GameObject tile , string data1 , string data2, string data3, string data4, string data5 )
+	public void AddToRawData(int tile_index , int prefab_index, Vector3 pos ,Vector3 _scale, GameObject tile , string data1 , string data2, string data3, string data4, string data5 )
 	{
 		// Also tracked live so leaving the area destroys it.
 		LoadedTiles.Add(tile);
 		string RotationSV = string.Empty; // Blank
 		string PositionSV = string.Empty; // Blank
 
-		TweenRotation ROTATIONSTEMP = tile.GetComponent<TweenRotation>(); // if the object has a rotation tween save its variables
+		TweenRotation rotationTween = tile.GetComponent<TweenRotation>(); // if the object has a rotation tween save its variables
 		// Each tween is stored as "from,to,duration", which adds three comma fields after the five
 		// data fields.
-		if(ROTATIONSTEMP != null)RotationSV =ROTATIONSTEMP.from.x+"_"+ROTATIONSTEMP.from.y+"_"+ROTATIONSTEMP.from.z+","+ROTATIONSTEMP.to.x+"_"+ROTATIONSTEMP.to.y+"_"+ROTATIONSTEMP.to.z+","+ROTATIONSTEMP.duration+"";
+		if(rotationTween != null)RotationSV =rotationTween.from.x+"_"+rotationTween.from.y+"_"+rotationTween.from.z+","+rotationTween.to.x+"_"+rotationTween.to.y+"_"+rotationTween.to.z+","+rotationTween.duration+"";
 
-		TweenPosition POSITIONSTEMP = tile.GetComponent<TweenPosition>(); // if the object has a position tween save its variables
-		if(POSITIONSTEMP != null)PositionSV =POSITIONSTEMP.from.x+"_"+POSITIONSTEMP.from.y+"_"+POSITIONSTEMP.from.z+","+POSITIONSTEMP.to.x+"_"+POSITIONSTEMP.to.y+"_"+POSITIONSTEMP.to.z+","+POSITIONSTEMP.duration+"";
+		TweenPosition positionTween = tile.GetComponent<TweenPosition>(); // if the object has a position tween save its variables
+		if(positionTween != null)PositionSV =positionTween.from.x+"_"+positionTween.from.y+"_"+positionTween.from.z+","+positionTween.to.x+"_"+positionTween.to.y+"_"+positionTween.to.z+","+positionTween.duration+"";
 
 		// Adds data to our fileregistry
-		RawIslandData[index].Add( tile_index + "," +_index + "," + pos.x +"_"+ pos.y+"_"+pos.z  + "," + tile.transform.localEulerAngles.x + "_" + tile.transform.localEulerAngles.y+"_"+ tile.transform.localEulerAngles.z + "," + tile.transform.localScale.x+"_"+ tile.transform.localScale.y+"_"+tile.transform.localScale.z+"," + data1 + "," + data2+ "," + data3+ "," + data4 + "," + data5 + "," + RotationSV + "," + PositionSV + ",");
+		RawIslandData[index].Add( tile_index + "," +prefab_index + "," + pos.x +"_"+ pos.y+"_"+pos.z  + "," + tile.transform.localEulerAngles.x + "_" + tile.transform.localEulerAngles.y+"_"+ tile.transform.localEulerAngles.z + "," + tile.transform.localScale.x+"_"+ tile.transform.localScale.y+"_"+tile.transform.localScale.z+"," + data1 + "," + data2+ "," + data3+ "," + data4 + "," + data5 + "," + RotationSV + "," + PositionSV + ",");
 	}
 
 	// Either generates from memory or spawns fresh island map
@@ -387,33 +386,33 @@ public class IslandGenerator : MonoBehaviour
 					// Tile records start after the 8 header slots.
 					for(int b = 8; b < RawIslandData[a].size; b++) // Recreate assets in the map
 					{
-						string [] tmpdata = RawIslandData[a][b].Split(',');
+						string [] fields = RawIslandData[a][b].Split(',');
 						// A blank first field means the line carries no tile.
-						if(tmpdata[0] != string.Empty)
+						if(fields[0] != string.Empty)
 						{
 							// True here means the object should be rebuilt. Only an opened chest,
 							// marked "empty" in field 6, is skipped.
-							bool destroyed = true;
+							bool rebuild = true;
 							// IF THE OBJECTS WERE DESTROYED - make sure they are not added
-							if(tmpdata[6].Length > 0)
-								if(tmpdata[6] == "empty")
-									destroyed = false;
+							if(fields[6].Length > 0)
+								if(fields[6] == "empty")
+									rebuild = false;
 
-							if(destroyed)
+							if(rebuild)
 							{
-								GameObject island = Instantiate(this.IslandTile[int.Parse(tmpdata[0])].Prefab[int.Parse(tmpdata[1])]) as GameObject;
+								GameObject island = Instantiate(this.IslandTile[int.Parse(fields[0])].Prefab[int.Parse(fields[1])]) as GameObject;
 								island.transform.parent = gameObject.transform;
 								// Fields 2 to 4 are position, euler angles and scale as "x_y_z".
-								island.transform.position = STATE.instance.ConvertStringToV3(tmpdata[2]);
-								island.transform.localEulerAngles = STATE.instance.ConvertStringToV3(tmpdata[3]);
-								island.transform.localScale =  STATE.instance.ConvertStringToV3(tmpdata[4]);
+								island.transform.position = STATE.instance.ConvertStringToV3(fields[2]);
+								island.transform.localEulerAngles = STATE.instance.ConvertStringToV3(fields[3]);
+								island.transform.localScale =  STATE.instance.ConvertStringToV3(fields[4]);
 
 								// SHOP DATA
-								if(tmpdata[5].Length > 0)
+								if(fields[5].Length > 0)
 								{
 									// Field 5 holds shop data. Only prefabs given shop data when
 									// generated carry a ShopActivator.
-									island.GetComponent<ShopActivator>().data = tmpdata[5];
+									island.GetComponent<ShopActivator>().data = fields[5];
 								}
 								// ROTATION DATA
 								if(island.GetComponent<TweenRotation>() != null)
@@ -421,17 +420,17 @@ public class IslandGenerator : MonoBehaviour
 									TweenRotation TweenProperties = island.GetComponent<TweenRotation>();
 									// Restores the random sway direction and speed given at
 									// generation, so plants look the same on return.
-									TweenProperties.from = STATE.instance.ConvertStringToV3(tmpdata[10]);
-									TweenProperties.to = STATE.instance.ConvertStringToV3(tmpdata[11]);
-									TweenProperties.duration = float.Parse(tmpdata[12]);
+									TweenProperties.from = STATE.instance.ConvertStringToV3(fields[10]);
+									TweenProperties.to = STATE.instance.ConvertStringToV3(fields[11]);
+									TweenProperties.duration = float.Parse(fields[12]);
 								}
 								// POSITION DATA
 								if(island.GetComponent<TweenPosition>() != null)
 								{
 									TweenPosition TweenProperties = island.GetComponent<TweenPosition>();
-									TweenProperties.from = STATE.instance.ConvertStringToV3(tmpdata[13]);
-									TweenProperties.to = STATE.instance.ConvertStringToV3(tmpdata[14]);
-									TweenProperties.duration = float.Parse(tmpdata[15]);
+									TweenProperties.from = STATE.instance.ConvertStringToV3(fields[13]);
+									TweenProperties.to = STATE.instance.ConvertStringToV3(fields[14]);
+									TweenProperties.duration = float.Parse(fields[15]);
 								}
 
 								LoadedTiles.Add(island);
@@ -525,8 +524,8 @@ public class IslandGenerator : MonoBehaviour
 		// Clear own ship crew on the island
 		for(int a= 0; a < Engine.instance.OurShipDATA.Crew.size; a++)
 		{
-			// Keeps team 0 (the ship's own crew) and anyone shackled. All other characters belong
-			// to the island being left and are removed with it.
+			// Keeps team 0 (the ship's own crew), anyone shackled and anyone parented to the ship.
+			// All other characters belong to the island being left and are removed with it.
 			if(Engine.instance.OurShipDATA.Crew[a].STATS.TEAM != 0 && Engine.instance.OurShipDATA.Crew[a].STATS.shacklepos == Vector3.zero  && Engine.instance.OurShipDATA.Crew[a].prefab.transform.parent != Engine.instance.OurShipDATA.transform) // Removed for parrot chests
 			{
 				GameObject.Destroy(Engine.instance.OurShipDATA.Crew[a].prefab);
@@ -628,7 +627,7 @@ public class IslandGenerator : MonoBehaviour
 		if(type == 1)  width = UnityEngine.Random.Range(14,60);  // GENERATE A VILLAGE
 		// Number of columns left before another house may start. It is set to the house width plus
 		// 2, so houses never overlap.
-		int available_village = 0;
+		int columns_before_next_house = 0;
 
 	
 		// Start tiles
@@ -640,7 +639,7 @@ public class IslandGenerator : MonoBehaviour
 					// Walkable strip under every column.
 					GameObject island = Instantiate(IslandTile[walkable].Prefab[0]) as GameObject; // Generate random prefab
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * _sand , -he+0.5f , 2);
+					island.transform.position = new Vector3((1) * _sand , -groundDepth+0.5f , 2);
 					AddToRawData(walkable, 0, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 
 					// The first and last columns get the shore caps and set start and end. The
@@ -648,7 +647,7 @@ public class IslandGenerator : MonoBehaviour
 					if( _sand == 0 ) { // start
 						island = Instantiate(IslandTile[i].Prefab[0]) as GameObject; // Generate random prefab
 						island.transform.parent = gameObject.transform;
-						island.transform.position = new Vector3((1) * _sand , -he-0.3f , 2);
+						island.transform.position = new Vector3((1) * _sand , -groundDepth-0.3f , 2);
 						start = island.transform.localPosition;
 						AddToRawData(i, 0, island.transform.position , island.transform.localScale ,island,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					}
@@ -656,73 +655,73 @@ public class IslandGenerator : MonoBehaviour
 						island = Instantiate(IslandTile[i].Prefab[0]) as GameObject; // Generate random prefab
 						island.transform.rotation = new Quaternion(0,0,0,0);
 						island.transform.parent = gameObject.transform;
-						island.transform.position = new Vector3((1) * _sand , -he-0.3f , 2);
+						island.transform.position = new Vector3((1) * _sand , -groundDepth-0.3f , 2);
 						end = island.transform.localPosition;
 						AddToRawData(i, 0, island.transform.position , island.transform.localScale ,island,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					}
 					else if(type > 0 && Mathf.Abs((width/2f) - _sand) < width/4f) // Generate a village
 					{
 						//Generate grass
-						int gen = UnityEngine.Random.Range(3,4);
-						island = Instantiate(IslandTile[i].Prefab[gen]) as GameObject; // Generate random prefab
+						int grass_prefab = UnityEngine.Random.Range(3,4);
+						island = Instantiate(IslandTile[i].Prefab[grass_prefab]) as GameObject; // Generate random prefab
 						island.transform.parent = gameObject.transform;
-						island.transform.position = new Vector3((1) * _sand , -he-0.3f , 2);
-						AddToRawData(i, gen, island.transform.position , island.transform.localScale ,island,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
+						island.transform.position = new Vector3((1) * _sand , -groundDepth-0.3f , 2);
+						AddToRawData(i, grass_prefab, island.transform.position , island.transform.localScale ,island,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 						// GENERATE VILLAGE
-						if(UnityEngine.Random.Range(1,3) == 2 && available_village <= 0)
+						if(UnityEngine.Random.Range(1,3) == 2 && columns_before_next_house <= 0)
 						{
 
 							island = Instantiate(IslandTile[village].Prefab[6]) as GameObject;
 							island.transform.parent = gameObject.transform;
-							island.transform.position = new Vector3((1) * _sand , (-he+1) - 0.37f, 4.55f);
+							island.transform.position = new Vector3((1) * _sand , (-groundDepth+1) - 0.37f, 4.55f);
 							AddToRawData(village, 6, island.transform.position , island.transform.localScale ,island,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 							
 							island = Instantiate(IslandTile[village].Prefab[7]) as GameObject;
 							island.transform.parent = gameObject.transform;
-							island.transform.position = new Vector3((1) * _sand , (-he+2) - 0.37f, 4.55f);
+							island.transform.position = new Vector3((1) * _sand , (-groundDepth+2) - 0.37f, 4.55f);
 							AddToRawData(village, 7, island.transform.position , island.transform.localScale ,island,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 
 
 
 							// Generate houses
-							int width_tmp = UnityEngine.Random.Range(7,10); // width for this village
-							int height_tmp = UnityEngine.Random.Range(5,7); // height for this village
+							int house_width = UnityEngine.Random.Range(7,10); // width for this village
+							int house_height = UnityEngine.Random.Range(5,7); // height for this village
 
 							// The house is built only if its full width fits before the island
 							// end.
-							if(width_tmp + _sand < width) // If we have space, generate a village
+							if(house_width + _sand < width) // If we have space, generate a village
 							{
-								GenerateHouse(_sand, width_tmp, height_tmp , type , index);
+								GenerateHouse(_sand, house_width, house_height , type , index);
 
-								available_village = width_tmp + 2;
+								columns_before_next_house = house_width + 2;
 							}
 						}
-						else // OR gen dead tree
+						else // OR only the ground pieces, no house
 						{
 							island = Instantiate(IslandTile[village].Prefab[6]) as GameObject;
 							island.transform.parent = gameObject.transform;
-							island.transform.position = new Vector3((1) * _sand , (-he+1) - 0.37f, 4.55f);
+							island.transform.position = new Vector3((1) * _sand , (-groundDepth+1) - 0.37f, 4.55f);
 							AddToRawData(village, 6, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 							
 							island = Instantiate(IslandTile[village].Prefab[7]) as GameObject;
 							island.transform.parent = gameObject.transform;
-							island.transform.position = new Vector3((1) * _sand , (-he+2)- 0.37f , 4.55f);
+							island.transform.position = new Vector3((1) * _sand , (-groundDepth+2)- 0.37f , 4.55f);
 							AddToRawData(village, 7, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 						}
 						// Counts down one column per band column. A house start sets it to
-						// width+2, so for width 8 the next ten columns cannot start one.
-						available_village--;
+						// width+2, so for width 8 the next nine columns cannot start one.
+						columns_before_next_house--;
 					
 					}
 					else
 					{
 						// Generate just grass
-						int gen = UnityEngine.Random.Range(1,3);
-						island = Instantiate(IslandTile[i].Prefab[gen]) as GameObject; // Generate random prefab
+						int grass_prefab = UnityEngine.Random.Range(1,3);
+						island = Instantiate(IslandTile[i].Prefab[grass_prefab]) as GameObject; // Generate random prefab
 						island.transform.parent = gameObject.transform;
-						island.transform.position = new Vector3((1) * _sand , -he-0.3f , 2);
-						AddToRawData(i, gen, island.transform.position , island.transform.localScale ,island,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
+						island.transform.position = new Vector3((1) * _sand , -groundDepth-0.3f , 2);
+						AddToRawData(i, grass_prefab, island.transform.position , island.transform.localScale ,island,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					}
 				}
 			}
@@ -731,8 +730,8 @@ public class IslandGenerator : MonoBehaviour
 			if(IslandTile [i].TAG == "palm") {
 				
 				// GENERATE PROPS
-				int gen = UnityEngine.Random.Range(2,4) * width;  // How many palm trees to generate
-				for (int _props = 0; _props < gen;_props++) {
+				int palm_count = UnityEngine.Random.Range(2,4) * width;  // How many palm trees to generate
+				for (int _props = 0; _props < palm_count;_props++) {
 					
 					
 					float scale = UnityEngine.Random.Range(3.5f,6.5f);
@@ -742,15 +741,15 @@ public class IslandGenerator : MonoBehaviour
 					GameObject island = Instantiate(IslandTile[i].Prefab[random_prefab]) as GameObject;
 					island.transform.parent = gameObject.transform;
 					
-					// GENERATE DIFFERENT PALM TO THE RIGHT
+					// Half of the palms are mirrored
 					if( UnityEngine.Random.Range(1,3) == 2) {
 						island.GetComponent<TweenRotation>().from += new Vector3(0,180,0);
 						island.GetComponent<TweenRotation>().to += new Vector3(0,180,0);
 						// Kept one unit in from the left end and two from the right. Depth grows
 						// with scale, so larger palms sit further back.
-						island.transform.position = new Vector3(1 * UnityEngine.Random.Range(1f,width-2f) , -he , scale+6);
+						island.transform.position = new Vector3(1 * UnityEngine.Random.Range(1f,width-2f) , -groundDepth , scale+6);
 					} else {
-						island.transform.position = new Vector3(1 * UnityEngine.Random.Range(1f,width-2f) , -he , scale+6);
+						island.transform.position = new Vector3(1 * UnityEngine.Random.Range(1f,width-2f) , -groundDepth , scale+6);
 					}
 					island.transform.localScale = new Vector3(scale,scale,1);
 					island.GetComponent<TweenRotation>().duration = UnityEngine.Random.Range(3f,15f);
@@ -763,8 +762,8 @@ public class IslandGenerator : MonoBehaviour
 			if(IslandTile [i].TAG == "flower") {
 				
 				// GENERATE PROPS
-				int gen = (int)(UnityEngine.Random.Range(2,4) * width/3 * 1.5f);  // How many flowers to generate
-				for (int _props = 0; _props < gen;_props++) {
+				int flower_count = (int)(UnityEngine.Random.Range(2,4) * width/3 * 1.5f);  // How many flowers to generate
+				for (int _props = 0; _props < flower_count;_props++) {
 					
 					float scale = UnityEngine.Random.Range(1.5f,4f);
 
@@ -775,13 +774,13 @@ public class IslandGenerator : MonoBehaviour
 					island.transform.localScale = new Vector3(scale,scale,1);
 					
 						
-					// GENERATE DIFFERENT PALM TO THE RIGHT
+					// Half of the flowers are mirrored
 					if( UnityEngine.Random.Range(1,3)  == 2) {
 						island.GetComponent<TweenRotation>().from += new Vector3(0,180,0);
 						island.GetComponent<TweenRotation>().to += new Vector3(0,180,0);
-						island.transform.position = new Vector3(1 * UnityEngine.Random.Range(1f,width-2f) , -he , scale+4.6f);
+						island.transform.position = new Vector3(1 * UnityEngine.Random.Range(1f,width-2f) , -groundDepth , scale+4.6f);
 					} else {
-						island.transform.position = new Vector3(1 * UnityEngine.Random.Range(1f,width-2f) , -he , scale+4.6f);
+						island.transform.position = new Vector3(1 * UnityEngine.Random.Range(1f,width-2f) , -groundDepth , scale+4.6f);
 					}
 					island.GetComponent<TweenRotation>().duration = UnityEngine.Random.Range(1f,10f);
 
@@ -793,18 +792,18 @@ public class IslandGenerator : MonoBehaviour
 			if(IslandTile [i].TAG == "rock") {
 				
 				// GENERATE PROPS
-				int gen = (UnityEngine.Random.Range(2,4) * width/3);  // How many rocks to generate
-				for (int _props = 0; _props < gen;_props++) {
+				int rock_count = (UnityEngine.Random.Range(2,4) * width/3);  // How many rocks to generate
+				for (int _props = 0; _props < rock_count;_props++) {
 					
-					float normal_y = UnityEngine.Random.Range(4.5f,12f);
+					float scale_y = UnityEngine.Random.Range(4.5f,12f);
 					
 					// Generate random prefab
 					int random_prefab =  UnityEngine.Random.Range(0,IslandTile [i].Prefab.Count);
 					GameObject island = Instantiate(IslandTile[i].Prefab[random_prefab]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.localScale = new Vector3(UnityEngine.Random.Range(4f,8f),normal_y,UnityEngine.Random.Range(1f,2f));
+					island.transform.localScale = new Vector3(UnityEngine.Random.Range(4f,8f),scale_y,UnityEngine.Random.Range(1f,2f));
 					// Depth 14 places rocks behind the palms and flowers.
-					island.transform.position = new Vector3(1 * UnityEngine.Random.Range(1f,width-2f) , (-he-0.2f)  , 14);
+					island.transform.position = new Vector3(1 * UnityEngine.Random.Range(1f,width-2f) , (-groundDepth-0.2f)  , 14);
 
 					if( UnityEngine.Random.Range(1,3) == 2) {
 						island.transform.Rotate(new Vector3(0,1,0), 180, Space.World );
@@ -821,17 +820,17 @@ public class IslandGenerator : MonoBehaviour
 				if(type == 0)
 				{
 					// GENERATE CHEST PROP // Only 1 chest pr area
-					int gen = 1;  // How many chests to generate
-					for (int _props = 0; _props < gen; _props++)
+					int chest_count = 1;  // How many chests to generate
+					for (int _props = 0; _props < chest_count; _props++)
 					{
-						float normal_y = 2.5f;
+						float chest_scale = 2.5f;
 
 						// Generate random prefab
 						int random_prefab =  UnityEngine.Random.Range(0,IslandTile [i].Prefab.Count);
 						GameObject island = Instantiate(IslandTile[i].Prefab[random_prefab]) as GameObject;
 						island.transform.parent = gameObject.transform;
-						island.transform.localScale = new Vector3(normal_y,normal_y,UnityEngine.Random.Range(1f,2f));
-						island.transform.position = new Vector3(1 * UnityEngine.Random.Range(1f,width-2f) , (-he+0.15f)  , 1);
+						island.transform.localScale = new Vector3(chest_scale,chest_scale,UnityEngine.Random.Range(1f,2f));
+						island.transform.position = new Vector3(1 * UnityEngine.Random.Range(1f,width-2f) , (-groundDepth+0.15f)  , 1);
 						// The tag lets OpenChest's tag search find it as well. The "chest" in
 						// data2 lets the record be marked as opened.
 						island.tag = "chest";
@@ -1007,8 +1006,7 @@ public class IslandGenerator : MonoBehaviour
 	// Create Tavern DATA
 	internal string GenerateTavernData()
 	{
-		string final = "tavern_shop<";
-		return final;
+		return "tavern_shop<";
 	}
 
 	// Create weapon shop DATA
@@ -1017,25 +1015,25 @@ public class IslandGenerator : MonoBehaviour
 		string final_weapons =string.Empty;
 		List<int> WEAPONS= new List<int>();
 
-		int sim = Engine.instance.OurShipDATA.SIM_LOGIC.GetCombinedLevels();
+		int combined_level = Engine.instance.OurShipDATA.SIM_LOGIC.GetCombinedLevels();
 
 		// GET ACCESSIBLE IDS
-		int true_cap = 0;
+		int unlocked_count = 0;
 		for(int a = 0; a < Engine.instance.Equips.WeaponProgression.Count; a++)
 		{
-			// Counts the unlocked entries. Only the first true_cap entries are sampled, so the
+			// Counts the unlocked entries. Only the first unlocked_count entries are sampled, so the
 			// list is expected to be ordered by required level.
-			if(Engine.instance.Equips.WeaponProgression[a].COMBINED_LV_REQUIRED <= sim)
+			if(Engine.instance.Equips.WeaponProgression[a].COMBINED_LV_REQUIRED <= combined_level)
 			{
-				true_cap++;
+				unlocked_count++;
 			}
 		}
 
 		for(int a = 0; a < 3; a++) // 3 items
 		{
-			int random = Engine.instance.Equips.WeaponProgression[UnityEngine.Random.Range(0,true_cap)].WEAPON_ID;
+			int weapon_id = Engine.instance.Equips.WeaponProgression[UnityEngine.Random.Range(0,unlocked_count)].WEAPON_ID;
 			// Duplicate draws are dropped, so the shop may list one or two weapons.
-			if(!WEAPONS.Contains(random))WEAPONS.Add(random);
+			if(!WEAPONS.Contains(weapon_id))WEAPONS.Add(weapon_id);
 		}
 
 		for(int a = 0; a < WEAPONS.Count; a++)
@@ -1056,17 +1054,17 @@ public class IslandGenerator : MonoBehaviour
 		string final =string.Empty;
 		List<int> itemz= new List<int>();
 
-		int sim = Engine.instance.OurShipDATA.SIM_LOGIC.GetCombinedLevels();
+		int combined_level = Engine.instance.OurShipDATA.SIM_LOGIC.GetCombinedLevels();
 
 		
 
 		// Repeats have no effect because ids already listed are skipped. The result is all
 		// matching entries, whatever the roll.
-		for(int i = 0; i < 7 + UnityEngine.Random.Range(0,10); i++) // 7-16 items appear
+		for(int i = 0; i < 7 + UnityEngine.Random.Range(0,10); i++)
 		{
 			for(int a = 0; a < Engine.instance.Equips.TileProgression.Count; a++) // Keep track of tile progression level
 			{
-				if(Engine.instance.Equips.TileProgression[a].COMBINED_LV_REQUIRED <= sim && Engine.instance.Equips.TileProgression[a].TAG == category && !itemz.Contains(Engine.instance.Equips.TileProgression[a].WEAPON_ID))
+				if(Engine.instance.Equips.TileProgression[a].COMBINED_LV_REQUIRED <= combined_level && Engine.instance.Equips.TileProgression[a].TAG == category && !itemz.Contains(Engine.instance.Equips.TileProgression[a].WEAPON_ID))
 				{
 					itemz.Add(Engine.instance.Equips.TileProgression[a].WEAPON_ID);
 				}
@@ -1090,15 +1088,15 @@ public class IslandGenerator : MonoBehaviour
 		string final =string.Empty;
 		List<int> itemz= new List<int>();
 		
-		int sim = Engine.instance.OurShipDATA.SIM_LOGIC.GetCombinedLevels();
+		int combined_level = Engine.instance.OurShipDATA.SIM_LOGIC.GetCombinedLevels();
 		
 		
 		
-		for(int i = 0; i < 7 + UnityEngine.Random.Range(0,10); i++) // 7-16 items appear
+		for(int i = 0; i < 7 + UnityEngine.Random.Range(0,10); i++)
 		{
 			for(int a = 0; a < Engine.instance.Equips.TileProgression.Count; a++) // Keep track of tile progression level
 			{
-				if(Engine.instance.Equips.TileProgression[a].COMBINED_LV_REQUIRED <= sim && Engine.instance.Equips.TileProgression[a].TAG == category && !itemz.Contains(Engine.instance.Equips.TileProgression[a].WEAPON_ID))
+				if(Engine.instance.Equips.TileProgression[a].COMBINED_LV_REQUIRED <= combined_level && Engine.instance.Equips.TileProgression[a].TAG == category && !itemz.Contains(Engine.instance.Equips.TileProgression[a].WEAPON_ID))
 				{
 					itemz.Add(Engine.instance.Equips.TileProgression[a].WEAPON_ID);
 				}
@@ -1122,15 +1120,15 @@ public class IslandGenerator : MonoBehaviour
 		string final =string.Empty;
 		List<int> itemz= new List<int>();
 		
-		int sim = Engine.instance.OurShipDATA.SIM_LOGIC.GetCombinedLevels();
+		int combined_level = Engine.instance.OurShipDATA.SIM_LOGIC.GetCombinedLevels();
 
 		
 		
-		for(int i = 0; i < 7 + UnityEngine.Random.Range(0,10); i++) // 7-16 items appear
+		for(int i = 0; i < 7 + UnityEngine.Random.Range(0,10); i++)
 		{
 			for(int a = 0; a < Engine.instance.Equips.TileProgression.Count; a++) // Keep track of tile progression level
 			{
-				if(Engine.instance.Equips.TileProgression[a].COMBINED_LV_REQUIRED <= sim && Engine.instance.Equips.TileProgression[a].TAG == category && !itemz.Contains(Engine.instance.Equips.TileProgression[a].WEAPON_ID))
+				if(Engine.instance.Equips.TileProgression[a].COMBINED_LV_REQUIRED <= combined_level && Engine.instance.Equips.TileProgression[a].TAG == category && !itemz.Contains(Engine.instance.Equips.TileProgression[a].WEAPON_ID))
 				{
 					itemz.Add(Engine.instance.Equips.TileProgression[a].WEAPON_ID);
 				}
@@ -1146,7 +1144,7 @@ public class IslandGenerator : MonoBehaviour
 	}
 
 	// Generates houses and their furniture
-	internal void GenerateHouse(int i, int w, int h, int type , int _index)// (1) type, (2) width, (3) height
+	internal void GenerateHouse(int column, int w, int h, int type , int _index)// column, width, height, island type, record index
 	{
 		// TYPE - WILD ISLAND , VILLAGE, MINING
 		int typedefined = type;
@@ -1159,8 +1157,8 @@ public class IslandGenerator : MonoBehaviour
 		GameObject island;
 
 		// CREATE HOUSE DATA FOR THE AI TO USE
-		househelper.Location_A.Add(new Vector3((1) * i , (-he+1) - 0.37f, 0 )); // Define house
-		househelper.Location_B.Add(new Vector3((1) * i + w , (-he+1) - 0.37f, 0 )); // Define house
+		househelper.Location_A.Add(new Vector3((1) * column , (-groundDepth+1) - 0.37f, 0 )); // Define house
+		househelper.Location_B.Add(new Vector3((1) * column + w , (-groundDepth+1) - 0.37f, 0 )); // Define house
 		househelper.HouseType.Add("Basic"); // NORMAL HOUSE
 
 		if(typedefined == 1 || typedefined == 999)
@@ -1180,7 +1178,7 @@ public class IslandGenerator : MonoBehaviour
 
 			// Setting ac to 5 ends the loop once a shop is built. If nothing matched on the first
 			// pass, the second pass (ac == 1) builds a tavern.
-			for(int ac = 0; ac < 2 ; ac++) // spawns 1/2 houses depending on which did not spawn yet
+			for(int ac = 0; ac < 2 ; ac++)
 			{
 
 				#region WEAPON_HOUSE
@@ -1191,32 +1189,32 @@ public class IslandGenerator : MonoBehaviour
 					island = Instantiate(IslandTile[village].Prefab[randomhouse]) as GameObject;
 					island.transform.parent = gameObject.transform;
 					// The building starts one column left of the house and sits h-1 rows up.
-					island.transform.position = new Vector3((1) * i - 1 , (-he+(h-1)) - 0.37f, 4.5f);
+					island.transform.position = new Vector3((1) * column - 1 , (-groundDepth+(h-1)) - 0.37f, 4.5f);
 					AddToRawData(village, randomhouse, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					//Generate furniture
-					island = Instantiate(IslandTile[decor].Prefab[1]) as GameObject; // Generate a tree house
+					island = Instantiate(IslandTile[decor].Prefab[1]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f)-0.5f, -he+0.57f - 0.37f, 0f);
+					island.transform.position = new Vector3((1) * column + (w/2f)-0.5f, -groundDepth+0.57f - 0.37f, 0f);
 					AddToRawData(decor, 1, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					
 					// Generate Table
-					island = Instantiate(IslandTile[decor].Prefab[0]) as GameObject; // Generate a tree house
+					island = Instantiate(IslandTile[decor].Prefab[0]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f), -he+0.57f - 0.37f, -10f);
+					island.transform.position = new Vector3((1) * column + (w/2f), -groundDepth+0.57f - 0.37f, -10f);
 					AddToRawData(decor, 0, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					
 					// Create an actionable item which activates a new menu
 					island = Instantiate(IslandTile[actions].Prefab[0]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f), -he+3.82f - 0.37f, -10f);
+					island.transform.position = new Vector3((1) * column + (w/2f), -groundDepth+3.82f - 0.37f, -10f);
 					// The stock is rolled once and stored in the record, so the shop sells the
 					// same goods on return.
-					string DATA0 = GenerateWeaponShopData();
-					island.GetComponent<ShopActivator>().data = DATA0;
-					AddToRawData(actions, 0, island.transform.position , island.transform.localScale ,island, DATA0, string.Empty,string.Empty,string.Empty,string.Empty);
+					string shop_data = GenerateWeaponShopData();
+					island.GetComponent<ShopActivator>().data = shop_data;
+					AddToRawData(actions, 0, island.transform.position , island.transform.localScale ,island, shop_data, string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					ac = 5;
 				}
@@ -1229,30 +1227,30 @@ public class IslandGenerator : MonoBehaviour
 					RawIslandData[_index][6] +=",tavern";
 					island = Instantiate(IslandTile[village].Prefab[randomhouse]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i - 1 , (-he+(h-1)) - 0.37f, 4.5f);
+					island.transform.position = new Vector3((1) * column - 1 , (-groundDepth+(h-1)) - 0.37f, 4.5f);
 					AddToRawData(village, randomhouse, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 
 					// Generate bar
-					island = Instantiate(IslandTile[decor].Prefab[4]) as GameObject; // Generate a tree house
+					island = Instantiate(IslandTile[decor].Prefab[4]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f)-0.5f, -he+0.57f - 0.37f, 0f);
+					island.transform.position = new Vector3((1) * column + (w/2f)-0.5f, -groundDepth+0.57f - 0.37f, 0f);
 					AddToRawData(decor, 4, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 
 					// Generate Table
-					island = Instantiate(IslandTile[decor].Prefab[0]) as GameObject; // Generate a tree house
+					island = Instantiate(IslandTile[decor].Prefab[0]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f), -he+0.57f - 0.37f, -10f);
+					island.transform.position = new Vector3((1) * column + (w/2f), -groundDepth+0.57f - 0.37f, -10f);
 					AddToRawData(decor, 0, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 
 
 					// Create an actionable item which activates a new menu
 					island = Instantiate(IslandTile[actions].Prefab[1]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f), -he+3.82f - 0.37f, -10f);
-					string DATA0 = GenerateTavernData();
-					island.GetComponent<ShopActivator>().data = DATA0;
-					AddToRawData(actions, 1, island.transform.position , island.transform.localScale ,island, DATA0, string.Empty,string.Empty,string.Empty,string.Empty);
+					island.transform.position = new Vector3((1) * column + (w/2f), -groundDepth+3.82f - 0.37f, -10f);
+					string shop_data = GenerateTavernData();
+					island.GetComponent<ShopActivator>().data = shop_data;
+					AddToRawData(actions, 1, island.transform.position , island.transform.localScale ,island, shop_data, string.Empty,string.Empty,string.Empty,string.Empty);
 					// SpawnIslandPirates gives houses marked "Tavern" a crowd.
 					househelper.HouseType[househelper.HouseType.Count-1] = "Tavern"; // House index is now a tavern house
 
@@ -1266,30 +1264,30 @@ public class IslandGenerator : MonoBehaviour
 					RawIslandData[_index][6] +=",food";
 					island = Instantiate(IslandTile[village].Prefab[randomhouse]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i - 1 , (-he+(h-1)) - 0.37f, 4.5f);
+					island.transform.position = new Vector3((1) * column - 1 , (-groundDepth+(h-1)) - 0.37f, 4.5f);
 					AddToRawData(village, randomhouse, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					//Generate furniture
-					island = Instantiate(IslandTile[decor].Prefab[8]) as GameObject; // Generate a tree house
+					island = Instantiate(IslandTile[decor].Prefab[8]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f)-0.5f, -he+0.57f - 0.37f, 0f);
+					island.transform.position = new Vector3((1) * column + (w/2f)-0.5f, -groundDepth+0.57f - 0.37f, 0f);
 					AddToRawData(decor, 8, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					
 					// Generate Table
-					island = Instantiate(IslandTile[decor].Prefab[0]) as GameObject; // Generate a tree house
+					island = Instantiate(IslandTile[decor].Prefab[0]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f), -he+0.57f - 0.37f, -10f);
+					island.transform.position = new Vector3((1) * column + (w/2f), -groundDepth+0.57f - 0.37f, -10f);
 					AddToRawData(decor, 0, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					
 					// Create an actionable item which activates a new menu
 					island = Instantiate(IslandTile[actions].Prefab[0]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f), -he+3.82f - 0.37f, -10f);
-					string DATA1 = GenerateFoodShopData();
-					island.GetComponent<ShopActivator>().data = DATA1;
-					AddToRawData(actions, 0, island.transform.position , island.transform.localScale ,island, DATA1, string.Empty,string.Empty,string.Empty,string.Empty);
+					island.transform.position = new Vector3((1) * column + (w/2f), -groundDepth+3.82f - 0.37f, -10f);
+					string shop_data = GenerateFoodShopData();
+					island.GetComponent<ShopActivator>().data = shop_data;
+					AddToRawData(actions, 0, island.transform.position , island.transform.localScale ,island, shop_data, string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					ac = 5;
 				}
@@ -1301,30 +1299,30 @@ public class IslandGenerator : MonoBehaviour
 					RawIslandData[_index][6] +=",ships";
 					island = Instantiate(IslandTile[village].Prefab[randomhouse]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i - 1 , (-he+(h-1)) - 0.37f, 4.5f);
+					island.transform.position = new Vector3((1) * column - 1 , (-groundDepth+(h-1)) - 0.37f, 4.5f);
 					AddToRawData(village, randomhouse, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					//Generate furniture
-					island = Instantiate(IslandTile[decor].Prefab[3]) as GameObject; // Generate a tree house
+					island = Instantiate(IslandTile[decor].Prefab[3]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f)-0.5f, -he+0.57f - 0.37f, 0f);
+					island.transform.position = new Vector3((1) * column + (w/2f)-0.5f, -groundDepth+0.57f - 0.37f, 0f);
 					AddToRawData(decor, 3, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					
 					// Generate Table
-					island = Instantiate(IslandTile[decor].Prefab[0]) as GameObject; // Generate a tree house
+					island = Instantiate(IslandTile[decor].Prefab[0]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f), -he+0.57f - 0.37f, -10f);
+					island.transform.position = new Vector3((1) * column + (w/2f), -groundDepth+0.57f - 0.37f, -10f);
 					AddToRawData(decor, 0, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					
 					// Create an actionable item which activates a new menu
 					island = Instantiate(IslandTile[actions].Prefab[0]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f), -he+3.82f - 0.37f, -10f);
-					string DATA1 = GenerateShipShopData();
-					island.GetComponent<ShopActivator>().data = DATA1;
-					AddToRawData(actions, 0, island.transform.position , island.transform.localScale ,island, DATA1, string.Empty,string.Empty,string.Empty,string.Empty);
+					island.transform.position = new Vector3((1) * column + (w/2f), -groundDepth+3.82f - 0.37f, -10f);
+					string shop_data = GenerateShipShopData();
+					island.GetComponent<ShopActivator>().data = shop_data;
+					AddToRawData(actions, 0, island.transform.position , island.transform.localScale ,island, shop_data, string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					ac = 5;
 				}
@@ -1337,30 +1335,30 @@ public class IslandGenerator : MonoBehaviour
 					RawIslandData[_index][6] +=",goods";
 					island = Instantiate(IslandTile[village].Prefab[randomhouse]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i - 1 , (-he+(h-1)) - 0.37f, 4.5f);
+					island.transform.position = new Vector3((1) * column - 1 , (-groundDepth+(h-1)) - 0.37f, 4.5f);
 					AddToRawData(village, randomhouse, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					//Generate furniture
-					island = Instantiate(IslandTile[decor].Prefab[2]) as GameObject; // Generate a tree house
+					island = Instantiate(IslandTile[decor].Prefab[2]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f)-0.5f, -he+0.57f - 0.37f, 0f);
+					island.transform.position = new Vector3((1) * column + (w/2f)-0.5f, -groundDepth+0.57f - 0.37f, 0f);
 					AddToRawData(decor, 2, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					
 					// Generate Table
-					island = Instantiate(IslandTile[decor].Prefab[0]) as GameObject; // Generate a tree house
+					island = Instantiate(IslandTile[decor].Prefab[0]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f), -he+0.57f - 0.37f, -10f);
+					island.transform.position = new Vector3((1) * column + (w/2f), -groundDepth+0.57f - 0.37f, -10f);
 					AddToRawData(decor, 0, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					
 					// Create an actionable item which activates a new menu
 					island = Instantiate(IslandTile[actions].Prefab[0]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f), -he+3.82f - 0.37f, -10f);
-					string DATA1 = GenerateGoodsShopData();
-					island.GetComponent<ShopActivator>().data = DATA1;
-					AddToRawData(actions, 0, island.transform.position , island.transform.localScale ,island, DATA1, string.Empty,string.Empty,string.Empty,string.Empty);
+					island.transform.position = new Vector3((1) * column + (w/2f), -groundDepth+3.82f - 0.37f, -10f);
+					string shop_data = GenerateGoodsShopData();
+					island.GetComponent<ShopActivator>().data = shop_data;
+					AddToRawData(actions, 0, island.transform.position , island.transform.localScale ,island, shop_data, string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					ac = 5;
 				}
@@ -1372,20 +1370,20 @@ public class IslandGenerator : MonoBehaviour
 					RawIslandData[_index][6] +=",mayor";
 					island = Instantiate(IslandTile[village].Prefab[randomhouse]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i - 1 , (-he+(h-1)) - 0.37f, 4.5f);
+					island.transform.position = new Vector3((1) * column - 1 , (-groundDepth+(h-1)) - 0.37f, 4.5f);
 					AddToRawData(village, randomhouse, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					//Generate furniture
 					island = Instantiate(IslandTile[decor].Prefab[5]) as GameObject; // Generate a tree
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f)-0.5f, -he+0.57f - 0.37f, 0f);
+					island.transform.position = new Vector3((1) * column + (w/2f)-0.5f, -groundDepth+0.57f - 0.37f, 0f);
 					AddToRawData(decor, 5, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					
 					// Generate Table
-					island = Instantiate(IslandTile[decor].Prefab[0]) as GameObject; // Generate a tree house
+					island = Instantiate(IslandTile[decor].Prefab[0]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f), -he+0.57f - 0.37f, -10f);
+					island.transform.position = new Vector3((1) * column + (w/2f), -groundDepth+0.57f - 0.37f, -10f);
 					AddToRawData(decor, 0, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					
@@ -1397,10 +1395,10 @@ public class IslandGenerator : MonoBehaviour
 				else if(randomhouse == 14 && !RawIslandData[_index][6].Contains("papers"))
 				{
 
-					// Generate Table
-					island = Instantiate(IslandTile[decor].Prefab[6]) as GameObject; // Generate a tree house
+					// Generate papers
+					island = Instantiate(IslandTile[decor].Prefab[6]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f)-0.5f, -he+0.57f - 0.37f, 0f);
+					island.transform.position = new Vector3((1) * column + (w/2f)-0.5f, -groundDepth+0.57f - 0.37f, 0f);
 					AddToRawData(decor, 6, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					// With width 0 no walls are laid for this house.
 					w = 0;
@@ -1408,14 +1406,14 @@ public class IslandGenerator : MonoBehaviour
 				}
 				#endregion
 
-				#region PAPERS_HOUSE
+				#region WANTED_HOUSE
 				else if(randomhouse == 15 && !RawIslandData[_index][6].Contains("wanted"))
 				{
 					
-					// Generate Table
-					island = Instantiate(IslandTile[decor].Prefab[7]) as GameObject; // Generate a tree house
+					// Generate wanted poster
+					island = Instantiate(IslandTile[decor].Prefab[7]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f)-0.5f, -he+0.57f - 0.37f, 0f);
+					island.transform.position = new Vector3((1) * column + (w/2f)-0.5f, -groundDepth+0.57f - 0.37f, 0f);
 					AddToRawData(decor, 7, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					w = 0;
 					ac = 5;
@@ -1428,13 +1426,13 @@ public class IslandGenerator : MonoBehaviour
 					RawIslandData[_index][6] +=",garrison";
 					island = Instantiate(IslandTile[village].Prefab[14]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i - 1 , (-he+(h-1)) - 0.37f, 4.5f);
+					island.transform.position = new Vector3((1) * column - 1 , (-groundDepth+(h-1)) - 0.37f, 4.5f);
 					AddToRawData(village, 14, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					//Generate fridge
-					island = Instantiate(IslandTile[decor].Prefab[9]) as GameObject; // Generate a tree house
+					island = Instantiate(IslandTile[decor].Prefab[9]) as GameObject;
 					island.transform.parent = gameObject.transform;
-					island.transform.position = new Vector3((1) * i + (w/2f)-0.5f, -he+0.57f - 0.37f, 0f);
+					island.transform.position = new Vector3((1) * column + (w/2f)-0.5f, -groundDepth+0.57f - 0.37f, 0f);
 					AddToRawData(decor, 9, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 
 					ac = 5;
@@ -1456,7 +1454,7 @@ public class IslandGenerator : MonoBehaviour
 					{
 						island = Instantiate(IslandTile[village].Prefab[1+type]) as GameObject;
 						island.transform.parent = gameObject.transform;
-						island.transform.position = new Vector3((1) * i + p , (-he+(l+1)) - 0.37f, 4.5f);
+						island.transform.position = new Vector3((1) * column + p , (-groundDepth+(l+1)) - 0.37f, 4.5f);
 						island.transform.localScale = new Vector3(0.5f,0.5f,0.5f);
 						AddToRawData(village, 1+type, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					}
@@ -1469,7 +1467,7 @@ public class IslandGenerator : MonoBehaviour
 							
 							island = Instantiate(IslandTile[village].Prefab[2+type]) as GameObject;
 							island.transform.parent = gameObject.transform;
-							island.transform.position = new Vector3((1) * i + p , (-he+(l+1)) - 0.37f, 4.5f);
+							island.transform.position = new Vector3((1) * column + p , (-groundDepth+(l+1)) - 0.37f, 4.5f);
 							if(p == 0)
 							{
 								island.transform.Rotate(new Vector3(0,1,0), 180, Space.World );
@@ -1488,7 +1486,7 @@ public class IslandGenerator : MonoBehaviour
 							// pieces.
 							island = Instantiate(IslandTile[village].Prefab[0+type]) as GameObject;
 							island.transform.parent = gameObject.transform;
-							island.transform.position = new Vector3((1) * i + p , (-he+(l+1)) - 0.37f, 4.5f);
+							island.transform.position = new Vector3((1) * column + p , (-groundDepth+(l+1)) - 0.37f, 4.5f);
 							
 							island.transform.localScale = new Vector3(0.5f,0.5f,0.5f);
 							AddToRawData(village, 0+type, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
@@ -1502,7 +1500,7 @@ public class IslandGenerator : MonoBehaviour
 					{
 						island = Instantiate(IslandTile[village].Prefab[1+type]) as GameObject;
 						island.transform.parent = gameObject.transform;
-						island.transform.position = new Vector3((1) * i + p , (-he+(l+1)) - 0.37f, 4.5f);
+						island.transform.position = new Vector3((1) * column + p , (-groundDepth+(l+1)) - 0.37f, 4.5f);
 						island.transform.localScale = new Vector3(0.5f,0.5f,0.5f);
 						AddToRawData(village, 1+type, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					}
@@ -1515,7 +1513,7 @@ public class IslandGenerator : MonoBehaviour
 							
 							island = Instantiate(IslandTile[village].Prefab[2+type]) as GameObject;
 							island.transform.parent = gameObject.transform;
-							island.transform.position = new Vector3((1) * i + p , (-he+(l+1)) - 0.37f, 4.5f);
+							island.transform.position = new Vector3((1) * column + p , (-groundDepth+(l+1)) - 0.37f, 4.5f);
 							if(p == 0)
 							{
 								island.transform.Rotate(new Vector3(0,1,0), 180, Space.World );
@@ -1532,7 +1530,7 @@ public class IslandGenerator : MonoBehaviour
 						{ // generate slot
 							island = Instantiate(IslandTile[village].Prefab[0+type]) as GameObject;
 							island.transform.parent = gameObject.transform;
-							island.transform.position = new Vector3((1) * i + p , (-he+(l+1)) - 0.37f, 4.5f);
+							island.transform.position = new Vector3((1) * column + p , (-groundDepth+(l+1)) - 0.37f, 4.5f);
 							
 							island.transform.localScale = new Vector3(0.5f,0.5f,0.5f);
 							AddToRawData(village, 0+type, island.transform.position , island.transform.localScale ,island,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
@@ -1544,7 +1542,7 @@ public class IslandGenerator : MonoBehaviour
 					{
 						island = Instantiate(IslandTile[village].Prefab[0+type]) as GameObject;
 						island.transform.parent = gameObject.transform;
-						island.transform.position = new Vector3((1) * i + p , (-he+(l+1)) - 0.37f, 4.4f);
+						island.transform.position = new Vector3((1) * column + p , (-groundDepth+(l+1)) - 0.37f, 4.4f);
 						island.transform.localScale = new Vector3(0.5f,0.5f,0.5f);
 						AddToRawData(village, 0+type, island.transform.position , island.transform.localScale ,island,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					}
@@ -1552,7 +1550,7 @@ public class IslandGenerator : MonoBehaviour
 					{
 						island = Instantiate(IslandTile[village].Prefab[0+type]) as GameObject;
 						island.transform.parent = gameObject.transform;
-						island.transform.position = new Vector3((1) * i + p , (-he+(l+1)) - 0.37f, 4.4f);
+						island.transform.position = new Vector3((1) * column + p , (-groundDepth+(l+1)) - 0.37f, 4.4f);
 						island.transform.localScale = new Vector3(0.5f,0.5f,0.5f);
 						AddToRawData(village, 0+type, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					}		
@@ -1614,7 +1612,7 @@ public class IslandGenerator : MonoBehaviour
 				// THERE IS A TAVERN - SPAWN A TAVERN CREW
 				if(househelper.HouseType[a] == "Tavern")
 				{
-					// 7 to 14 patrons, spread up to 6 units either side of the tavern.
+					// 7 to 14 patrons, spread from 6 units left to 5 units right of the tavern.
 					int tavern_pirates = UnityEngine.Random.Range(7,15);
 					for(int b = 0; b < tavern_pirates; b ++)
 					{
