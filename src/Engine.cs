@@ -157,12 +157,6 @@ public class Engine : MonoBehaviour
 
         for (float i = -3; i < 3; i++)
         {
-            Vector3 worldPos2 = new Vector3(mouseposition.x, mouseposition.y, 0);
-            worldPos2.x = Mathf.Round(worldPos2.x / 1f) * 1f;
-            worldPos2.y = Mathf.Round(worldPos2.y / 1f) * 1f;
-            worldPos2.z = Mathf.Round(worldPos2.z / 1f) * 1f + i;
-
-
             for (int j = 0; j < OurShipDATA.ShipItems.Length; j++)
             {
                 if (OurShipDATA.ShipItems[j] != null)

@@ -1374,7 +1374,7 @@ public class IslandGenerator : MonoBehaviour
 					AddToRawData(village, randomhouse, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
 					
 					//Generate furniture
-					island = Instantiate(IslandTile[decor].Prefab[5]) as GameObject; // Generate a tree
+					island = Instantiate(IslandTile[decor].Prefab[5]) as GameObject;
 					island.transform.parent = gameObject.transform;
 					island.transform.position = new Vector3((1) * column + (w/2f)-0.5f, -groundDepth+0.57f - 0.37f, 0f);
 					AddToRawData(decor, 5, island.transform.position , island.transform.localScale ,island, string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);

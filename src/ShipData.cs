@@ -2230,7 +2230,7 @@ public class ShipData : MonoBehaviour
 							{
 								// Non-crew pirates (TEAM != 0) that survive may be sent after the player's
 								// ship when our land party is small, under 2, and our ship crew is over 1.
-								// Only enemies not already on our ship are sent.
+								// Only those not already on our ship are sent.
 								if(Engine.instance.OurShipDATA.allies_land < 2
 								   && Engine.instance.OurShipDATA.allies_ship > 1
 								   && Engine.instance.OurShipDATA.transform != Crew[i].prefab.transform.parent)

@@ -117,8 +117,8 @@ public class ShopSystem : MonoBehaviour {
 			pi.STATS.BOUNDTO_RANGE = 0;
 			IslandGenerator.instance.RemovePirateFromIslandRegistery(pi.name);
 		} else if(wp != null) {
-			// The rarity is the entry's own level, so GenerateWeapon always has a candidate; the
-			// randomizer then picks this template.
+			// The maxLevel is the entry's own level, so GenerateWeapon always has a candidate; the
+			// forcedTemplate then picks this template.
 			int index = Engine.instance.Equips.GenerateWeapon(wp.TAG == "melee", wp.LV_REQUIRED, 0, id);
 			if(index == -1) return;
 			Engine.instance.Equips.ITEMS[index].PRICE = WeaponPrice(Template(wp));
