@@ -1118,8 +1118,8 @@ public class PauseMenu : MonoBehaviour {
         }
 
         bool locationHovered = false;
-        // Hover is checked every third call, when hoverCheckCounter passes 2, to reduce the per-frame scan over
-        // all map locations.
+        // Hover is checked every third call, when hoverCheckCounter passes 2, to reduce the
+        // per-frame scan over all map locations.
         hoverCheckCounter += 1;
         if (hoverCheckCounter > 2) {
             hoverCheckCounter = 0;

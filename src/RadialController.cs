@@ -165,7 +165,8 @@ public class RadialController : MonoBehaviour
 
 
     /// <summary>
-    /// Calls MakeHostile(true) on the first crew member not on team 0, which also turns every other crew member not on team 0 hostile.
+    /// Calls MakeHostile(true) on the first crew member not on team 0, which also turns every
+    /// other crew member not on team 0 hostile.
     /// </summary>
     public void COMMAND_ATTACK()
     {
